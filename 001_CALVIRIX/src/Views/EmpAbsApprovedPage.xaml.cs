@@ -1,0 +1,164 @@
+using CALVIRIX.Helpers;
+using CALVIRIX.Models;
+using Newtonsoft.Json;
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+using Xamarin.CustomControls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CALVIRIX.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EmpAbsApprovedPage : ContentPage
+    {
+        /// <summary>
+        /// Last list loaded from the service; stays null when the load fails or returns a
+        /// non-success status.
+        /// </summary>
+        AbsenseNeededApproval[] requests;
+
+        public EmpAbsApprovedPage()
+        {
+            InitializeComponent();
+            // Not awaited: the constructor returns before any request finishes, and LoadData
+            // (async void) swallows every exception, so a failed load leaves the page blank with
+            // no notice.
+            LoadData();
+        }
+
+        public string UserName => Settings.UserName;
+        public string Code => Settings.Code;
+
+        private async void LoadData()
+        {
+            try
+            {
+                HttpClient client = new HttpClient();
+                var uri = new Uri($"{Constant.Path.WS_ABSENSE_APPROVAL}{UserName}$$$$$${Code}");
+                HttpResponseMessage response = await client.GetAsync(uri);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    string content = await response.Content.ReadAsStringAsync();
+                    requests = JsonConvert.DeserializeObject<AbsenseNeededApproval[]>(content);
+
+                    // An empty array shows the no-data panel; a null result (JSON "null") throws
+                    // here and is silently caught.
+                    if (requests.Length > 0)
+                    {
+                        panelNoData.IsVisible = false;
+                        ProcessContent(requests);
+                    }
+                    else
+                    {
+                        panelNoData.IsVisible = true;
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        private async Task SaveApprovalAsync(AbsenseNeededApproval approvalDetail, Button button1, Button button2, Label validateLabel, AccordionItemView view)
+        {
+            try
+            {
+                // Stamped with the device's local time just before posting.
+                approvalDetail.ACTION_DT = DateTime.Now;
+                string json = JsonConvert.SerializeObject(approvalDetail);
+
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Accept.Clear();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                var content = new StringContent(json, Encoding.UTF8, "application/json");
+
+                HttpResponseMessage response = await client.PostAsync(Constant.Path.WS_ABSENSE_APPROVAL, content);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    string result = await response.Content.ReadAsStringAsync();
+                    // Any body containing "true" counts as success, so the check is a substring
+                    // match, not a parsed boolean.
+                    if (result.Contains("true"))
+                    {
+                        validateLabel.Text = approvalDetail.ACTION == "A" ? AppResources.AbsenseApproval_ApproveSuccess : AppResources.AbsenseApproval_DenySuccess;
+
+                        // Keeps the success message visible for five seconds before the item is
+                        // hidden; the buttons stay disabled, so the request cannot be resent.
+                        await Task.Delay(5000);
+                        view.IsVisible = false;
+
+                        var isEmpty = true;
+                        // Items are only hidden, never removed, so emptiness is judged by
+                        // visibility; the cast assumes every child is an AccordionItemView.
+                        foreach (AccordionItemView item in accordion.Children)
+                        {
+                            if (item.IsVisible)
+                            {
+                                isEmpty = false;
+                                break;
+                            }
+                        }
+
+                        if (isEmpty)
+                        {
+                            accordion.IsVisible = false;
+                            panelNoData.IsVisible = true;
+                        }
+                    }
+                    else
+                    {
+                        validateLabel.Text = AppResources.AbsenseApproval_Failed;
+                        // Re-enables both buttons so the user can retry; null is passed because
+                        // the label is only touched when disabling.
+                        EnableButton(button1, button2, null, true);
+                    }
+                }
+                else
+                {
+                    //show error message
+                    validateLabel.Text = AppResources.AbsenseApproval_Failed;
+                    EnableButton(button1, button2, null, true);
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// When disabling, validate must not be null, because it is set to the processing text.
+        /// </summary>
+        private void EnableButton(Button button1, Button button2, Label validate, bool isEnabled)
+        {
+            if (isEnabled)
+            {
+                button1.TextColor = Color.White;
+                button1.BackgroundColor = Color.FromHex("#0067B7");
+                button1.IsEnabled = true;
+
+                button2.TextColor = Color.White;
+                button2.BackgroundColor = Color.FromHex("#FF0000");
+                button2.IsEnabled = true;
+            }
+            else
+            {
+                button1.IsEnabled = false;
+                button1.BackgroundColor = Color.LightGray;
+
+                button2.IsEnabled = false;
+                button2.BackgroundColor = Color.LightGray;
+
+                validate.Text = AppResources.AbsenseApproval_Processing;
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using CALVIRIX.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CALVIRIX.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class FoodMangePage : ContentPage
+	{
+		/// <summary>
+		/// Name must match x:Class; Prism autowires the view model.
+		/// </summary>
+		public FoodMangePage()
+		{
+			InitializeComponent();
+		}
+    }
+}

@@ -1,0 +1,222 @@
+using CALVIRIX.Helpers;
+using CALVIRIX.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json;
+using Xamarin.CustomControls;
+using Xamarin.Forms;
+
+namespace CALVIRIX.Views
+{
+    public partial class StdLearningPage : ContentPage
+    {
+        /// <summary>
+        /// The title shows the waiting text until LoadData finishes; LoadData is started without
+        /// being awaited.
+        /// </summary>
+        public StdLearningPage()
+        {
+            InitializeComponent();
+            lbTitle.Text = AppResources.OnlineBBB_Waiting;
+            LoadData();
+        }
+
+        public string UserName
+        {
+            get
+            {
+                return Settings.UserName;
+            }
+        }
+        public string Code
+        {
+            get
+            {
+                return Settings.Code;
+            }
+        }
+        /// <summary>
+        /// Because this is async void, the catch is the only place its exceptions are handled. Any
+        /// failure just restores the title and leaves lblError as it was.
+        /// </summary>
+        private async void LoadData()
+        {
+            try
+            {
+                HttpClient client = new HttpClient();
+                Uri uri = new Uri(string.Format("{0}{1}$$$$$${2}", Constant.Path.WS_CLASSLISTBBB, UserName, Code));
+                HttpResponseMessage response = await client.GetAsync(uri);
+                // On a non-success status, nothing is shown and the title keeps the waiting text.
+                if (response.IsSuccessStatusCode)
+                {
+                    string content = await response.Content.ReadAsStringAsync();
+                    // The result is null when the body is the JSON literal null. An empty array
+                    // yields no panels and leaves the error label hidden.
+                    List<MonHocBBB> lichthi = JsonConvert.DeserializeObject<List<MonHocBBB>>(content);
+                    if (lichthi != null)
+                    {
+                        ProcessContent(lichthi);
+                        lblError.IsVisible = false;
+                    }
+                    else
+                    {
+                        lblError.Text = AppResources.OnlineBBB_NoClass;
+                        lblError.IsVisible = true;
+                    }
+                    lbTitle.Text = AppResources.OnlineBBB_Title;
+                }
+            }
+            catch
+            {
+                lbTitle.Text = AppResources.OnlineBBB_Title;
+            }
+        }
+        private void ProcessContent(List<MonHocBBB> lichthi)
+        {
+            Dictionary<string, List<MonHocBBB>> retVal = new Dictionary<string, List<MonHocBBB>>();
+            foreach (MonHocBBB item in lichthi)
+            {
+                // A null CALVIRIX_TERM makes ContainsKey throw here, outside the try below; that
+                // exception reaches the catch in LoadData.
+                if (!retVal.ContainsKey(item.CALVIRIX_TERM))
+                {
+                    retVal.Add(item.CALVIRIX_TERM, new List<MonHocBBB>());
+                }
+                retVal[item.CALVIRIX_TERM].Add(item);
+            }
+            try
+            {
+                // Terms are ordered by descending string comparison, so the panel whose term text
+                // sorts highest appears first.
+                foreach (string key in retVal.Keys.OrderByDescending(k => k))
+                {
+                    List<MonHocBBB> examList = retVal[key];
+                    // Every list in retVal has at least one item, because a key is only added
+                    // together with its first entry, so examList[0] is always present.
+                    AccordionItemView item = new AccordionItemView()
+                    {
+                        Text = AppResources.Grading_Strm + "  " + examList[0].CALVIRIX_TERM,
+                        IsOpen = false,
+                        ActiveTextColor = Xamarin.Forms.Color.White,
+                        TextColor = Xamarin.Forms.Color.White,
+                        Border = new Thickness(0),
+                        ButtonBackgroundColor = Xamarin.Forms.Color.FromHex("#0067B7"),
+                        ButtonActiveBackgroundColor = Xamarin.Forms.Color.FromHex("#d9534f"),
+                        RightImage = "rightarrow",
+                        ActiveRightImage = "downarrow",
+                        TextPosition = TextPosition.Left,
+                        RotateImages = true
+                    };
+                    StackLayout stackLayout = new StackLayout()
+                    {
+                        Padding = new Thickness(0, .5, 0, .5),
+                        BackgroundColor = Xamarin.Forms.Color.White
+                    };
+                    // The handler captures this iteration's stackLayout and examList, so each term
+                    // panel fills only its own content.
+                    item.OnClick += (s, e) =>
+                    {
+                        // The class list is built on the first click only. The child count check
+                        // stops a second copy from being added each time the panel is toggled.
+                        if (stackLayout.Children.Count == 0)
+                        {
+                            stackLayout.Children.Add(GenerateClassList(examList));
+                        }
+                    };
+                    item.ItemContent = stackLayout;
+                    accordion.Children.Add(item);
+                }
+            }
+            catch { }
+        }
+        private View GenerateClassList(List<MonHocBBB> examList)
+        {
+            // Inside a term, only one subject can be open at a time, unlike the outer accordion.
+            var accordion = new AccordionView()
+            {
+                KeepOnlyOneItemOpen = true,
+                Spacing = 0
+            };
+            foreach (MonHocBBB exam in examList)
+            {
+                string color = "#0000FF";
+                // Only the exact string "false" selects the lighter colour; any other status keeps
+                // the default blue.
+                if (exam.CALVIRIX_BBB_STATUS == "false")
+                {
+                    color = "#74abe2";
+                }
+                AccordionItemView item = new AccordionItemView()
+                {
+                    Text = exam.CALVIRIX_SUBJECT,
+                    IsOpen = false,
+                    ActiveTextColor = Xamarin.Forms.Color.White,
+                    TextColor = Xamarin.Forms.Color.White,
+                    Border = new Thickness(0),
+                    ButtonBackgroundColor = Xamarin.Forms.Color.FromHex(color),
+                    ButtonActiveBackgroundColor = Xamarin.Forms.Color.FromHex("#3fa45b"),
+                    TextPosition = TextPosition.Left,
+                    RotateImages = true
+                };
+                StackLayout stackLayout = new StackLayout()
+                {
+                    Padding = new Thickness(0, .5, 0, .5),
+                    BackgroundColor = Xamarin.Forms.Color.White
+                };
+                item.OnClick += (s, e) =>
+                {
+                    // Same lazy, one-time fill as the term panels, built per subject from its
+                    // captured exam.
+                    if (stackLayout.Children.Count == 0)
+                    {
+                        stackLayout.Children.Add(GenerateStudentList(exam));
+                    }
+                };
+                item.ItemContent = stackLayout;
+                accordion.Children.Add(item);
+            }
+            return accordion;
+        }
+        private async void OnJoinRoomTapped(object s, EventArgs e)
+        {
+            try
+            {
+                HttpClient client = new HttpClient();
+                // StyleId must hold server name, meeting id and secret joined by the separator.
+                // With fewer than three parts, the indexing throws and the tap is silently
+                // ignored.
+                string[] body = ((Label)s).StyleId.Split(new string[] { "$$CALVIRIX$$" }, StringSplitOptions.None);
+                string servername = body[0];
+                string meetingid = body[1];
+                string secret = body[2];
+                Uri uri = new Uri(Constant.Path.WS_JOINROOMBBB + UserName + "$$$$$$" + Code+"&Servername="+ servername + "&MeetingID="+ meetingid + "&Fullname="+UserName+"&Secret="+secret);
+                HttpResponseMessage response = await client.GetAsync(uri);
+                if (response.IsSuccessStatusCode)
+                {
+                    string content = await response.Content.ReadAsStringAsync();
+                    string url = JsonConvert.DeserializeObject<string>(content);
+                    // The service answers with the JSON string "false" when no link is available.
+                    if(url != "false")
+                    {
+                        // Only the text before the first separator is opened as the meeting
+                        // address.
+                        Device.OpenUri(new Uri(url.Split(new string[] { "$$CALVIRIX$$" }, StringSplitOptions.None)[0]));
+                        ((Label)s).IsEnabled = false;
+                        ((Label)s).TextColor = Color.Red;
+                        // After opening, the label is disabled and turned red, so the same tap
+                        // cannot start a second join.
+                        lblError.IsVisible = false;
+                    }
+                    else
+                    {
+                        lblError.Text = AppResources.OnlineBBB_Error;
+                        lblError.IsVisible = true;
+                    }
+                }
+            }
+            catch { }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using CALVIRIX.Helpers;
+using Microcharts;
+using SkiaSharp;
+using Xamarin.Forms;
+using Entry = Microcharts.Entry;
+
+namespace CALVIRIX.Views
+{
+    public partial class StdPhotocopyPage : ContentPage
+    {
+        public StdPhotocopyPage()
+        {
+            // Builds the XAML; Prism's autowired view model supplies Title, Detail and ListItems.
+            InitializeComponent();
+        }
+    }
+}
