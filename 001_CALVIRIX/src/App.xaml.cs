@@ -66,98 +66,98 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<MenuPage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
-            containerRegistry.RegisterForNavigation<ContactUsPage>();
-            containerRegistry.RegisterForNavigation<MasterPage>();
+            // containerRegistry.RegisterForNavigation<ContactUsPage>();
+            // containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
-            containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
-            containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
-            containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
-            containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
+            // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
+            // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
-            containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
-            containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
-            containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
-            containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
+            // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
+            // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
+            // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
 
 
             //NS1
-            containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
-            containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
-            containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
-            containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
+            // containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
 
             //Cong viec ho tro
-            containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
+            // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
 
             //Food
-            containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
-            containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
+            // containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
 
             //Food Manage
-            containerRegistry.RegisterForNavigation<FoodMangePage, FoodManagePageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodMCheckInPage, FoodMCheckInPageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
-            containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodMangePage, FoodManagePageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodMCheckInPage, FoodMCheckInPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
+            // containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
 
-            containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
+            // containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
-            containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
+            // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
-            containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
-            containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
-            containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
+            // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
+            // containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
+            // containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
         }
 
         protected override void OnInitialized()

@@ -7,17 +7,15 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using CALVIRIX.Models;
 using CALVIRIX.Services;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using Refit;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using XamForms.Controls;
 
 namespace CALVIRIX.ViewModels
 {

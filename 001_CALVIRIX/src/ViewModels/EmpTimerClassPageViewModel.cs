@@ -3,7 +3,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Prism.Commands;
 using CALVIRIX.Models;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 using System.Collections.Generic;

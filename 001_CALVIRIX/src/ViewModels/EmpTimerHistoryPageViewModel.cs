@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using CALVIRIX.Models;
 using Newtonsoft.Json;
 using Prism.Commands;

@@ -11,9 +11,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
-using static CALVIRIX.Models.SupportModel;
+using CALVIRIX.Models.SupportModel;
 using static ZXing.QrCode.Internal.Mode;
 
 namespace CALVIRIX.ViewModels

@@ -7,7 +7,7 @@ using CALVIRIX.Helpers;
 using CALVIRIX.Models;
 using Prism.Navigation;
 using Newtonsoft.Json;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 
 
 namespace CALVIRIX.ViewModels

@@ -8,7 +8,7 @@ using CALVIRIX.Models;
 using Newtonsoft.Json;
 using Plugin.Settings;
 using System.Collections.Generic;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Linq;

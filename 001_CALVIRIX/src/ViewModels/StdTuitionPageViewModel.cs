@@ -1,5 +1,5 @@
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using CALVIRIX.Models;
 using Newtonsoft.Json;
 using Prism.Commands;

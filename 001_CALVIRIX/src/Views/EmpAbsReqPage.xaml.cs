@@ -8,7 +8,7 @@ using Xamarin.Forms;
 using CALVIRIX.ViewModels;
 using CALVIRIX.Models;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using Xamarin.CustomControls;
 
 namespace CALVIRIX.Views

@@ -12,7 +12,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.NetworkInformation;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 
 
 namespace CALVIRIX.Views

@@ -8,7 +8,7 @@ using Xamarin.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using CALVIRIX.Models;
 using Newtonsoft.Json;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 using FFImageLoading.Forms;
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Constant;
+using static CALVIRIX.Helpers.Constant;
 using CALVIRIX.Models;
 using CALVIRIX.ViewModels;
 using Newtonsoft.Json;

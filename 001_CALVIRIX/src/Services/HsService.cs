@@ -1,0 +1,103 @@
+using CALVIRIX.Helpers;
+using CALVIRIX.Models;
+using CALVIRIX.Models.SupportModel;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace CALVIRIX.Services
+{
+    /// <summary>
+    /// The college's help-desk service (support staff, personal notifications). A user is named by
+    /// a UserHash, whose hash proves the e-mail. Calls that fail give null.
+    /// </summary>
+    public class HsService
+    {
+        private readonly HttpClient _client;
+        private static readonly Lazy<HsService> Lazy =
+        new Lazy<HsService>(() => new HsService());
+
+        public static HsService Instance => Lazy.Value;
+
+        private static string Url(string service) => $"{Constant.WS_SERVER}hs/{service}";
+
+        public HsService()
+        {
+            _client = new HttpClient();
+            _client.DefaultRequestHeaders.Add("Accept", "application/json");
+        }
+
+        /// <summary>
+        /// The support staff, of one campus (building code) and department when these are given.
+        /// </summary>
+        public async Task<IEnumerable<SupporterModel>> GetSupporters(string bldgCd, string deptId)
+        {
+            return await Get<IEnumerable<SupporterModel>>(
+                Url($"Supporters?bldgCd={WebUtility.UrlEncode(bldgCd)}&deptId={WebUtility.UrlEncode(deptId)}"));
+        }
+
+        /// <summary>
+        /// The dynamic notifications meant for the user, a student ("SV") or staff member ("GV").
+        /// </summary>
+        public async Task<IEnumerable<MyNotifyModel>> GetMyNotify(UserHash user, string userType)
+        {
+            return await Post<IEnumerable<MyNotifyModel>>(Url($"MyNotify?userType={WebUtility.UrlEncode(userType)}"), user);
+        }
+
+        /// <summary>
+        /// The answer of a URL as plain text.
+        /// </summary>
+        public async Task<string> GetData(string url)
+        {
+            try
+            {
+                var response = await _client.GetAsync(new Uri(url));
+                if (response.IsSuccessStatusCode)
+                    return await response.Content.ReadAsStringAsync();
+            }
+            catch (Exception ex)
+            {
+                LogDb.Instance.Error("HsService", "GetData::" + ex.Message);
+            }
+            return null;
+        }
+
+        private async Task<T> Get<T>(string url) where T : class
+        {
+            try
+            {
+                return await Read<T>(await _client.GetAsync(new Uri(url)));
+            }
+            catch (Exception ex)
+            {
+                LogDb.Instance.Error("HsService", url + "::" + ex.Message);
+                return null;
+            }
+        }
+
+        private async Task<T> Post<T>(string url, object body) where T : class
+        {
+            try
+            {
+                var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+                return await Read<T>(await _client.PostAsync(new Uri(url), content));
+            }
+            catch (Exception ex)
+            {
+                LogDb.Instance.Error("HsService", url + "::" + ex.Message);
+                return null;
+            }
+        }
+
+        private static async Task<T> Read<T>(HttpResponseMessage response) where T : class
+        {
+            if (!response.IsSuccessStatusCode)
+                return null;
+            return JsonConvert.DeserializeObject<T>(await response.Content.ReadAsStringAsync());
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using CALVIRIX.Helpers;
+using CALVIRIX.Host;
+using CALVIRIX.Server;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Plugin.FirebasePushNotification;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CALVIRIX.Tests
+{
+    /// <summary>
+    /// A new phone with the app installed, and the college's server stand-in on a free port: the
+    /// app starts through the host's driver with no stored settings.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        private readonly WebApplication _server;
+        private readonly string _data = Directory.CreateTempSubdirectory("calvirix-").FullName;
+
+        public Phone()
+        {
+            _server = ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            _server.StartAsync().GetAwaiter().GetResult();
+            Store = _server.Services.GetRequiredService<Store>();
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", _server.Urls.First() + "/");
+            Environment.SetEnvironmentVariable("CALVIRIX_DATA", _data);
+            Constant.Path.ReBuildMode(false);
+            CrossFirebasePushNotification.Current.UnsubscribeAll();
+            Start();
+        }
+
+        public Store Store { get; }
+
+        public Driver Driver { get; private set; }
+
+        /// <summary>What the last command left on screen.</summary>
+        public string Screen { get; private set; }
+
+        /// <summary>Starts the app again, as after the phone closed it.</summary>
+        public string Start()
+        {
+            Driver?.Dispose();
+            Driver = new Driver();
+            return Screen = Driver.Start();
+        }
+
+        public string Run(string line) => Screen = Driver.Run(line);
+
+        public string SignIn(string user, string password)
+        {
+            Run($"type Username {user}");
+            Run($"type Password {password}");
+            return Run("tap Sign in");
+        }
+
+        public void Dispose()
+        {
+            Driver.Dispose();
+            _server.StopAsync().GetAwaiter().GetResult();
+            Directory.Delete(_data, true);
+        }
+    }
+}
