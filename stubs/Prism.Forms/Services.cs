@@ -9,8 +9,6 @@ namespace Prism.Services
         Task DisplayAlertAsync(string title, string message, string cancelButton);
 
         Task<bool> DisplayAlertAsync(string title, string message, string acceptButton, string cancelButton);
-
-        Task<string> DisplayActionSheetAsync(string title, string cancelButton, string destroyButton, params string[] otherButtons);
     }
 
     public class PageDialogService : IPageDialogService
@@ -25,11 +23,6 @@ namespace Prism.Services
         public Task<bool> DisplayAlertAsync(string title, string message, string acceptButton, string cancelButton)
         {
             return MainPage.DisplayAlert(title, message, acceptButton, cancelButton);
-        }
-
-        public Task<string> DisplayActionSheetAsync(string title, string cancelButton, string destroyButton, params string[] otherButtons)
-        {
-            return MainPage.DisplayActionSheet(title, cancelButton, destroyButton, otherButtons);
         }
     }
 }

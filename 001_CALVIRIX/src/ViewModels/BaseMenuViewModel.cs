@@ -54,9 +54,8 @@ namespace CALVIRIX.ViewModels
         public DelegateCommand NavigateCommand
         {
             get => navigateCommand;
-            // Only this class can replace the command; no assignment is shown here, so it stays
-            // null unless set by this class.
-            private set
+            // Only this class and the menu screens built on it can replace the command.
+            protected set
             {
                 if (object.Equals(navigateCommand, value))
                     return;

@@ -4,7 +4,6 @@ using CALVIRIX.Helpers;
 using CALVIRIX.Models;
 using Prism.Commands;
 using Prism.Navigation;
-using Prism.Services;
 
 namespace CALVIRIX.ViewModels
 {
@@ -12,66 +11,20 @@ namespace CALVIRIX.ViewModels
     /// View model for the student home page: a grid of the student screens, sorted by title, and
     /// the bell to the notifications.
     /// </summary>
-    public class StdMainPageViewModel : BaseViewModel
+    internal class StdMainPageViewModel : BaseMenuViewModel
     {
-        private ObservableCollection<MainMenuItem> _iconItems;
-        private MainMenuItem _selectedMenuItem;
-        private int _heightView;
-
-        public StdMainPageViewModel(INavigationService navigationService, IPageDialogService dialog) : base(
-            navigationService, dialog)
+        public StdMainPageViewModel(INavigationService navigationService) : base(navigationService)
         {
             NavigateCommand = new DelegateCommand(Navigate);
             NotificationCommand = new DelegateCommand(NavigateToNotification);
             LoadMenu();
         }
 
-        public ObservableCollection<MainMenuItem> IconItems
-        {
-            get => _iconItems;
-            set
-            {
-                if (object.Equals(_iconItems, value))
-                    return;
-
-                _iconItems = value;
-                OnPropertyChanged(nameof(IconItems));
-            }
-        }
-
-        public MainMenuItem SelectedMenuItem
-        {
-            get => _selectedMenuItem;
-            set
-            {
-                if (object.Equals(_selectedMenuItem, value))
-                    return;
-
-                _selectedMenuItem = value;
-                OnPropertyChanged(nameof(SelectedMenuItem));
-            }
-        }
-
-        public int HeightView
-        {
-            get => _heightView;
-            set
-            {
-                if (_heightView == value)
-                    return;
-
-                _heightView = value;
-                OnPropertyChanged(nameof(HeightView));
-            }
-        }
-
-        public DelegateCommand NavigateCommand { get; }
-
         public DelegateCommand NotificationCommand { get; }
 
         private void LoadMenu()
         {
-            var menuItems = new[]
+            MenuItems = new ObservableCollection<MainMenuItem>()
             {
                 new MainMenuItem { Icon = "\uF0F5", PageName = "TimeTablePage", Title = AppResources.TimeTable },
                 new MainMenuItem { Icon = "\uF0EB", PageName = "StdPlannerPage", Title = AppResources.Planner_Name },
@@ -99,11 +52,9 @@ namespace CALVIRIX.ViewModels
                 new MainMenuItem { Icon = "\uDB80\uDDA2", PageName = "PageLetPage", Title = AppResources.Info_Policy }
             };
             string primaryColor = HexColor("Primary");
-            menuItems.ForEach(x => x.IconColor = primaryColor);
-
-            // As on the staff home, the grid shows the items in title order, five to a row of 150.
-            IconItems = new ObservableCollection<MainMenuItem>(menuItems.OrderBy(x => x.Title));
-            HeightView = (IconItems.Count / 5 + 1) * 150;
+            MenuItems.ForEach(x => x.IconColor = primaryColor);
+            // As on the staff home, the grid shows the items in title order.
+            MenuIcons = new ObservableCollection<MainMenuItem>(MenuItems.OrderBy(x => x.Title));
         }
 
         private async void Navigate()
