@@ -16,7 +16,7 @@ while ((line = Console.ReadLine()) != null)
 {
     if (line.Trim().Length == 0)
         continue;
-    if (line.Trim() == "quit" && driver.Alert == null)
+    if (line.Trim() == "quit")
         break;
     if (echo)
         Console.WriteLine("> " + line);

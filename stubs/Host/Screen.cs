@@ -297,7 +297,7 @@ namespace CALVIRIX.Host
                     return uri.Uri?.ToString();
                 case FontImageSource font:
                     var glyph = string.Join(" ", EnumerateRunes(font.Glyph ?? "").Select(r => $"U+{r:X4}"));
-                    return $"glyph {glyph} {font.Color.ToHex()}";
+                    return font.Color == Color.Default ? $"glyph {glyph}" : $"glyph {glyph} {font.Color.ToHex()}";
                 case null:
                     return "";
                 default:
