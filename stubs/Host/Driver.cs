@@ -21,13 +21,10 @@ namespace CALVIRIX.Host
         private Page _appeared;
         private object _alert;
 
-        public Application App { get; private set; }
+        private Application App { get; set; }
 
         /// <summary>The alert or action sheet that waits for an answer, as printed.</summary>
         public string Alert { get; private set; }
-
-        /// <summary>The URIs handed to other apps (Launcher.OpenAsync), oldest first.</summary>
-        public List<Uri> Opened { get; } = new List<Uri>();
 
         /// <summary>The exceptions that escaped the app: each would close it on a phone.</summary>
         public List<Exception> Crashes { get; } = new List<Exception>();
@@ -116,8 +113,6 @@ namespace CALVIRIX.Host
             else
                 ((Editor)field.Element).Text = text;
         });
-
-        public string Type(string field, string text) => Type(field + " " + text);
 
         public string Pick(string pickerAndItem) => Act(screen =>
         {
@@ -230,14 +225,11 @@ namespace CALVIRIX.Host
         }
 
         /// <summary>The page the user sees: a menu that is open, else the top page's leaf.</summary>
-        public Page ShownPage() => _ui.Invoke(() =>
+        private Page ShownPage() => _ui.Invoke(() =>
         {
             var menu = FindMenu(Top());
             return menu != null && menu.IsPresented ? Leaf(menu.Flyout) : Leaf(Top());
         });
-
-        /// <summary>What the page shown holds, read on the UI thread.</summary>
-        public Screen Screen() => _ui.Invoke(() => Host.Screen.Read(ShownPage()));
 
         private string Act(Action<Screen> action)
         {
@@ -360,11 +352,7 @@ namespace CALVIRIX.Host
             Alert = text;
         }
 
-        private void OnOpened(Uri uri)
-        {
-            Opened.Add(uri);
-            _events.Add("open " + uri);
-        }
+        private void OnOpened(Uri uri) => _events.Add("open " + uri);
     }
 
     public sealed class HostException : Exception

@@ -53,8 +53,6 @@ namespace CALVIRIX.Host
 
         public IReadOnlyList<ScreenItem> Items => _items;
 
-        public IReadOnlyList<ScreenItem> Fields => _fields;
-
         public static Screen Read(Page page) => new Screen(page);
 
         public override string ToString()

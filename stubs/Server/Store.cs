@@ -2,7 +2,6 @@
 // memory by what the app posts.
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace CALVIRIX.Server
@@ -47,7 +46,5 @@ namespace CALVIRIX.Server
             var user = User(parts[0]);
             return user != null && CodeOf(user) == parts[1] ? user : null;
         }
-
-        public T Read<T>(JsonNode node) => node.Deserialize<T>(ServerApp.Json);
     }
 }

@@ -5,10 +5,10 @@ namespace CALVIRIX.Tests
 {
     public class DevModeTests
     {
-        private static Phone SignedOutDeveloper()
+        private static Phone SignedOut(string user, string password)
         {
             var phone = new Phone();
-            phone.SignIn("DEV4001", "dev1");
+            phone.SignIn(user, password);
             phone.Run("menu");
             phone.Run("tap Sign out");
             phone.Run("accept");
@@ -18,7 +18,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void ADevAccountConfirmingApiTestUsesTheTestApi()
         {
-            using var phone = SignedOutDeveloper();
+            using var phone = SignedOut("DEV4001", "dev1");
             Assert.Contains("switch API TEST: off", phone.Screen);
             phone.Run("check API TEST");
             phone.Run("type Password dev1");
@@ -35,7 +35,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void DecliningApiTestStaysOnTheSignInPage()
         {
-            using var phone = SignedOutDeveloper();
+            using var phone = SignedOut("DEV4001", "dev1");
             phone.Run("check API TEST");
             phone.Run("type Password dev1");
             phone.Run("tap Sign in");
@@ -50,12 +50,9 @@ namespace CALVIRIX.Tests
         [Fact]
         public void OtherAccountsHaveNoDevSwitch()
         {
-            using var phone = new Phone();
-            phone.SignIn("NV3001", "staff2");
-            phone.Run("menu");
-            phone.Run("tap Sign out");
+            using var phone = SignedOut("NV3001", "staff2");
 
-            Assert.DoesNotContain("API TEST", phone.Run("accept"));
+            Assert.DoesNotContain("API TEST", phone.Screen);
         }
     }
 }

@@ -58,9 +58,11 @@ namespace CALVIRIX.Tests
             return Run("tap Sign in");
         }
 
+        /// <summary>Ends the test; an exception that escaped the app (a crash on a phone) fails it.</summary>
         public void Dispose()
         {
             Driver.Dispose();
+            Assert.Empty(Driver.Crashes);
             _server.StopAsync().GetAwaiter().GetResult();
             Directory.Delete(_data, true);
         }
