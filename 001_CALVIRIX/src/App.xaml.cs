@@ -66,13 +66,13 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<MenuPage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
-            // containerRegistry.RegisterForNavigation<ContactUsPage>();
+            containerRegistry.RegisterForNavigation<ContactUsPage>();
             // containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
@@ -150,7 +150,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
             // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 

@@ -209,6 +209,9 @@ namespace CALVIRIX.Host
                 case WebView web:
                     Add(new ScreenItem { Kind = "web", Element = web, Text = (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html });
                     return true;
+                case Lottie.Forms.AnimationView animation:
+                    Add(new ScreenItem { Kind = "animation", Element = animation, Text = animation.Animation });
+                    return true;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                         Add(new ScreenItem { Kind = "busy", Element = indicator, Text = "working..." });

@@ -37,6 +37,21 @@ namespace CALVIRIX.Server
             return Convert.ToHexString(hash, 0, 5);
         }
 
+        /// <summary>
+        /// The user of a UserHash (user name, e-mail, hash) when the e-mail is that user's and the
+        /// hash is the app's HMAC of it under the shared secret key, else null.
+        /// </summary>
+        public JsonObject HashedUser(JsonObject userHash)
+        {
+            var user = User((string)userHash?["UserName"]);
+            var email = (string)userHash?["Email"] ?? "";
+            if (user == null || !email.StartsWith((string)user["userName"] + "@", StringComparison.OrdinalIgnoreCase))
+                return null;
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("secretKey")));
+            var hash = Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(email))).ToLowerInvariant();
+            return hash == (string)userHash["Hash"] ? user : null;
+        }
+
         /// <summary>The user of a "USER{separator}CODE" key when the code is that user's, else null.</summary>
         public JsonObject Session(string key, string separator = "$$$$$$")
         {

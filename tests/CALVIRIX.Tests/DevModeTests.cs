@@ -24,7 +24,9 @@ namespace CALVIRIX.Tests
             phone.Run("type Password dev1");
 
             Assert.EndsWith("alert: Confirm: Do you want to access API TEST [Accept] [Cancel]", phone.Run("tap Sign in"));
-            var home = phone.Run("accept");
+            phone.Run("accept");
+            // The dev account's greeting card comes first.
+            var home = phone.Run("back");
 
             Assert.Contains("DEV MODE", home);
             Assert.Contains("#FFEF7C00 · Timekeeping", home);

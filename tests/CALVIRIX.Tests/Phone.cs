@@ -41,12 +41,12 @@ namespace CALVIRIX.Tests
         /// <summary>What the last command left on screen.</summary>
         public string Screen { get; private set; }
 
-        /// <summary>Starts the app again, as after the phone closed it.</summary>
-        public string Start()
+        /// <summary>Starts the app again, as after the phone closed it, or as from a notification.</summary>
+        public string Start(string notification = null)
         {
             Driver?.Dispose();
             Driver = new Driver();
-            return Screen = Driver.Start();
+            return Screen = Driver.Start(false, notification);
         }
 
         public string Run(string line) => Screen = Driver.Run(line);

@@ -49,6 +49,22 @@ namespace CALVIRIX.Services
         }
 
         /// <summary>
+        /// The college's contacts: its offices and services with their phone and e-mail.
+        /// </summary>
+        public async Task<IEnumerable<Contact>> GetContact()
+        {
+            return await Get<IEnumerable<Contact>>(Url("Contacts"));
+        }
+
+        /// <summary>
+        /// The greeting card template of that id, for the user.
+        /// </summary>
+        public async Task<NotifyTemplate> GetTemplate(UserHash user, string idTemplate)
+        {
+            return await Post<NotifyTemplate>(Url($"Template?id={WebUtility.UrlEncode(idTemplate)}"), user);
+        }
+
+        /// <summary>
         /// The answer of a URL as plain text.
         /// </summary>
         public async Task<string> GetData(string url)

@@ -4,12 +4,13 @@ using CALVIRIX.Helpers;
 using CALVIRIX.Models;
 using Prism.Commands;
 using Prism.Navigation;
+using Xamarin.Forms;
 
 namespace CALVIRIX.ViewModels
 {
     /// <summary>
     /// View model for the student home page: a grid of the student screens, sorted by title, and
-    /// the bell to the notifications.
+    /// the bell to the notifications, which also open when the page appears after a push.
     /// </summary>
     internal class StdMainPageViewModel : BaseMenuViewModel
     {
@@ -17,10 +18,22 @@ namespace CALVIRIX.ViewModels
         {
             NavigateCommand = new DelegateCommand(Navigate);
             NotificationCommand = new DelegateCommand(NavigateToNotification);
+            PageAppearingCommand = new DelegateCommand(OnPageAppearing);
+            // As on the staff home: a push that arrives sets the flag, and so does a start from a
+            // notification (App).
+            MessagingCenter.Subscribe<string>("", "FCM", (value) => { Settings.FCM = "true"; });
             LoadMenu();
         }
 
         public DelegateCommand NotificationCommand { get; }
+
+        public DelegateCommand PageAppearingCommand { get; }
+
+        private void OnPageAppearing()
+        {
+            if (Settings.FCM == "true")
+                NavigateToNotification();
+        }
 
         private void LoadMenu()
         {
