@@ -73,7 +73,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
             // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
+            containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
@@ -87,8 +87,8 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();

@@ -135,11 +135,17 @@ namespace CALVIRIX.Host
             }
         });
 
-        /// <summary>"picker yyyy-MM-dd".</summary>
+        /// <summary>"picker yyyy-MM-dd": sets a date picker, or taps that day on a calendar.</summary>
         public string Date(string pickerAndDate) => Act(screen =>
         {
-            var (field, text) = Split(screen, pickerAndDate, "date");
-            ((DatePicker)field.Element).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            var (field, text) = Split(screen, pickerAndDate, "date", "calendar");
+            var date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            switch (field.Element)
+            {
+                case DatePicker picker: picker.Date = date; break;
+                case XamForms.Controls.Calendar calendar: calendar.TapDate(date); break;
+                case Xamarin.Plugin.Calendar.Controls.Calendar calendar: calendar.TapDate(date); break;
+            }
         });
 
         public string Menu() => Act(screen =>

@@ -219,9 +219,24 @@ namespace CALVIRIX.Host
                 case ItemsView items:
                     WalkItemsView(items);
                     return true;
+                case XamForms.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d.Date:yyyy-MM-dd} {d.BackgroundColor.ToHex()}")));
+                    return false;
+                case Xamarin.Plugin.Calendar.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d:yyyy-MM-dd}")));
+                    return false;
             }
             return false;
         }
+
+        /// <summary>
+        /// A calendar's selected date and the marked dates of the month it shows; its title or
+        /// header and the day's events follow as its own views.
+        /// </summary>
+        private static string Calendar(DateTime? selected, IEnumerable<string> marked) =>
+            $"selected {selected:yyyy-MM-dd}, marked {(marked.Any() ? string.Join(", ", marked) : "none")}";
 
         private string Name(string placeholder) => !string.IsNullOrEmpty(placeholder) ? placeholder : _lastLabel;
 

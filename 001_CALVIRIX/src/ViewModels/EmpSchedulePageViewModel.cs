@@ -113,8 +113,7 @@ namespace CALVIRIX.ViewModels
                         Ending = DateTime.Parse(item.endTime),
                         Description = "",
                     };
-                    // The existing day value was created as a DayEventCollection, so this List
-                    // cast yields null and the add throws, ending the load in the catch.
+                    // The existing day value is a DayEventCollection, a List, so the item joins it.
                     if (Events.ContainsKey(time))
                         (Events[time] as List<AdvancedEventModel>).Add(itemdt);
                     else

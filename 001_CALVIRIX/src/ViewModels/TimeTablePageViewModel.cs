@@ -111,12 +111,14 @@ namespace CALVIRIX.ViewModels
 
             this.CalendarEvents = new EventCollection();
 
-            this.GetTermList().GetAwaiter();
+            var termList = this.GetTermList();
 
             if (this.IsIOS)
             {
                 Task.Run(async () =>
                 {
+                    // The term list comes first, failed or not, so the load knows the term.
+                    await Task.WhenAny(termList);
                     await LoadEvents();
                 });
                 return;
@@ -126,6 +128,7 @@ namespace CALVIRIX.ViewModels
                 Task.Run(async () =>
                 {
                     this.SelectedDateCommand = new DelegateCommand(() => DateClick());
+                    await Task.WhenAny(termList);
                     await LoadDate();
                     this.ShowValue();
                 });
@@ -320,7 +323,7 @@ namespace CALVIRIX.ViewModels
 
         public int Year => DateTime.Now.Year;
 
-        private static async Task DayTapped(DateTime date)
+        private async Task DayTapped(DateTime date)
         {
         }
 

@@ -1,11 +1,6 @@
 using CALVIRIX.Helpers;
 using CALVIRIX.Services;
-using CALVIRIX.ViewModels.EmployeeContent;
 using Prism.Navigation;
-using Prism.Navigation.Xaml;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.ObjectModel;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamForms.Controls;
