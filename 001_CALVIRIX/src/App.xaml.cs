@@ -111,17 +111,17 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
 
 
             //NS1

@@ -189,13 +189,15 @@ namespace CALVIRIX.Host
                     AddField("switch", toggle, Name(null), toggle.IsToggled ? "on" : "off");
                     return true;
                 case CheckBox box:
-                    AddField("checkbox", box, Name(null), box.IsChecked ? "checked" : "not checked");
+                    // A check box's caption is the label right after it, when there is one.
+                    var caption = (box.Parent as Layout<View>)?.Children.SkipWhile(v => v != box).Skip(1).FirstOrDefault() as Label;
+                    AddField("checkbox", box, caption?.Text ?? Name(null), box.IsChecked ? "checked" : "not checked");
                     return true;
                 case RadioButton radio:
                     AddField("radio", radio, radio.Content?.ToString() ?? Name(null), radio.IsChecked ? "selected" : "not selected");
                     return true;
                 case Picker picker:
-                    AddField("picker", picker, Name(picker.Title), $"{picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}  {{{string.Join(" | ", picker.Items)}}}");
+                    AddField("picker", picker, Name(picker.Title), $"{(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.SelectedItem ?? "")}  {{{string.Join(" | ", picker.Items)}}}");
                     return true;
                 case DatePicker date:
                     AddField("date", date, Name(null), date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));

@@ -85,7 +85,7 @@ namespace CALVIRIX.ViewModels
         #endregion
 
         #region ===== Function =====
-        private void OnPageAppearing() { }
+        private void OnPageAppearing() { LoadMenu(); }
         private void LoadMenu()
         {
             MenuItems = new ObservableCollection<MainMenuItem>

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace CALVIRIX.Views {
-	[XamlFilePath("Views\\StdHB_CLBPage.xaml")]
 	public partial class StdHB_CLBPage : ContentPage {
 		/// <summary>
 		/// View model comes from Prism autowiring; data loads on Appearing.

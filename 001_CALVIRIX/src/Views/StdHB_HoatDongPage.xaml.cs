@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CALVIRIX.API_Helper;
 using Newtonsoft.Json.Linq;
-using CALVIRIX.Views.Teacher;
 using Prism.Navigation;
 using CALVIRIX.Helpers;
 

@@ -2,7 +2,6 @@ using CALVIRIX.Helpers;
 using CALVIRIX.ViewModels;
 using Newtonsoft.Json;
 using Prism.Navigation;
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

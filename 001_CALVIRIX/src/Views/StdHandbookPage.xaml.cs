@@ -1,7 +1,5 @@
 using CALVIRIX.Helpers;
-using CALVIRIX.Helpers.Enums;
 using CALVIRIX.Models;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace CALVIRIX.Views
