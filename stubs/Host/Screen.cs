@@ -189,13 +189,15 @@ namespace CALVIRIX.Host
                     AddField("switch", toggle, Name(null), toggle.IsToggled ? "on" : "off");
                     return true;
                 case CheckBox box:
-                    AddField("checkbox", box, Name(null), box.IsChecked ? "checked" : "not checked");
+                    // A check box's caption is the label right after it, when there is one.
+                    var caption = (box.Parent as Layout<View>)?.Children.SkipWhile(v => v != box).Skip(1).FirstOrDefault() as Label;
+                    AddField("checkbox", box, caption?.Text ?? Name(null), box.IsChecked ? "checked" : "not checked");
                     return true;
                 case RadioButton radio:
                     AddField("radio", radio, radio.Content?.ToString() ?? Name(null), radio.IsChecked ? "selected" : "not selected");
                     return true;
                 case Picker picker:
-                    AddField("picker", picker, Name(picker.Title), $"{picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}  {{{string.Join(" | ", picker.Items)}}}");
+                    AddField("picker", picker, Name(picker.Title), $"{(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.SelectedItem ?? "")}  {{{string.Join(" | ", picker.Items)}}}");
                     return true;
                 case DatePicker date:
                     AddField("date", date, Name(null), date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
@@ -222,9 +224,24 @@ namespace CALVIRIX.Host
                 case ItemsView items:
                     WalkItemsView(items);
                     return true;
+                case XamForms.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d.Date:yyyy-MM-dd} {d.BackgroundColor.ToHex()}")));
+                    return false;
+                case Xamarin.Plugin.Calendar.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d:yyyy-MM-dd}")));
+                    return false;
             }
             return false;
         }
+
+        /// <summary>
+        /// A calendar's selected date and the marked dates of the month it shows; its title or
+        /// header and the day's events follow as its own views.
+        /// </summary>
+        private static string Calendar(DateTime? selected, IEnumerable<string> marked) =>
+            $"selected {selected:yyyy-MM-dd}, marked {(marked.Any() ? string.Join(", ", marked) : "none")}";
 
         private string Name(string placeholder) => !string.IsNullOrEmpty(placeholder) ? placeholder : _lastLabel;
 

@@ -29,6 +29,8 @@ namespace CALVIRIX.Server
                 var group = app.MapGroup(api);
                 Account.Map(group, store);
                 HomeExtras.Map(group, store);
+                Schedule.Map(group, store);
+                Handbook.Map(group, store);
             }
             return app;
         }
