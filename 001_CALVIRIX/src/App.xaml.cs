@@ -70,8 +70,8 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
             // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
@@ -129,10 +129,10 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
-            // containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
 
             //Cong viec ho tro
             // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();

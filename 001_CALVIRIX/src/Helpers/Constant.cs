@@ -63,6 +63,7 @@ namespace CALVIRIX.Helpers
             public static string WS_ATTENDANCE => Url();
             public static string WS_AUTHENTICATE => Url();
             public static string WS_CHAMCONG_HISTORY => Url();
+            public static string WS_CHAMCONG_INSERT => Url();
             public static string WS_CHAMCONG_TIMEIN => Url();
             public static string WS_CHAMCONG_TIMEIN4 => Url();
             public static string WS_CHECKATTEND => Url();
@@ -74,6 +75,7 @@ namespace CALVIRIX.Helpers
             public static string WS_EVENT_QR => Url();
             public static string WS_FACULTYTIMER_CLASS1 => Url();
             public static string WS_FACULTYTIMER_HISTORY => Url();
+            public static string WS_FACULTYTIMER_SUBMIT => Url();
             public static string WS_FACULTYTIMER_TERM => Url();
             public static string WS_FEEDBACK => Url();
             public static string WS_GRD => Url();

@@ -1,3 +1,5 @@
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -19,6 +21,25 @@ namespace CALVIRIX.Helpers
                     sb.Append(b.ToString("x2"));
                 return sb.ToString();
             }
+        }
+
+        /// <summary>
+        /// The device's address on its network: the first IPv4 address of a Wi-Fi or Ethernet
+        /// interface, else "0.0.0.0".
+        /// </summary>
+        public static string LocalIpAddress()
+        {
+            foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (networkInterface.NetworkInterfaceType != NetworkInterfaceType.Wireless80211 &&
+                    networkInterface.NetworkInterfaceType != NetworkInterfaceType.Ethernet &&
+                    !networkInterface.Name.StartsWith("wlan") && !networkInterface.Name.StartsWith("eth"))
+                    continue;
+                foreach (var ip in networkInterface.GetIPProperties().UnicastAddresses)
+                    if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
+                        return ip.Address.ToString();
+            }
+            return "0.0.0.0";
         }
     }
 }

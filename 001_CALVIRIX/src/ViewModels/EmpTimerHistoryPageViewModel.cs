@@ -90,6 +90,11 @@ namespace CALVIRIX.ViewModels
             }
         }
 
+        /// <summary>
+        /// Picking a term shows its classes, as the Show button does.
+        /// </summary>
+        public DelegateCommand TermSelectedCommand => ShowClassCommand;
+
         public ObservableCollection<FacultyTermInfo> SubjectList
         {
             get => _subjectList;

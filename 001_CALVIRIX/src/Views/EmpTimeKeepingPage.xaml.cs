@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using CALVIRIX.Helpers;
 using CALVIRIX.Models;
@@ -14,6 +15,7 @@ namespace CALVIRIX.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EmpTimeKeepingPage : ContentPage
     {
+        const string CALVIRIX_IP = "203.0.113.10";
         string vo;
         public string TotalHours;
         string IP_ADDRESS;
@@ -36,6 +38,18 @@ namespace CALVIRIX.Views
                 OnPropertyChanged(nameof(BLDG_CD));
             }
         }
+        /// <summary>
+        /// Both directions may be punched until today's times say otherwise; the first load reads
+        /// the employee, today's times and the network, in that order.
+        /// </summary>
+        public EmpTimeKeepingPage()
+        {
+            InitializeComponent();
+            flagInsertIN = true;
+            flagInsertOUT = true;
+            GetInfo();
+        }
+
         async Task GotoHistory()
         {
             await (this.BindingContext as ViewModels.EmpTimeKeepingPageViewModel)._nav.NavigateAsync("EmpTimeKeepingHistoryPage");
@@ -218,7 +232,6 @@ namespace CALVIRIX.Views
         {
             try
             {
-                string CALVIRIX_IP = "203.0.113.10";
                 string ipAddress = "null";
                 // The first IPv4 address on a Wi-Fi or Ethernet interface is used. Interfaces are
                 // also matched by "wlan"/"eth" names because some platforms report other interface
@@ -395,6 +408,43 @@ namespace CALVIRIX.Views
                 GetTimeIn("FormLoad");
             else
                 GetTimeIn4("FormLoad");
+        }
+
+        /// <summary>
+        /// Posts the punch of the switch's direction from this device, then reloads today's times.
+        /// </summary>
+        async void BtnSubmit_Clicked(object sender, EventArgs e)
+        {
+            btnSubmit.IsEnabled = false;
+            CheckIpSubmit();
+            var punch = new TimeKeepingModel
+            {
+                ID = LBL_EMPLID.Text,
+                BLDG_CD = BLDG_CD,
+                CALVIRIX_IP = CALVIRIX_IP,
+                CALVIRIX_SUBIP = IP_ADDRESS,
+                CALVIRIX_ATTENDANCE_TIME = DateTime.Now,
+                CALVIRIX_INOUT = OnOffSwitch.IsToggled ? "I" : "O",
+                CALVIRIX_WORKHOUR = TotalHours
+            };
+            try
+            {
+                var http = new HttpClient();
+                var content = new StringContent(JsonConvert.SerializeObject(punch), Encoding.UTF8, "application/json");
+                var response = await http.PostAsync(new Uri(Constant.Path.WS_CHAMCONG_INSERT + Settings.UserName + "$$$$$$" + Settings.Code), content);
+                var answer = await response.Content.ReadAsStringAsync();
+                result.Text = response.IsSuccessStatusCode && answer.Contains("true") ? AppResources.Success : AppResources.Failed;
+            }
+            catch (Exception)
+            {
+                result.Text = AppResources.Failed;
+            }
+
+            if (CALVIRIX_TIMES == "2")
+                GetTimeIn("");
+            else
+                GetTimeIn4("");
+            btnSubmit.Text = OnOffSwitch.IsToggled ? AppResources.CheckIn : AppResources.CheckOut;
         }
 
         async void OnOffSwitch_Toggled(object sender, ToggledEventArgs e)
