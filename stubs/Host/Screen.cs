@@ -189,7 +189,9 @@ namespace CALVIRIX.Host
                     AddField("switch", toggle, Name(null), toggle.IsToggled ? "on" : "off");
                     return true;
                 case CheckBox box:
-                    AddField("checkbox", box, Name(null), box.IsChecked ? "checked" : "not checked");
+                    // A check box's caption is the label right after it, when there is one.
+                    var caption = (box.Parent as Layout<View>)?.Children.SkipWhile(v => v != box).Skip(1).FirstOrDefault() as Label;
+                    AddField("checkbox", box, caption?.Text ?? Name(null), box.IsChecked ? "checked" : "not checked");
                     return true;
                 case RadioButton radio:
                     AddField("radio", radio, radio.Content?.ToString() ?? Name(null), radio.IsChecked ? "selected" : "not selected");
