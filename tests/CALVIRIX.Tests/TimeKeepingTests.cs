@@ -47,7 +47,7 @@ namespace CALVIRIX.Tests
 
             phone.Run("back");
             phone.Run("tap Teaching check-in");
-            var teaching = phone.Run("tap Software Engineering (Lab)");
+            var teaching = phone.Run("tap Databases (Lab)");
             Assert.Contains("Please connect to the internal Wi-Fi.", teaching);
             Assert.DoesNotContain("[Check in]", teaching);
             phone.Run("tap --:--");
@@ -60,11 +60,11 @@ namespace CALVIRIX.Tests
             using var phone = new Phone();
             phone.SignIn("GV2001", "staff1");
             var classes = phone.Run("tap Teaching check-in");
-            Assert.Contains("- Software Engineering (Lecture) · (Class number: 2101 - Section: 01)", classes);
-            Assert.DoesNotContain("Databases", classes);
+            Assert.Contains("- Programming 1 (Lecture) · (Class number: 2101 - Section: 01)", classes);
+            Assert.DoesNotContain("Software Engineering", classes);
 
-            var page = phone.Run("tap Software Engineering (Lab)");
-            Assert.Contains("(Class Number: 2102 - Section: 02)\n> --:--\n----\n> --:--\n[Check in]", page);
+            var page = phone.Run("tap Databases (Lab)");
+            Assert.Contains("(Class Number: 2102 - Section: 01)\n> --:--\n----\n> --:--\n[Check in]", page);
             phone.Run("tap Check in");
             var done = phone.Run("tap Check out");
 
@@ -85,14 +85,14 @@ namespace CALVIRIX.Tests
             phone.SignIn("GV2001", "staff1");
             phone.Run("tap Teaching check-in");
             var terms = phone.Run("tap Teaching check-in history");
-            Assert.Contains("[1] picker Term: 2610  {2520 | 2610}\n[Show]\n- Software Engineering (2101 - 01)", terms);
+            Assert.Contains("[1] picker Term: 2610  {2520 | 2610}\n[Show]\n- Programming 1 (2101 - 01)\n- Databases (2102 - 01)", terms);
 
             var classes = phone.Run("pick Term 2520");
-            Assert.Contains("[Show]\n- Databases (1201 - 01)", classes);
-            Assert.DoesNotContain("Software Engineering", classes);
+            Assert.Contains("[Show]\n- Software Engineering (1201 - 01)", classes);
+            Assert.DoesNotContain("Databases", classes);
 
-            var sessions = phone.Run("tap Databases");
-            Assert.Contains("Databases (Nbr: 1201 - section: 01)\n- 09/03/26 · 07:30 · 10:05 · 2.6 · 2.5", sessions);
+            var sessions = phone.Run("tap Software Engineering");
+            Assert.Contains("Software Engineering (Nbr: 1201 - section: 01)\n- 09/03/26 · 07:30 · 10:05 · 2.6 · 2.5", sessions);
         }
     }
 }
