@@ -106,8 +106,8 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();

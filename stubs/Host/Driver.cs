@@ -82,6 +82,7 @@ namespace CALVIRIX.Host
                 case "show": return Show();
                 case "tap": return Tap(rest);
                 case "type": return Type(rest);
+                case "enter": return Enter(rest);
                 case "pick": return Pick(rest);
                 case "check": return Check(rest);
                 case "date": return Date(rest);
@@ -91,7 +92,7 @@ namespace CALVIRIX.Host
                 case "photo": return Photo(rest);
                 case "push": return Push();
                 default:
-                    _events.Add($"unknown command: {command} (show, tap, type, pick, check, date, menu, back, scan, photo, push, quit)");
+                    _events.Add($"unknown command: {command} (show, tap, type, enter, pick, check, date, menu, back, scan, photo, push, quit)");
                     return Settle();
             }
         }
@@ -107,11 +108,23 @@ namespace CALVIRIX.Host
         /// <summary>"field text": the field by number, placeholder or the label before it.</summary>
         public string Type(string fieldAndText) => Act(screen =>
         {
-            var (field, text) = Split(screen, fieldAndText, "entry", "editor");
+            var (field, text) = Split(screen, fieldAndText, "entry", "editor", "search");
             if (field.Element is Entry entry)
                 entry.Text = text;
+            else if (field.Element is SearchBar search)
+                search.Text = text;
             else
                 ((Editor)field.Element).Text = text;
+        });
+
+        /// <summary>The keyboard's enter key in a field: an entry completes, a search bar searches.</summary>
+        public string Enter(string name) => Act(screen =>
+        {
+            var field = screen.FindField(name, "entry", "search") ?? throw new HostException($"no entry or search bar named \"{name}\"");
+            if (field.Element is Entry entry)
+                entry.SendCompleted();
+            else
+                ((SearchBar)field.Element).OnSearchButtonPressed();
         });
 
         public string Pick(string pickerAndItem) => Act(screen =>

@@ -182,6 +182,9 @@ namespace CALVIRIX.Host
                 case Editor editor:
                     AddField("editor", editor, Name(editor.Placeholder), editor.Text);
                     return true;
+                case SearchBar search:
+                    AddField("search", search, Name(search.Placeholder), search.Text);
+                    return true;
                 case Button button:
                     Add(new ScreenItem { Kind = "button", Element = button, Text = button.Text, Name = button.Text, Tap = button.SendClicked });
                     return true;

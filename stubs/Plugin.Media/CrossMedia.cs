@@ -1,4 +1,6 @@
-// Stand-in for Xam.Plugin.Media: the phone's camera and gallery.
+// Stand-in for Xam.Plugin.Media: the phone's camera and gallery. The gallery gives the file that
+// the host's photo command queued (NextPick); with none queued the pick is cancelled (null).
+using System.IO;
 using System.Threading.Tasks;
 
 namespace Plugin.Media.Abstractions
@@ -6,6 +8,27 @@ namespace Plugin.Media.Abstractions
     public interface IMedia
     {
         Task<bool> Initialize();
+
+        bool IsPickPhotoSupported { get; }
+
+        Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null);
+    }
+
+    public class PickMediaOptions
+    {
+    }
+
+    /// <summary>A picked picture: its path on the phone and its bytes.</summary>
+    public class MediaFile
+    {
+        public MediaFile(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; }
+
+        public Stream GetStream() => File.OpenRead(Path);
     }
 }
 
@@ -24,5 +47,14 @@ namespace Plugin.Media
     internal class Media : IMedia
     {
         public Task<bool> Initialize() => Task.FromResult(true);
+
+        public bool IsPickPhotoSupported => true;
+
+        public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
+        {
+            var path = CrossMedia.NextPick;
+            CrossMedia.NextPick = null;
+            return Task.FromResult(path == null ? null : new MediaFile(path));
+        }
     }
 }

@@ -32,6 +32,7 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Reflection.Map(group, store);
             }
             return app;
         }

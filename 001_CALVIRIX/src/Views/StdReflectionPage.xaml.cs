@@ -155,6 +155,32 @@ namespace CALVIRIX.Views
             }    
         }
         /// <summary>
+        /// Fills the category filter from the server, with "ALL" first, and selects "ALL", which
+        /// loads every ticket.
+        /// </summary>
+        private async void LoadReflectionCategory()
+        {
+            try
+            {
+                HttpClient p_objHttpClient = new HttpClient();
+                var p_objUri = new Uri($"{Path.WS_STUDENT_REFLECTION_CATEGORY}{this.UserName}$$$$$${Code}");
+                HttpResponseMessage p_objResponse = await p_objHttpClient.GetAsync(p_objUri);
+                if (p_objResponse.IsSuccessStatusCode)
+                {
+                    ListReflectionCategory = JsonConvert.DeserializeObject<List<string>>(await p_objResponse.Content.ReadAsStringAsync());
+                    ListReflectionCategory.Insert(0, "ALL-" + AppResources.ShowAll);
+                    PCategoryReflection.Items.Clear();
+                    foreach (var p_strCategory in ListReflectionCategory)
+                        PCategoryReflection.Items.Add(p_strCategory);
+                    PCategoryReflection.SelectedIndex = 0;
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+        /// <summary>
         /// Fires again when ControlGUIWhenLoadData sets SelectedIndex to -1. The -1 check makes
         /// that reset a no-op instead of a second load.
         /// </summary>
@@ -842,6 +868,54 @@ namespace CALVIRIX.Views
                 
             }    
             return accordionReflection;
+        }
+
+        /// <summary>
+        /// An item's content: its category, student, content, status and answer. The author of an
+        /// answered ticket gets one rating switch a score, each after its label; both have the
+        /// StyleId "REQ_NUMBER#score" and the switches are kept in ReflectionList in score order.
+        /// Then the buttons to the discussion and to the pictures.
+        /// </summary>
+        private View BuildContent(InfoReflection ItemInfoReflection)
+        {
+            var content = new StackLayout() { Spacing = 4 };
+            void AddLine(string caption, string value) => content.Children.Add(new Label() { Text = caption + ": " + value, FontSize = 13 });
+            AddLine(AppResources.Reflection_Category, ItemInfoReflection.REFLECTION_CATEGORY);
+            AddLine(AppResources.Reflection_Student, ItemInfoReflection.OPRID + " - " + ItemInfoReflection.NAME);
+            AddLine(AppResources.Reflection_Content, ItemInfoReflection.REFLECTION_CONTENT);
+            AddLine(AppResources.Status, ItemInfoReflection.REFLECTION_STATUS +
+                (ItemInfoReflection.REFLECTION_STATUS_EXPIRE == null ? "" : " - " + ItemInfoReflection.REFLECTION_STATUS_EXPIRE));
+            if (ItemInfoReflection.REFLECTION_STATUS == "Đã trả lời")
+            {
+                AddLine(AppResources.Reflection_Answer, ItemInfoReflection.REFLECTION_ANSWER);
+                if (string.Equals(ItemInfoReflection.OPRID, this.Oprid, StringComparison.OrdinalIgnoreCase))
+                {
+                    content.Children.Add(new Label() { Text = AppResources.Reflection_Rating, FontAttributes = FontAttributes.Bold });
+                    var scores = new[] { AppResources.Reflection_Score0, AppResources.Reflection_Score1, AppResources.Reflection_Score2 };
+                    var switches = new View[scores.Length];
+                    for (int score = 0; score < scores.Length; score++)
+                    {
+                        string styleId = ItemInfoReflection.REQ_NUMBER + "#" + score;
+                        var label = new Label() { Text = scores[score], StyleId = styleId, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.StartAndExpand };
+                        var tap = new TapGestureRecognizer();
+                        tap.Tapped += Label_Tapped;
+                        label.GestureRecognizers.Add(tap);
+                        var toggle = new Switch() { StyleId = styleId, IsToggled = ItemInfoReflection.CALVIRIX_HAILONG == score };
+                        toggle.Toggled += answer_Clicked;
+                        switches[score] = toggle;
+                        content.Children.Add(new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { label, toggle } });
+                    }
+                    ReflectionList[ItemInfoReflection.REQ_NUMBER] = switches;
+                }
+            }
+
+            string key = ItemInfoReflection.REQ_NUMBER + "$$$CALVIRIX$$$" + ItemInfoReflection.REFLECTION_TITLE + "$$$CALVIRIX$$$" + ItemInfoReflection.REFLECTION_DATE;
+            var btnComment = new Button() { Text = AppResources.Reflection_Discussion, StyleId = key, FontSize = 13 };
+            btnComment.Clicked += ObjButtonViewComment_Clicked;
+            var btnMedia = new Button() { Text = AppResources.Reflection_ViewInfoPicture, StyleId = key, FontSize = 13 };
+            btnMedia.Clicked += ObjButtonViewMedia_Clicked;
+            content.Children.Add(new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { btnComment, btnMedia } });
+            return content;
         }
 
         #region Xử lý tập tin đa phương tiện
