@@ -195,7 +195,7 @@ namespace CALVIRIX.Host
                     AddField("radio", radio, radio.Content?.ToString() ?? Name(null), radio.IsChecked ? "selected" : "not selected");
                     return true;
                 case Picker picker:
-                    AddField("picker", picker, Name(picker.Title), $"{picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}  {{{string.Join(" | ", picker.Items)}}}");
+                    AddField("picker", picker, Name(picker.Title), $"{(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}  {{{string.Join(" | ", picker.Items)}}}");
                     return true;
                 case DatePicker date:
                     AddField("date", date, Name(null), date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));

@@ -65,6 +65,74 @@ namespace CALVIRIX.Views
             }
         }
 
+        /// <summary>
+        /// One accordion item a request: its details, the approver's comments, and Approve / Deny,
+        /// which send the decision.
+        /// </summary>
+        private void ProcessContent(AbsenseNeededApproval[] approvals)
+        {
+            accordion.Children.Clear();
+            foreach (var approval in approvals)
+            {
+                var item = new AccordionItemView
+                {
+                    Text = approval.BGN_DT.ToString("dd/MM/yyyy") + " - " + approval.EMP_NAME,
+                    IsOpen = false,
+                    ActiveTextColor = Color.White,
+                    TextColor = Color.White,
+                    Border = 0,
+                    ButtonBackgroundColor = Color.FromHex("#0067B7"),
+                    ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
+                    RightImage = "arrowRight",
+                    TextPosition = TextPosition.MiddleLeft,
+                    RotateImages = true
+                };
+
+                var details = new Grid();
+                details.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Star) });
+                details.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(70, GridUnitType.Star) });
+                var rows = new[]
+                {
+                    AppResources.AbsenseApproval_EmpName, approval.EMP_NAME,
+                    AppResources.AbsenseApproval_AbsenseType, approval.PIN_TAKE_NUM_DESCR + " (" + approval.ABSENCE_REASON_DESCR + ")",
+                    AppResources.AbsenseApproval_BeginDate, approval.BGN_DT.ToString("dd/MM/yyyy"),
+                    AppResources.AbsenseApproval_EndDate, approval.END_DT.ToString("dd/MM/yyyy"),
+                    AppResources.AbsenseApproval_Duration, approval.DURATION_ABS + " " + AppResources.AbsenseApproval_Hours,
+                    AppResources.AbsenseApproval_Comments, approval.EMP_COMMENTS
+                };
+                for (var row = 0; row < rows.Length / 2; row++)
+                {
+                    details.Children.Add(new Label { FontSize = 14, Text = rows[2 * row] }, 0, 1, row, row + 1);
+                    details.Children.Add(new Label { FontSize = 14, FontAttributes = FontAttributes.Bold, Text = rows[2 * row + 1] }, 1, 2, row, row + 1);
+                }
+
+                var comments = new Editor { FontSize = 14, HeightRequest = 60, Placeholder = AppResources.AbsenseApproval_ApprovalComments };
+                var approve = new Button { Text = AppResources.AbsenseApproval_Approve, HorizontalOptions = LayoutOptions.FillAndExpand };
+                var deny = new Button { Text = AppResources.AbsenseApproval_Deny, HorizontalOptions = LayoutOptions.FillAndExpand };
+                var validate = new Label { FontSize = 14, FontAttributes = FontAttributes.Bold, HorizontalOptions = LayoutOptions.Center };
+                EnableButton(approve, deny, null, true);
+
+                async void Decide(string action)
+                {
+                    EnableButton(approve, deny, validate, false);
+                    approval.ACTION = action;
+                    approval.COMMENTS = comments.Text;
+                    await SaveApprovalAsync(approval, approve, deny, validate, item);
+                }
+                approve.Clicked += (sender, e) => Decide("A");
+                deny.Clicked += (sender, e) => Decide("D");
+
+                var buttons = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { approve, deny } };
+                item.ItemContent = new StackLayout
+                {
+                    BackgroundColor = Color.White,
+                    Padding = new Thickness(2, 0, 0.5, 0.5),
+                    Children = { details, comments, buttons, validate }
+                };
+                accordion.Children.Add(item);
+            }
+        }
+
         private async Task SaveApprovalAsync(AbsenseNeededApproval approvalDetail, Button button1, Button button2, Label validateLabel, AccordionItemView view)
         {
             try
