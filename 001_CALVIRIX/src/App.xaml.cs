@@ -155,9 +155,9 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
-            // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
         }
 
         protected override void OnInitialized()

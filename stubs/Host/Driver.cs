@@ -202,8 +202,12 @@ namespace CALVIRIX.Host
                         throw new HostException("answer one of the choices");
                     sheet.SetResult(choice);
                 }
-                _alert = null;
-                Alert = null;
+                // The answer may have run the app on to its next alert, which stays open.
+                if (_alert == alert)
+                {
+                    _alert = null;
+                    Alert = null;
+                }
                 return 0;
             });
             return Settle();

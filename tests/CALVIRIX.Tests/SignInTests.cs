@@ -32,8 +32,8 @@ namespace CALVIRIX.Tests
             Assert.Contains("· Teaching check-in", home);
             Assert.Equal("GV2001", Settings.UserName);
             Assert.Equal("Tran Thi Binh", Settings.Name);
-            Assert.Equal(new[] { "all", "gv2001", "itsb2", "staff" }, CrossFirebasePushNotification.Current.SubscribedTopics);
-            Assert.Equal("all,gv2001,itsb2,staff,", Settings.FirebaseTopics);
+            Assert.Equal(new[] { "all", "gv2001", "itsnvt", "staff" }, CrossFirebasePushNotification.Current.SubscribedTopics);
+            Assert.Equal("all,gv2001,itsnvt,staff,", Settings.FirebaseTopics);
         }
 
         [Fact]

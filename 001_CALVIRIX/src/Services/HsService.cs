@@ -41,6 +41,62 @@ namespace CALVIRIX.Services
         }
 
         /// <summary>
+        /// The kinds of incident a ticket can report, each with the department that handles it.
+        /// </summary>
+        public async Task<IEnumerable<SP_IncidentModel>> GetIncidents()
+        {
+            return await Get<IEnumerable<SP_IncidentModel>>(Url("Incidents"));
+        }
+
+        /// <summary>
+        /// The class the lecturer teaches now, or null when there is none.
+        /// </summary>
+        public async Task<ClassInfoModel> GetClassInfo(string userName)
+        {
+            return await Get<ClassInfoModel>(Url($"ClassInfo?userName={WebUtility.UrlEncode(userName)}"));
+        }
+
+        /// <summary>
+        /// Files a new ticket; true when it was taken.
+        /// </summary>
+        public async Task<bool> SP_Request(SP_RequestModel request)
+        {
+            return await Post<object>(Url("SP_Request"), request) is bool ok && ok;
+        }
+
+        /// <summary>
+        /// The tickets that match the report's filters.
+        /// </summary>
+        public async Task<IEnumerable<SupportTicketResponse>> SP_Report(SP_ReportRequest request)
+        {
+            return await Post<IEnumerable<SupportTicketResponse>>(Url("SP_Report"), request);
+        }
+
+        /// <summary>
+        /// One ticket as it stands now, or null when there is no such ticket.
+        /// </summary>
+        public async Task<SupportTicketResponse> SP_GetTicket(int ticketId)
+        {
+            return await Get<SupportTicketResponse>(Url($"SP_Ticket/{ticketId}"));
+        }
+
+        /// <summary>
+        /// The supporter takes the ticket for their department; true when done.
+        /// </summary>
+        public async Task<bool> SP_Assign(SupportAssignModel model)
+        {
+            return await Post<object>(Url("SP_Assign"), model) is bool ok && ok;
+        }
+
+        /// <summary>
+        /// The supporter marks their part of the ticket done; true when done.
+        /// </summary>
+        public async Task<bool> SP_Done(SupportAssignModel model)
+        {
+            return await Post<object>(Url("SP_Done"), model) is bool ok && ok;
+        }
+
+        /// <summary>
         /// The dynamic notifications meant for the user, a student ("SV") or staff member ("GV").
         /// </summary>
         public async Task<IEnumerable<MyNotifyModel>> GetMyNotify(UserHash user, string userType)

@@ -6,10 +6,8 @@ using CALVIRIX.Helpers;
 using CALVIRIX.Models.SupportModel;
 using CALVIRIX.Services;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Navigation;
 using Prism.Services;
-using Xamarin.Plugin.Calendar.Models;
 
 namespace CALVIRIX.ViewModels
 {

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 
 using CALVIRIX.Helpers;
+using CALVIRIX.Models;
 using CALVIRIX.Models.SupportModel;
 using CALVIRIX.Services;
 
