@@ -12,16 +12,25 @@ namespace CALVIRIX.Server
         {
             api.MapGet("hs/Incidents", () => ServerApp.JsonOf(store.List("incidents")));
 
-            // The class the lecturer teaches at this hour of this weekday, else none.
+            // The class the lecturer teaches at this hour of this weekday, in a term that holds
+            // today (the teaching rows of the schedules), else none.
             api.MapGet("hs/ClassInfo", (string userName) =>
             {
                 var now = DateTime.Now;
-                var time = now.ToString("HH:mm");
-                var lesson = store.List("teaching").OfType<JsonObject>().FirstOrDefault(c =>
-                    string.Equals((string)c["userName"], userName, StringComparison.OrdinalIgnoreCase) &&
-                    (string)c["day"] == now.DayOfWeek.ToString() &&
-                    string.CompareOrdinal((string)c["GIOVAO"], time) <= 0 && string.CompareOrdinal(time, (string)c["GIORA"]) < 0);
-                return lesson == null ? Results.NotFound() : ServerApp.JsonOf(lesson);
+                var (date, time) = (now.ToString("yyyy-MM-dd"), now.ToString("HH:mm"));
+                var terms = store.List("terms").Where(t =>
+                    string.CompareOrdinal((string)t["from"], date) <= 0 && string.CompareOrdinal(date, (string)t["to"]) <= 0).Select(t => (string)t["code"]);
+                var lesson = store.List("schedules").OfType<JsonObject>().FirstOrDefault(r => (string)r["kind"] == "teaching" &&
+                    string.Equals((string)r["userName"], userName, StringComparison.OrdinalIgnoreCase) &&
+                    (string)r["day"] == now.DayOfWeek.ToString() && terms.Contains((string)r["term"]) &&
+                    string.CompareOrdinal((string)r["startTime"], time) <= 0 && string.CompareOrdinal(time, (string)r["endTime"]) < 0);
+                return lesson == null ? Results.NotFound() : ServerApp.JsonOf(new
+                {
+                    BLDG_CD = (string)lesson["BLDG_CD"],
+                    ROOM = (string)lesson["ROOM"],
+                    GIOVAO = (string)lesson["startTime"],
+                    GIORA = (string)lesson["endTime"]
+                });
             });
 
             api.MapPost("hs/SP_Request", (JsonObject request) =>

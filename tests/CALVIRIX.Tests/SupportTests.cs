@@ -72,10 +72,11 @@ namespace CALVIRIX.Tests
         public void ALecturerTeachingNowFindsCampusRoomAndTimeFilledIn()
         {
             using var phone = new Phone();
-            phone.Store.List("teaching").Add(new JsonObject
+            phone.Store.List("terms").Add(new JsonObject { ["code"] = "now", ["from"] = $"{DateTime.Today:yyyy-MM-dd}", ["to"] = $"{DateTime.Today:yyyy-MM-dd}" });
+            phone.Store.List("schedules").Add(new JsonObject
             {
-                ["userName"] = "GV2001", ["day"] = DateTime.Now.DayOfWeek.ToString(), ["BLDG_CD"] = "TT", ["ROOM"] = "C.303",
-                ["GIOVAO"] = "00:00", ["GIORA"] = "24:00"
+                ["kind"] = "teaching", ["userName"] = "GV2001", ["term"] = "now", ["day"] = DateTime.Now.DayOfWeek.ToString(),
+                ["startTime"] = "00:00", ["endTime"] = "24:00", ["BLDG_CD"] = "TT", ["ROOM"] = "C.303"
             });
             var form = OpenRequestForm(phone, "GV2001", "staff1");
             Assert.Contains("[1] entry NVT, TT, QT, CZ: TT", form);

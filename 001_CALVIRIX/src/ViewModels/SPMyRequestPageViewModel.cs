@@ -8,6 +8,7 @@ using CALVIRIX.Services;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
+using Xamarin.Plugin.Calendar.Models;
 
 namespace CALVIRIX.ViewModels
 {
