@@ -76,7 +76,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
@@ -85,7 +85,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
             // containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
@@ -98,10 +98,10 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();

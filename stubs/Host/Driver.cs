@@ -104,12 +104,14 @@ namespace CALVIRIX.Host
             target.Tap();
         });
 
-        /// <summary>"field text": the field by number, placeholder or the label before it.</summary>
+        /// <summary>"field text": the field by number, placeholder or the label before it; a stepper takes a number.</summary>
         public string Type(string fieldAndText) => Act(screen =>
         {
-            var (field, text) = Split(screen, fieldAndText, "entry", "editor");
+            var (field, text) = Split(screen, fieldAndText, "entry", "editor", "stepper");
             if (field.Element is Entry entry)
                 entry.Text = text;
+            else if (field.Element is Stepper stepper)
+                stepper.Value = double.Parse(text, CultureInfo.InvariantCulture);
             else
                 ((Editor)field.Element).Text = text;
         });

@@ -199,6 +199,9 @@ namespace CALVIRIX.Host
                 case Picker picker:
                     AddField("picker", picker, Name(picker.Title), $"{(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.SelectedItem ?? "")}  {{{string.Join(" | ", picker.Items)}}}");
                     return true;
+                case Stepper stepper:
+                    AddField("stepper", stepper, Name(null), stepper.Value.ToString(CultureInfo.InvariantCulture));
+                    return true;
                 case DatePicker date:
                     AddField("date", date, Name(null), date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                     return true;

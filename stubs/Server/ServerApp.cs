@@ -29,6 +29,7 @@ namespace CALVIRIX.Server
                 var group = app.MapGroup(api);
                 Account.Map(group, store);
                 Handbook.Map(group, store);
+                StudentRequests.Map(group, store);
             }
             return app;
         }

@@ -309,8 +309,8 @@ namespace CALVIRIX.ViewModels
                     Note = SelectedRequestType.NOTES;
 
                     // Unit_Prog is read as at least two "#"-separated parts. For "12#abc", YC001
-                    // gets a two-line note built from "12" and "abc". Other types get only "abc",
-                    // which replaces the type's own NOTES.
+                    // gets a two-line note built from "12" and "abc". Other types keep their own
+                    // NOTES.
                     String[] dataNote = Unit_Prog.Split(new String[] { "#" }, StringSplitOptions.None);
 
                     if (SelectedRequestType.REQ_CODE == "YC001")
@@ -319,7 +319,7 @@ namespace CALVIRIX.ViewModels
                     }
                     else
                     {
-                        Note = dataNote[1];
+                        Note = SelectedRequestType.NOTES;
                     }
                 }
                 else
