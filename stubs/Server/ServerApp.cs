@@ -34,6 +34,7 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                StudentRequests.Map(group, store);
             }
             return app;
         }
