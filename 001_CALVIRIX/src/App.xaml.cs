@@ -76,7 +76,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
@@ -85,24 +85,24 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
@@ -155,9 +155,9 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
-            // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
         }
 
         protected override void OnInitialized()
