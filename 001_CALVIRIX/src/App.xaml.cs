@@ -74,7 +74,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
             // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
@@ -97,7 +97,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();

@@ -31,6 +31,7 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Planner.Map(group, store);
             }
             return app;
         }

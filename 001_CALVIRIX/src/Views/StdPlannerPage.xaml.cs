@@ -25,6 +25,7 @@ namespace CALVIRIX.Views
 		public string SelectView;
 		public string CurrentTerm;
 		public string AcadCareer;
+		private Task loaders;
 		public StdPlannerPage()
 		{
 			InitializeComponent();
@@ -46,7 +47,7 @@ namespace CALVIRIX.Views
 			}
 		}
 
-		private async void LoadPlannerTerm()
+		private async Task LoadPlannerTerm()
 		{
 			try
 			{
@@ -71,7 +72,7 @@ namespace CALVIRIX.Views
 			}
 		}
 
-		private async void LoadPlannerSession()
+		private async Task LoadPlannerSession()
 		{
 			try
 			{
@@ -91,7 +92,7 @@ namespace CALVIRIX.Views
 			}
 		}
 
-		private async void LoadPlannerCurrentTerm()
+		private async Task LoadPlannerCurrentTerm()
 		{
 			try
 			{
@@ -158,6 +159,8 @@ namespace CALVIRIX.Views
 
 					string content = await response.Content.ReadAsStringAsync();
 					planner = JsonConvert.DeserializeObject<StudentPlanner>(content);
+					// The move's checks and the term pickers need the terms, sessions and current term.
+					await loaders;
 					ProcessContent(planner);
 					ProcessDictionary(planner);
 					btnTraveseSubject.IsEnabled = true;
@@ -168,6 +171,64 @@ namespace CALVIRIX.Views
 			{
 			}
 
+		}
+
+		/// <summary>
+		/// One accordion item per term, then the unassigned one: the planner's term with no code,
+		/// which takes the unassigned text as its code so that the page finds its courses. Each
+		/// holds a switch per course, the target term picker and the move button.
+		/// </summary>
+		private void ProcessContent(StudentPlanner planner)
+		{
+			foreach (var term in planner.Term)
+			{
+				if (string.IsNullOrWhiteSpace(term.Strm))
+				{
+					term.Strm = AppResources.Planner_DataTermUnassigned;
+				}
+				AccordionItemView view = new AccordionItemView
+				{
+					Text = (term.Strm == AppResources.Planner_DataTermUnassigned ? term.Strm : term.Strm + " - " + term.Description)
+						+ " (" + AppResources.ClassRoster_UnitTaken + ": " + term.TotalCredit() + ")",
+					IsOpen = false,
+					ActiveTextColor = Color.White,
+					TextColor = Color.White,
+					Border = new Thickness(0),
+					ButtonBackgroundColor = Color.FromHex("#0067B7"),
+					ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
+					RightImage = "rightarrow",
+					ActiveRightImage = "downarrow",
+					TextPosition = TextPosition.Left,
+					RotateImages = true,
+					StyleId = term.Strm
+				};
+				view.OnClick += View_OnClick;
+
+				StackLayout content = new StackLayout
+				{
+					Padding = new Thickness(2, 0, 0.5, 0.5),
+					BackgroundColor = Color.White
+				};
+				foreach (var course in term.CourseList)
+				{
+					Switch pselect = new Switch { StyleId = course.CourseId };
+					pselect.Toggled += Pselect_Toggled;
+					content.Children.Add(new StackLayout
+					{
+						Orientation = StackOrientation.Horizontal,
+						Children = { new Label { Text = course.ToString(), HorizontalOptions = LayoutOptions.FillAndExpand }, pselect }
+					});
+				}
+				Picker pterm = new Picker { Title = AppResources.Term, ItemsSource = ListTerm };
+				pterm.SelectedIndexChanged += Pterm_SelectedIndexChanged;
+				content.Children.Add(pterm);
+				Button pChuyenHocKi = new Button { Text = "Move" };
+				pChuyenHocKi.Clicked += PChuyenHocKi_Clicked;
+				content.Children.Add(pChuyenHocKi);
+
+				view.ItemContent = content;
+				accordion.Children.Add(view);
+			}
 		}
 
 		private Course SearchCourseFromDictionary(string Strm, string CourseId)
@@ -579,9 +640,9 @@ namespace CALVIRIX.Views
 
 		/// <summary>
 		/// Fields are reset before the loaders start because the loaders write into them. The four
-		/// loaders are async void and run without being awaited, so they may finish in any order.
-		/// Only LoadPlannerAcadCareer goes on to LoadData, and it does so only when the career is
-		/// non-empty.
+		/// loaders run at the same time and may finish in any order; LoadData waits for the first
+		/// three. Only LoadPlannerAcadCareer goes on to LoadData, and it does so only when the
+		/// career is non-empty.
 		/// </summary>
 		protected override void OnAppearing()
 		{
@@ -594,9 +655,7 @@ namespace CALVIRIX.Views
 			DictionaryCourseList = new Dictionary<string, List<Course>>();
 			btnTraveseSubject.IsEnabled = false;
 			lblStudentPlanner.Text = AppResources.Planner_TitleLoading;
-			LoadPlannerTerm();
-			LoadPlannerCurrentTerm();
-			LoadPlannerSession();
+			loaders = Task.WhenAll(LoadPlannerTerm(), LoadPlannerCurrentTerm(), LoadPlannerSession());
 			LoadPlannerAcadCareer();
 		}
 

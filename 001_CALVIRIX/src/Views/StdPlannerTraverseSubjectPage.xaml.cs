@@ -251,6 +251,75 @@ namespace CALVIRIX.Views
             }
         }
 
+        /// <summary>
+        /// Shows one page of the section's courses below its header grid: a row a course, the
+        /// paging buttons and the add button. The section's position moves by
+        /// QuantityRecordDisplay, within its courses, and the header text comes back.
+        /// </summary>
+        void ProcessSegmentContent(string section, string move, string isNewSection, Dictionary<string, List<PlannerSubject>> PlannerSubject)
+        {
+            try
+            {
+                List<PlannerSubject> subjects = PlannerSubject[section];
+                int position = GetPlannerSubjectPosition(section, PlannerSubjectPosition);
+                int last = (subjects.Count - 1) / QuantityRecordDisplay * QuantityRecordDisplay;
+                switch (move)
+                {
+                    case "First": position = 0; break;
+                    case "Previous": position = Math.Max(position - QuantityRecordDisplay, 0); break;
+                    case "Next": position = Math.Min(position + QuantityRecordDisplay, last); break;
+                    case "Last": position = last; break;
+                }
+                SetPlannerSubjectPosition(section, position, PlannerSubjectPosition);
+                PreviousButtonClick = move;
+
+                AccordionItemView view = (AccordionItemView)accordion.Children[SequenceView];
+                StackLayout stackLayout = (StackLayout)view.ItemContent;
+                Grid header = (Grid)stackLayout.Children[0];
+                while (stackLayout.Children.Count > 1)
+                {
+                    stackLayout.Children.RemoveAt(1);
+                }
+
+                foreach (var subject in subjects.Skip(position).Take(QuantityRecordDisplay))
+                {
+                    Grid grid = new Grid();
+                    foreach (var column in header.ColumnDefinitions)
+                    {
+                        grid.ColumnDefinitions.Add(new ColumnDefinition { Width = column.Width });
+                    }
+                    Switch pSelect = new Switch { StyleId = subject.CourseId };
+                    pSelect.Toggled += Pselect_Toggled;
+                    grid.Children.Add(new Label { FontSize = 14, Text = subject.CourseCode }, 1, 0);
+                    grid.Children.Add(new Label { FontSize = 14, Text = subject.Title }, 2, 0);
+                    // Added after its labels, so that the switch follows the course it selects.
+                    grid.Children.Add(pSelect, 0, 0);
+                    stackLayout.Children.Add(grid);
+                }
+
+                StackLayout paging = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center };
+                paging.Children.Add(SegmentButton("First", position > 0, PFirstSubject_Clicked));
+                paging.Children.Add(SegmentButton("Previous", position > 0, PPreviousSubject_Clicked));
+                paging.Children.Add(SegmentButton("Next", position < last, PNextSubject_Clicked));
+                paging.Children.Add(SegmentButton("Last", position < last, PLastSubject_Clicked));
+                stackLayout.Children.Add(paging);
+                stackLayout.Children.Add(SegmentButton("Add", true, pAddSubject_Clicked));
+
+                view.Text = section;
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        static Button SegmentButton(string text, bool isEnabled, EventHandler clicked)
+        {
+            Button button = new Button { Text = text, IsEnabled = isEnabled };
+            button.Clicked += clicked;
+            return button;
+        }
+
         private void PLastSubject_Clicked(object sender, EventArgs e)
         {
             // Switches go off first so that Pselect_Toggled removes their course ids. Paging to

@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace CALVIRIX.Tests
+{
+    public class PlannerTests
+    {
+        /// <summary>SV1001 on the planner: 12 units in 2610, 9 in 2620, MATH 201 and IT 203 unassigned.</summary>
+        private static Phone Planner()
+        {
+            var phone = new Phone();
+            phone.SignIn("SV1001", "student1");
+            phone.Run("tap Student planner");
+            return phone;
+        }
+
+        private static string Term(Phone phone, string courseId) =>
+            (string)phone.Store.List("planners")[0]["courses"].AsArray().Single(c => (string)c["CRSE_ID"] == courseId)["STRM"];
+
+        [Fact]
+        public void AMovedCourseShowsInItsNewTerm()
+        {
+            using var phone = Planner();
+            phone.Run("tap Unassigned");
+            phone.Run("check IT 203 Computer networks (3)");
+            phone.Run("pick Term 2620");
+
+            var moved = phone.Run("tap Move");
+            Assert.Contains("[2620 - Spring 2027 (Units taken: 12)]\n[Unassigned (Units taken: 3)]", moved);
+            Assert.Equal("2620", Term(phone, "200203"));
+            Assert.Contains("IT 203 Computer networks (3)", phone.Run("tap 2620"));
+        }
+
+        [Fact]
+        public void AMovePastTheUnitLimitIsRefused()
+        {
+            using var phone = Planner();
+            phone.Run("tap Unassigned");
+            phone.Run("check MATH 201 Statistics (3)");
+            phone.Run("check IT 203 Computer networks (3)");
+            phone.Run("pick Term 2620");
+
+            Assert.EndsWith("alert: Warning: This change is outside the unit limits for the term. [OK]", phone.Run("tap Move"));
+            phone.Run("accept");
+            Assert.Equal("", Term(phone, "200203"));
+        }
+
+        [Fact]
+        public void AMoveWithNothingSelectedIsRefused()
+        {
+            using var phone = Planner();
+            phone.Run("tap Unassigned");
+            phone.Run("pick Term 2620");
+
+            Assert.EndsWith("alert: Warning: Please select the courses and the term to move them to. [OK]", phone.Run("tap Move"));
+            phone.Run("accept");
+            Assert.Equal("", Term(phone, "100202"));
+        }
+
+        [Fact]
+        public void TwoCoursesAddedFromTheCatalogueAreUnassigned()
+        {
+            using var phone = Planner();
+            phone.Run("tap Browse subjects");
+            phone.Run("tap Information technology");
+            var last = phone.Run("tap Next");
+            Assert.Contains("IT 306\nHuman-computer interaction\n[1] switch Human-computer interaction: off\n[First]\n[Previous]\n[Next] (off)", last);
+            Assert.Contains("IT 204", phone.Run("tap Previous"));
+            phone.Run("check Cloud computing");
+            phone.Run("check Artificial intelligence");
+
+            var planner = phone.Run("tap Add");
+            Assert.Contains("[Unassigned (Units taken: 12)]", planner);
+            var added = phone.Store.List("planners")[0]["courses"].AsArray().Skip(9).ToList();
+            Assert.Equal(new[] { "200304:10", "200305:11" }, added.Select(c => $"{c["CRSE_ID"]}:{c["SAA_PLNR_CRSE_SEQ"]}"));
+            Assert.Contains("IT 305 Artificial intelligence (3)", phone.Run("tap Unassigned"));
+        }
+
+        [Fact]
+        public void AddingWithNothingSelectedShowsItsAlert()
+        {
+            using var phone = Planner();
+            phone.Run("tap Browse subjects");
+            phone.Run("tap General education");
+
+            Assert.EndsWith("alert: Warning: Please select at least one course to add. [OK]", phone.Run("tap Add"));
+            phone.Run("accept");
+            Assert.Equal(9, phone.Store.List("planners")[0]["courses"].AsArray().Count);
+        }
+    }
+}
