@@ -66,17 +66,17 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<MenuPage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
-            // containerRegistry.RegisterForNavigation<ContactUsPage>();
+            containerRegistry.RegisterForNavigation<ContactUsPage>();
             // containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
@@ -85,7 +85,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
@@ -98,10 +98,10 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
@@ -150,14 +150,14 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
             // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
-            // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
         }
 
         protected override void OnInitialized()
