@@ -64,6 +64,8 @@ namespace CALVIRIX.Tests
             Driver.Dispose();
             Assert.Empty(Driver.Crashes);
             _server.StopAsync().GetAwaiter().GetResult();
+            // Disposed too, so that its configuration file watchers (inotify instances) are let go.
+            _server.DisposeAsync().AsTask().GetAwaiter().GetResult();
             Directory.Delete(_data, true);
         }
     }
