@@ -35,6 +35,7 @@ namespace CALVIRIX.Server
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
                 Reflection.Map(group, store);
+                Planner.Map(group, store);
                 StudentRequests.Map(group, store);
             }
             return app;
