@@ -89,11 +89,11 @@ namespace CALVIRIX
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
@@ -103,7 +103,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();

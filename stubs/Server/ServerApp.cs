@@ -33,6 +33,7 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Faculty.Map(group, store);
             }
             return app;
         }

@@ -42,7 +42,7 @@ namespace CALVIRIX.Tests
             using var phone = new Phone();
             var home = phone.SignIn("NV3001", "staff2");
 
-            Assert.Equal(7, home.Split('\n').Count(l => l.StartsWith("- ")));
+            Assert.Equal(8, home.Split('\n').Count(l => l.StartsWith("- ")));
             Assert.DoesNotContain("· Tuition", home);
             Assert.DoesNotContain("· Lunch", home);
             Assert.Equal(new[] { "all", "nv3001", "staff" }, CrossFirebasePushNotification.Current.SubscribedTopics);

@@ -436,7 +436,8 @@ namespace CALVIRIX.ViewModels
                 new MainMenuItem() { Icon = "\uF520", PageName = "EmpTimeKeepingPage", Title = AppResources.TimeKeeping },
                 new MainMenuItem() { Icon = "\uDB80\uDC58", PageName = "StdReflectionPage", Title = AppResources.Reflection_Title },
                 new MainMenuItem() { Icon = "\uDB80\uDDA2", PageName = "PageLetPage", Title = AppResources.Info_Policy },
-                new MainMenuItem() { Icon = "\uFAFF", PageName = "SPMyRequestPage", Title = AppResources.Support_Request }
+                new MainMenuItem() { Icon = "\uFAFF", PageName = "SPMyRequestPage", Title = AppResources.Support_Request },
+                new MainMenuItem() { Icon = "\uF493", PageName = "EmpConfigPage", Title = AppResources.Settings }
             };
             if (empRole != null)
             {

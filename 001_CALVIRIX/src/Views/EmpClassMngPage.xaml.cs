@@ -13,6 +13,7 @@ namespace CALVIRIX.Views
 
     using CALVIRIX.Helpers;
     using CALVIRIX.Models;
+    using CALVIRIX.ViewModels;
 
     public partial class EmpClassMngPage : ContentPage
     {
@@ -45,6 +46,10 @@ namespace CALVIRIX.Views
                     if (teacher.EMPLID_GV != "")
                     {
                         this.ProcessContent(teacher);
+                    }
+                    else
+                    {
+                        ((BaseViewModel)BindingContext).Message = AppResources.NoData;
                     }
                 }
             }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CALVIRIX.Views
 {
-    [XamlFilePath("Views\\EmpConfigPage.xaml")]
     public partial class EmpConfigPage : ContentPage
     {
         public EmpConfigPage()

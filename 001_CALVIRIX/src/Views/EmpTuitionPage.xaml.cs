@@ -93,6 +93,8 @@ namespace CALVIRIX.Views
                     LBLTotalEnrol.Text = "- " + AppResources.Tuition_TotalEnrol + ": " + lstAttends1[0].TONGSVDK;
 
                     LBLTotalStudentNotYet.Text = "- " + AppResources.Tuition_TotalStudentNotYet + ": " + lstAttends1[0].TONGSVNOFEE;
+
+                    LBLTotalFeeNotYet.Text = "- " + AppResources.Tuition_TotalFeeNotYet + ": " + lstAttends1[0].TONGTIEN;
                 }
             }
             catch
