@@ -26,8 +26,8 @@ namespace CALVIRIX.Server
                         ENROL_NBR = students.Count.ToString(CultureInfo.InvariantCulture),
                         STUDENT_INFO_L = students.Select(s => new
                         {
-                            EMPLID = Of(store, s, "EMPLID"), NAME = Of(store, s, "NAME"), UNT_TAKEN = (string)s["UNT_TAKEN"],
-                            EMAIL_ADDR = (string)s["EMAIL_ADDR"], DESCRLONG = (string)s["DESCRLONG"]
+                            EMPLID = Of(store, s, "EMPLID"), NAME = Of(store, s, "NAME"), UNT_TAKEN = Academic(store, s, "academicStatus")?["credits"]?.ToString(),
+                            EMAIL_ADDR = (string)s["EMAIL_ADDR"], DESCRLONG = string.Join(", ", (Academic(store, s, "academicPlans") as JsonArray ?? new JsonArray()).Select(p => (string)p))
                         })
                     };
                 }).ToList();
@@ -63,12 +63,12 @@ namespace CALVIRIX.Server
                 if (user == null)
                     return Results.Unauthorized();
                 string Count(IEnumerable<JsonObject> students, string status) =>
-                    students.Count(s => (string)s["status"] == status).ToString(CultureInfo.InvariantCulture);
+                    students.Count(s => (string)Academic(store, s, "academicStatus")?["status"] == status).ToString(CultureInfo.InvariantCulture);
                 return ServerApp.JsonOf(Faculties(store, user).SelectMany(f => FacultyStudents(store, f)
                     .GroupBy(s => (string)s["intake"]).OrderBy(g => g.Key).Select(g => new
                     {
                         ACAD_GROUP = (string)f["ACAD_GROUP"], NAM = g.Key,
-                        DANG_HOC = Count(g, "studying"), TOT_NGHIEP = Count(g, "graduated"), NGHI_HOC = Count(g, "dropped")
+                        DANG_HOC = Count(g, "Studying"), TOT_NGHIEP = Count(g, "Graduated"), NGHI_HOC = Count(g, "Dropped out")
                     })));
             });
 
@@ -123,6 +123,9 @@ namespace CALVIRIX.Server
         /// <summary>The student's ID or name: a student who signs in has them in their user.</summary>
         private static string Of(Store store, JsonObject student, string field) =>
             (string)student[field] ?? (string)store.User((string)student["userName"])?[field == "EMPLID" ? "empId" : "name"];
+
+        /// <summary>The student's entry in a table of data.json keyed by user (academic status or plans).</summary>
+        private static JsonNode Academic(Store store, JsonObject student, string table) => store.Root[table]?[(string)student["userName"]];
 
         private static string TermName(Store store, string term) =>
             (string)store.List("terms").OfType<JsonObject>().FirstOrDefault(t => (string)t["code"] == term)?["description"] ?? term;

@@ -16,7 +16,7 @@ namespace CALVIRIX.Tests
             Assert.Contains("[- Databases - 2102 Enrolled: 2\n]", phone.Run("tap Term: 2610 - 2 Classes"));
 
             var roster = phone.Run("tap - Programming 1 - 2101 Enrolled: 3");
-            Assert.Contains("20231001\nNguyen Van An\nUnits taken\n62\nEmail\n> sv1001@student.greenvalley.example\nProgram\nBachelor of Software Engineering\n20231002\nVo Thi Lan", roster);
+            Assert.Contains("20231001\nNguyen Van An\nUnits taken\n86\nEmail\n> sv1001@student.greenvalley.example\nProgram\nSoftware Engineering\n20231002\nVo Thi Lan", roster);
             Assert.Contains("20241006\nNgo Thi Quynh", roster);
         }
 
