@@ -147,7 +147,7 @@ namespace CALVIRIX.Server
             {
                 ["REQ_NUMBER"] = (string)ticket["REQ_NUMBER"],
                 ["OPRID"] = (string)ticket["OPRID"],
-                ["NAME"] = (string)store.User((string)ticket["OPRID"])?["name"],
+                ["NAME"] = Student(store, (string)ticket["OPRID"], "NAME"),
                 ["REFLECTION_TITLE"] = (string)ticket["CALVIRIX_TITLE"],
                 ["REFLECTION_DATE"] = date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
                 ["REFLECTION_CATEGORY"] = (string)Category(store, (string)ticket["PHANANH_TYPE"])?["name"],
@@ -167,7 +167,7 @@ namespace CALVIRIX.Server
         private static IEnumerable<JsonObject> Filter(Store store, JsonObject user, string option, string value, string to)
         {
             var tickets = store.List("reflections").OfType<JsonObject>();
-            JsonObject Author(JsonObject ticket) => store.User((string)ticket["OPRID"]);
+            string Author(JsonObject ticket, string field) => Student(store, (string)ticket["OPRID"], field);
             bool Has(JsonNode text) => ((string)text ?? "").Contains(value, StringComparison.OrdinalIgnoreCase);
             switch (option)
             {
@@ -179,12 +179,16 @@ namespace CALVIRIX.Server
                 case "5": return tickets.Where(t => Has(t["CALVIRIX_TITLE"]) || Has(t["DESCRLONG"]));
                 case "6": return tickets.Where(t => Date((string)t["DATE"]) == Date(value));
                 case "7": return tickets.Where(t => Date((string)t["DATE"]) >= Date(value) && Date((string)t["DATE"]) <= Date(to));
-                case "8": return tickets.Where(t => Same(t["OPRID"], value) || Same(Author(t)?["empId"], value));
-                case "9": return tickets.Where(t => value.Length > 0 && Has(Author(t)?["name"]));
+                case "8": return tickets.Where(t => Same(t["OPRID"], value) || Author(t, "EMPLID") == value);
+                case "9": return tickets.Where(t => value.Length > 0 && Has(Author(t, "NAME")));
                 case "10": return tickets.Where(t => (string)Info(store, t)["REFLECTION_STATUS_EXPIRE"] == Overdue);
                 default: return Enumerable.Empty<JsonObject>();
             }
         }
+
+        /// <summary>The ID (EMPLID) or NAME of a student of data.json's students.</summary>
+        private static string Student(Store store, string userName, string field) =>
+            Faculty.Student(store, userName) is JsonObject student ? Faculty.Of(store, student, field) : null;
 
         /// <summary>A day written yyyy-M-d (zero padding or not), else null.</summary>
         private static DateTime? Date(string text) =>

@@ -37,6 +37,7 @@ namespace CALVIRIX.Server
                 Reflection.Map(group, store);
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);
+                Faculty.Map(group, store);
             }
             return app;
         }
