@@ -67,7 +67,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
             // containerRegistry.RegisterForNavigation<ContactUsPage>();
-            // containerRegistry.RegisterForNavigation<MasterPage>();
+            containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
@@ -94,7 +94,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
-            // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
@@ -104,8 +104,8 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
+            containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
@@ -125,7 +125,7 @@ namespace CALVIRIX
 
 
             //NS1
-            // containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
+            containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
@@ -141,7 +141,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
+            containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
 
             //Food Manage
@@ -152,7 +152,7 @@ namespace CALVIRIX
 
             // containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
             // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();

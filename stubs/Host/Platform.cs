@@ -59,7 +59,7 @@ namespace CALVIRIX.Host
             return new MemoryStream(await client.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The host keeps no isolated storage");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
 
         public void OpenUriAction(Uri uri) => Xamarin.Essentials.Launcher.OpenAsync(uri);
 
@@ -95,6 +95,27 @@ namespace CALVIRIX.Host
             {
             }
         }
+    }
+
+    /// <summary>The app's own storage (where images from the web are cached), a folder of the data folder.</summary>
+    internal sealed class AppStore : IIsolatedStorageFile
+    {
+        private static string Full(string path) => Path.Combine(Plugin.Settings.CrossSettings.DataFolder, "store", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) =>
+            Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+            OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     internal sealed class PhoneInfo : DeviceInfo

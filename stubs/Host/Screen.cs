@@ -8,6 +8,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Xamarin.Forms;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Mobile.Forms;
 
 namespace CALVIRIX.Host
 {
@@ -203,6 +206,9 @@ namespace CALVIRIX.Host
                 case TimePicker time:
                     AddField("time", time, Name(null), DateTime.Today.Add(time.Time).ToString("HH:mm", CultureInfo.InvariantCulture));
                     return true;
+                case ZXingBarcodeImageView code:
+                    Add(new ScreenItem { Kind = "qr", Element = code, Text = Read(code.Matrix) });
+                    return true;
                 case Image image:
                     Add(new ScreenItem { Kind = "image", Element = image, Text = Describe(image.Source) });
                     return true;
@@ -301,6 +307,19 @@ namespace CALVIRIX.Host
                 default:
                     return source.GetType().Name;
             }
+        }
+
+        /// <summary>What a camera reads from the QR code drawn from the matrix.</summary>
+        private static string Read(BitMatrix matrix)
+        {
+            if (matrix == null)
+                return "";
+            var pixels = new byte[matrix.Width * matrix.Height];
+            for (var y = 0; y < matrix.Height; y++)
+                for (var x = 0; x < matrix.Width; x++)
+                    pixels[y * matrix.Width + x] = matrix[x, y] ? (byte)0 : (byte)255;
+            var source = new RGBLuminanceSource(pixels, matrix.Width, matrix.Height, RGBLuminanceSource.BitmapFormat.Gray8);
+            return new BarcodeReaderGeneric().Decode(source)?.Text;
         }
 
         private static IEnumerable<int> EnumerateRunes(string text) => text.EnumerateRunes().Select(r => r.Value);

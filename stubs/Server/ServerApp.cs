@@ -28,6 +28,7 @@ namespace CALVIRIX.Server
             {
                 var group = app.MapGroup(api);
                 Account.Map(group, store);
+                Events.Map(group, store);
             }
             return app;
         }

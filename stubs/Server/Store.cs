@@ -37,6 +37,17 @@ namespace CALVIRIX.Server
             return Convert.ToHexString(hash, 0, 5);
         }
 
+        /// <summary>
+        /// The hash that the app sends for the user: the user's e-mail under the app's key, as
+        /// lower-case hex.
+        /// </summary>
+        public string HashOf(JsonObject user)
+        {
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("appKey")));
+            var email = (string)user["userName"] + "@" + Setting("mailDomain");
+            return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(email))).ToLowerInvariant();
+        }
+
         /// <summary>The user of a "USER{separator}CODE" key when the code is that user's, else null.</summary>
         public JsonObject Session(string key, string separator = "$$$$$$")
         {

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using CALVIRIX.Helpers;
 using CALVIRIX.Models;
+using CALVIRIX.Services;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Navigation;

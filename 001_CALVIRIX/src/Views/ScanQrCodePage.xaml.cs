@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using CALVIRIX.Models;
 using System.Security.Cryptography;
 using CALVIRIX.Helpers;
-using XamForms.Controls;
 using ZXing;
 
 namespace CALVIRIX.Views

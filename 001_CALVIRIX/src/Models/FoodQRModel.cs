@@ -1,0 +1,7 @@
+namespace CALVIRIX.Models
+{
+    public class FoodQRModel
+    {
+        public string Campus { get; set; }
+    }
+}
