@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using CALVIRIX.Models;
 using System.Security.Cryptography;
 using CALVIRIX.Helpers;
+using XamForms.Controls;
 using ZXing;
 
 namespace CALVIRIX.Views
