@@ -117,7 +117,7 @@ namespace CALVIRIX.Host
                 case "item":
                     return "- " + string.Join(" · ", item.Parts.Select(Line).Where(l => l.Length > 0));
                 case "button":
-                    return $"[{item.Text}]";
+                    return $"[{item.Text}]" + (((VisualElement)item.Element).IsEnabled ? "" : " (off)");
                 case "label":
                     return tap + item.Text;
                 default:
