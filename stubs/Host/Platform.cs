@@ -59,7 +59,7 @@ namespace CALVIRIX.Host
             return new MemoryStream(await client.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
         public void OpenUriAction(Uri uri) => Xamarin.Essentials.Launcher.OpenAsync(uri);
 
@@ -97,10 +97,13 @@ namespace CALVIRIX.Host
         }
     }
 
-    /// <summary>The app's own storage (where images from the web are cached), a folder of the data folder.</summary>
-    internal sealed class AppStore : IIsolatedStorageFile
+    /// <summary>
+    /// The app's own storage on the phone, where Xamarin.Forms caches the images it downloads: a
+    /// folder of the data folder.
+    /// </summary>
+    internal sealed class IsolatedStorage : IIsolatedStorageFile
     {
-        private static string Full(string path) => Path.Combine(Plugin.Settings.CrossSettings.DataFolder, "store", path);
+        private static string Full(string path) => Path.Combine(Plugin.Settings.CrossSettings.DataFolder, "storage", path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
 
@@ -109,7 +112,7 @@ namespace CALVIRIX.Host
         public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
 
         public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) =>
-            Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+            Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
 
         public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
             OpenFileAsync(path, mode, access, FileShare.Read);

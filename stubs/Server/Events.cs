@@ -52,8 +52,12 @@ namespace CALVIRIX.Server
             // A gift of the seed's list, given once to a user whose hash is right: its code, or "".
             api.MapPost("GiftCheckin", (JsonObject body) =>
             {
-                var user = store.User((string)body["UserName"]);
-                if (user == null || !string.Equals(store.HashOf(user), (string)body["Hash"], StringComparison.OrdinalIgnoreCase))
+                var user = store.HashedUser(new JsonObject
+                {
+                    ["UserName"] = (string)body["UserName"], ["Email"] = $"{body["UserName"]}@{store.Setting("mailDomain")}",
+                    ["Hash"] = (string)body["Hash"]
+                });
+                if (user == null)
                     return Results.Unauthorized();
                 bool Same(JsonNode a, JsonNode b, string name) =>
                     string.Equals((string)a[name], (string)b[name], StringComparison.OrdinalIgnoreCase);

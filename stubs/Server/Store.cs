@@ -38,14 +38,18 @@ namespace CALVIRIX.Server
         }
 
         /// <summary>
-        /// The hash that the app sends for the user: the user's e-mail under the app's key, as
-        /// lower-case hex.
+        /// The user of a UserHash (user name, e-mail, hash) when the e-mail is that user's and the
+        /// hash is the app's HMAC of it under the shared secret key, else null.
         /// </summary>
-        public string HashOf(JsonObject user)
+        public JsonObject HashedUser(JsonObject userHash)
         {
-            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("appKey")));
-            var email = (string)user["userName"] + "@" + Setting("mailDomain");
-            return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(email))).ToLowerInvariant();
+            var user = User((string)userHash?["UserName"]);
+            var email = (string)userHash?["Email"] ?? "";
+            if (user == null || !email.StartsWith((string)user["userName"] + "@", StringComparison.OrdinalIgnoreCase))
+                return null;
+            using var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("secretKey")));
+            var hash = Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(email))).ToLowerInvariant();
+            return hash == (string)userHash["Hash"] ? user : null;
         }
 
         /// <summary>The user of a "USER{separator}CODE" key when the code is that user's, else null.</summary>
