@@ -79,7 +79,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
@@ -96,7 +96,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();

@@ -28,6 +28,7 @@ namespace CALVIRIX.Server
             {
                 var group = app.MapGroup(api);
                 Account.Map(group, store);
+                StudentRecords.Map(group, store);
             }
             return app;
         }

@@ -48,6 +48,7 @@ namespace CALVIRIX.Views
         public StdAbsReportPage()
         {
             InitializeComponent();
+            PropertyChanged += BindData;
         }
 
         private void PSTRM_SelectedIndexChanged(object sender, EventArgs e)
