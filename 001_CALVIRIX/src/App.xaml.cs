@@ -82,7 +82,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();

@@ -47,6 +47,91 @@ namespace CALVIRIX.Server
                     ? Results.NotFound()
                     : ServerApp.JsonOf(enrolment["absences"].AsArray().Select(a => (string)a));
             });
+
+            // "studentId$$$$$$name".
+            api.MapGet("WS_PERSONALDATA/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                return user == null ? Results.Unauthorized() : ServerApp.JsonOf((string)user["empId"] + Separator + (string)user["name"]);
+            });
+
+            // user$$$$$$code$$$$$$localIP, when the phone found no address of its own.
+            api.MapGet("WS_LOGIPFAIL/{key}", (string key) =>
+            {
+                if (store.Session(key) == null)
+                    return Results.Unauthorized();
+                lock (store)
+                    store.List("logs").Add(new JsonObject { ["ipFailure"] = key.Split(Separator).Last() });
+                return Results.Ok();
+            });
+
+            // user$$$$$$code$$$$$$publicIP$$$$$$localIP: the building whose network the phone is on,
+            // "" off campus.
+            api.MapGet("WS_CHECKIP/{key}", (string key) =>
+            {
+                var parts = key.Split(Separator);
+                if (store.Session(key) == null || parts.Length != 4)
+                    return Results.Unauthorized();
+                var network = store.List("campusNetworks").OfType<JsonObject>().FirstOrDefault(n => (string)n["publicIP"] == parts[2]);
+                return ServerApp.JsonOf(network == null ? "" : (string)network["BLDG_CD"]);
+            });
+
+            // user$$$$$$code$$$$$$building: the classes of the current term in session there now.
+            api.MapGet("WS_CHECKATTEND/{key}", (string key) =>
+            {
+                var parts = key.Split(Separator);
+                if (store.Session(key) == null || parts.Length != 3)
+                    return Results.Unauthorized();
+                var now = DateTime.Now;
+                return ServerApp.JsonOf(store.List("classes").OfType<JsonObject>()
+                    .Where(c => InSession(store, c, parts[2], now))
+                    .Select(c => new
+                    {
+                        STRM = (string)c["STRM"],
+                        CLASS_NBR = (string)c["CLASS_NBR"],
+                        MEETING_DT = now.ToString("dd/MM/yyyy"),
+                        MEETING_TIME_START = (string)c["MEETING_TIME_START"],
+                        MEETING_TIME_END = (string)c["MEETING_TIME_END"]
+                    }));
+            });
+
+            // user$$$$$$code$$$$$$term$$$$$$class$$$$$$wifi$$$$$$ip$$$$$$building: checks the student in.
+            api.MapGet("WS_SUBMITATTEND_WS_LOGDVCGET/{key}", (string key) =>
+            {
+                var parts = key.Split(Separator);
+                var user = store.Session(key);
+                if (user == null || parts.Length != 7)
+                    return Results.Unauthorized();
+                var now = DateTime.Now;
+                var cls = ClassOf(store, parts[3]);
+                if (cls == null || (string)cls["STRM"] != parts[2] || !InSession(store, cls, parts[6], now))
+                    return ServerApp.JsonOf("Điểm danh không hợp lệ.");
+                if (!Enrolments(store, user).Any(e => e.Class == cls))
+                    return ServerApp.JsonOf("Điểm danh không thành công.");
+                lock (store)
+                {
+                    var checkIns = store.List("checkIns");
+                    var today = now.ToString("yyyy-MM-dd");
+                    if (checkIns.OfType<JsonObject>().Any(c =>
+                            (string)c["userName"] == (string)user["userName"] && (string)c["CLASS_NBR"] == parts[3] && (string)c["date"] == today))
+                        return ServerApp.JsonOf("Bạn đã điểm danh lớp này hôm nay.");
+                    checkIns.Add(new JsonObject
+                    {
+                        ["userName"] = (string)user["userName"], ["STRM"] = parts[2], ["CLASS_NBR"] = parts[3],
+                        ["date"] = today, ["time"] = now.ToString("HH:mm"), ["wifi"] = parts[4], ["ip"] = parts[5], ["BLDG_CD"] = parts[6]
+                    });
+                }
+                return ServerApp.JsonOf("Điểm danh thành công.");
+            });
+        }
+
+        /// <summary>A class of the current term that meets in the building at this time.</summary>
+        private static bool InSession(Store store, JsonObject cls, string building, DateTime now)
+        {
+            var time = now.ToString("HH:mm");
+            return (string)cls["STRM"] == store.Setting("currentTerm") && (string)cls["BLDG_CD"] == building &&
+                string.CompareOrdinal((string)cls["MEETING_TIME_START"], time) <= 0 &&
+                string.CompareOrdinal(time, (string)cls["MEETING_TIME_END"]) <= 0;
         }
 
         /// <summary>The student's enrolments, each with its class.</summary>

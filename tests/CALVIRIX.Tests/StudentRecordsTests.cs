@@ -28,5 +28,52 @@ namespace CALVIRIX.Tests
             Assert.Contains("Calculus 1", detail);
             Assert.Contains("- 14/10/2024", detail);
         }
+
+        [Fact]
+        public void StudentChecksInToTheClassInSessionOnceADay()
+        {
+            using var phone = Student("Attendance");
+            Assert.Contains("Student ID: 20231001", phone.Screen);
+            Assert.DoesNotContain("[Submit attendance]", phone.Screen);
+            Assert.Contains("Class: 2001", phone.Run("tap Check class info"));
+
+            Assert.EndsWith("Attendance recorded.", phone.Run("tap Submit attendance"));
+            var checkIn = Assert.Single(phone.Store.List("checkIns"));
+            Assert.Equal("2001", (string)checkIn["CLASS_NBR"]);
+            Assert.Equal("A1", (string)checkIn["BLDG_CD"]);
+
+            phone.Start();
+            phone.Run("tap Attendance");
+            phone.Run("tap Check class info");
+            Assert.EndsWith("Bạn đã điểm danh lớp này hôm nay.", phone.Run("tap Submit attendance"));
+            Assert.Single(phone.Store.List("checkIns"));
+        }
+
+        [Fact]
+        public void CheckInIsRefusedOffCampusOutsideTheClassTimeAndToAClassNotTaken()
+        {
+            using var phone = new Phone();
+            phone.SignIn("SV1001", "student1");
+            var networks = phone.Store.List("campusNetworks");
+            var campus = networks[0];
+            networks.Clear();
+            var off = phone.Run("tap Attendance");
+            Assert.EndsWith("Please connect to the campus Wi-Fi.", off);
+            Assert.DoesNotContain("[Check class info]", off);
+
+            networks.Add(campus.DeepClone());
+            phone.Start();
+            phone.Run("tap Attendance");
+            phone.Run("tap Check class info");
+            var cls = phone.Store.List("classes")[4];
+            cls["MEETING_TIME_END"] = "00:00";
+            Assert.EndsWith("Attendance is not valid.", phone.Run("tap Submit attendance"));
+
+            cls["MEETING_TIME_END"] = "23:59";
+            phone.Store.List("enrolments").RemoveAt(4);
+            phone.Run("tap Check class info");
+            Assert.EndsWith("Attendance was not recorded.", phone.Run("tap Submit attendance"));
+            Assert.Empty(phone.Store.List("checkIns"));
+        }
     }
 }
