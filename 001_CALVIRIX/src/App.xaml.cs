@@ -84,7 +84,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
             // containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();

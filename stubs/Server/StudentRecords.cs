@@ -123,6 +123,26 @@ namespace CALVIRIX.Server
                 }
                 return ServerApp.JsonOf("Điểm danh thành công.");
             });
+
+            // The exams of the student's classes.
+            api.MapGet("WS_LICHTHI/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                if (user == null)
+                    return Results.Unauthorized();
+                return ServerApp.JsonOf(Enrolments(store, user).Where(e => e.Class["exam"] != null).Select(e => new
+                {
+                    STRM = (string)e.Class["STRM"],
+                    DESCR_TERM = (string)store.List("terms").First(t => (string)t["STRM"] == (string)e.Class["STRM"])["DESCR"],
+                    CALVIRIX_CRSE_CODE = (string)e.Class["SUBJECT"],
+                    COURSE_TITLE_LONG = (string)e.Class["DESCR"],
+                    EXAM_DT = (string)e.Class["exam"]["EXAM_DT"],
+                    CALVIRIX_START_TIME = (string)e.Class["exam"]["START_TIME"],
+                    CONTACT_MINUTES = (int)e.Class["exam"]["CONTACT_MINUTES"],
+                    CLASS_SECTION = (string)e.Class["CLASS_SECTION"],
+                    DESCR_ROOM = (string)e.Class["exam"]["ROOM"]
+                }));
+            });
         }
 
         /// <summary>A class of the current term that meets in the building at this time.</summary>

@@ -75,5 +75,17 @@ namespace CALVIRIX.Tests
             Assert.EndsWith("Attendance was not recorded.", phone.Run("tap Submit attendance"));
             Assert.Empty(phone.Store.List("checkIns"));
         }
+
+        [Fact]
+        public void ExamScheduleGroupsTheExamsByTermThenCourse()
+        {
+            using var phone = Student("Exam schedule");
+            Assert.Contains("[Học kỳ 1 năm học 2025-2026]\n[Học kỳ 2 năm học 2024-2025]\n[Học kỳ 1 năm học 2024-2025]", phone.Screen);
+            var term = phone.Run("tap Học kỳ 1 năm học 2024-2025");
+            Assert.Contains("[- CS101 - Introduction to Programming ]\n[- MA101 - Calculus 1 ]", term);
+
+            var exam = phone.Run("tap MA101");
+            Assert.Contains("Exam date\n08/01/2025\nStart time\n13:00\nDuration (min)\n120\nClass\n02\nRoom\nB2.105", exam);
+        }
     }
 }

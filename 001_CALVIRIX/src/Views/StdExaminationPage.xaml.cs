@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CALVIRIX.Views
 {
-    [XamlFilePath("Views\\StdExaminationPage.xaml")]
     public partial class StdExaminationPage : ContentPage
     {
         public StdExaminationPage()
