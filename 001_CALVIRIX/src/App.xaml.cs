@@ -80,7 +80,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();

@@ -213,6 +213,11 @@ namespace CALVIRIX.Host
                     if (indicator.IsRunning)
                         Add(new ScreenItem { Kind = "busy", Element = indicator, Text = "working..." });
                     return true;
+                case Microcharts.Forms.ChartView chart:
+                    if (chart.Chart != null)
+                        Add(new ScreenItem { Kind = "chart", Element = chart, Text = $"{chart.Chart.GetType().Name} " +
+                            string.Join(" | ", chart.Chart.Entries.Select(e => $"{e.Label} {e.ValueLabel} {e.Color}")) });
+                    return true;
                 case ListView list:
                     WalkListView(list);
                     return true;

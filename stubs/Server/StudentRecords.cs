@@ -1,6 +1,7 @@
 // Stand-in for the college's web services: a student's records. Terms, classes and absences,
 // the Wi-Fi check-in to a class in session, exams, grades, tuition, online class rooms and
 // photocopy use, all from the student's enrolments in data.json.
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace CALVIRIX.Server
@@ -124,6 +125,31 @@ namespace CALVIRIX.Server
                 return ServerApp.JsonOf("Điểm danh thành công.");
             });
 
+            // user$$$$$$0000$$$$$$code: the student's grades, terms in order, each row with its term's
+            // grade point average weighted by the classes' units (0 while the term has no grade).
+            api.MapGet("WS_GRD/{key}", (string key) =>
+            {
+                var parts = key.Split(Separator);
+                var user = parts.Length == 3 ? store.Session(parts[0] + Separator + parts[2]) : null;
+                if (user == null)
+                    return Results.Unauthorized();
+                return ServerApp.JsonOf(Enrolments(store, user).GroupBy(e => (string)e.Class["STRM"]).OrderBy(t => t.Key).SelectMany(term =>
+                {
+                    var graded = term.Where(e => GradePoint((string)e.Enrolment["grade"]) != null).ToList();
+                    var units = graded.Sum(e => (int)e.Class["units"]);
+                    var average = units == 0 ? 0 : Math.Round(graded.Sum(e => GradePoint((string)e.Enrolment["grade"]).Value * (int)e.Class["units"]) / units, 2);
+                    return term.Select(e => new
+                    {
+                        STRM = term.Key,
+                        AVG = average,
+                        Subject = (string)e.Class["SUBJECT"],
+                        Descr = (string)e.Class["DESCR"],
+                        Descr1 = (string)e.Enrolment["scores"],
+                        Grade = (string)e.Enrolment["grade"]
+                    });
+                }));
+            });
+
             // The exams of the student's classes.
             api.MapGet("WS_LICHTHI/{key}", (string key) =>
             {
@@ -144,6 +170,13 @@ namespace CALVIRIX.Server
                 }));
             });
         }
+
+        /// <summary>
+        /// The grade point (0-4) of a final grade on the 0-10 scale; null while there is none.
+        /// </summary>
+        private static double? GradePoint(string grade) =>
+            !double.TryParse(grade, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? null
+            : value >= 8.5 ? 4 : value >= 7 ? 3 : value >= 5.5 ? 2 : value >= 4 ? 1 : 0;
 
         /// <summary>A class of the current term that meets in the building at this time.</summary>
         private static bool InSession(Store store, JsonObject cls, string building, DateTime now)

@@ -87,5 +87,18 @@ namespace CALVIRIX.Tests
             var exam = phone.Run("tap MA101");
             Assert.Contains("Exam date\n08/01/2025\nStart time\n13:00\nDuration (min)\n120\nClass\n02\nRoom\nB2.105", exam);
         }
+
+        [Fact]
+        public void GradesChartTheTermAveragesAndBandsAndDetailEachTerm()
+        {
+            using var phone = Student("Grades");
+            Assert.Contains("chart: LineChart 2410 2.86 #ff3fa45b | 2420 1.8 #ffdc0d0e", phone.Screen);
+            Assert.Contains("chart: DonutChart Grade A 1 subjects #ff3fa45b | Grade B 2 subjects #ff74abe2 | Grade C 0 subjects #fff29b1d | Other grades 1 subjects #ffdc0d0e", phone.Screen);
+            Assert.Contains("[Term: 2510]", phone.Screen);
+
+            var term = phone.Run("tap Term: 2420");
+            Assert.Contains("chart: BarChart CS102 7.4 #ff74abe2 | EN101 3.5 #ffdc0d0e", term);
+            Assert.Contains("EN101 - English for IT\nGrade details\n3; 4\nFinal grade\n3.5", term);
+        }
     }
 }
