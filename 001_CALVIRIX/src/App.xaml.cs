@@ -81,7 +81,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
             containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();

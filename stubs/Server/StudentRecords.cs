@@ -150,6 +150,31 @@ namespace CALVIRIX.Server
                 }));
             });
 
+            api.MapGet("WS_TUIV3/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                return user == null ? Results.Unauthorized() : ServerApp.JsonOf(Tuition(store, user).Select(t => new
+                {
+                    Emplid = (string)user["empId"],
+                    Strm = t.Strm,
+                    SoTienPhaiDong = Amount(t.Charged),
+                    SoTienDaDong = Amount(t.Paid),
+                    KetChuyenHoanTra = Amount(t.Carried),
+                    SoTienConLai = Amount(t.Left),
+                    GhiChu = t.Note ?? ""
+                }));
+            });
+
+            // The tuition notice, with what is left to pay, to a student who has something left.
+            api.MapGet("WS_POPUP_TUITION/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                if (user == null)
+                    return Results.Unauthorized();
+                var left = Tuition(store, user).Sum(t => t.Left);
+                return ServerApp.JsonOf(new { Text = left == 0 ? "" : store.Setting("tuitionNotice").Replace("#AMT", Amount(left)) });
+            });
+
             // The exams of the student's classes.
             api.MapGet("WS_LICHTHI/{key}", (string key) =>
             {
@@ -170,6 +195,18 @@ namespace CALVIRIX.Server
                 }));
             });
         }
+
+        /// <summary>The student's tuition per term, newest first: charged, paid, the excess carried over
+        /// and what is left to pay.</summary>
+        private static IEnumerable<(string Strm, long Charged, long Paid, long Carried, long Left, string Note)> Tuition(Store store, JsonObject user) =>
+            from t in store.List("tuition").OfType<JsonObject>()
+            where (string)t["userName"] == (string)user["userName"]
+            orderby (string)t["STRM"] descending
+            let charged = (long)t["charged"]
+            let paid = (long)t["paid"]
+            select ((string)t["STRM"], charged, paid, Math.Max(0, paid - charged), Math.Max(0, charged - paid), (string)t["note"]);
+
+        private static string Amount(long amount) => amount.ToString("#,##0", CultureInfo.InvariantCulture);
 
         /// <summary>
         /// The grade point (0-4) of a final grade on the 0-10 scale; null while there is none.

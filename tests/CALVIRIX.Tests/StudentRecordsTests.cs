@@ -100,5 +100,19 @@ namespace CALVIRIX.Tests
             Assert.Contains("chart: BarChart CS102 7.4 #ff74abe2 | EN101 3.5 #ffdc0d0e", term);
             Assert.Contains("EN101 - English for IT\nGrade details\n3; 4\nFinal grade\n3.5", term);
         }
+
+        [Fact]
+        public void TuitionListsEachTermNoticesWhatIsLeftAndShowsARowsNote()
+        {
+            using var phone = Student("Tuition information");
+            Assert.Contains("- 2510 · 10,500,000 · 4,000,000 · 0 · 6,500,000\n- 2420 · 8,000,000 · 8,000,000 · 0 · 0\n- 2410 · 9,500,000 · 10,000,000 · 500,000 · 0", phone.Screen);
+            Assert.Equal("alert: Notification Tuition: Học phí còn phải đóng: 6,500,000 đ. Hạn đóng học phí: 15/10. [Close]", phone.Driver.Alert);
+            phone.Run("accept");
+
+            phone.Run("tap 2420");
+            Assert.Null(phone.Driver.Alert);
+            phone.Run("tap 2410");
+            Assert.Equal("alert: Thông báo: Số tiền thừa 500,000 đ đã được kết chuyển sang học kỳ sau. [Close]", phone.Driver.Alert);
+        }
     }
 }
