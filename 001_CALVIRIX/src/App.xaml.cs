@@ -78,7 +78,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
             containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
             containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();

@@ -2,6 +2,8 @@
 // the Wi-Fi check-in to a class in session, exams, grades, tuition, online class rooms and
 // photocopy use, all from the student's enrolments in data.json.
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace CALVIRIX.Server
@@ -173,6 +175,44 @@ namespace CALVIRIX.Server
                     return Results.Unauthorized();
                 var left = Tuition(store, user).Sum(t => t.Left);
                 return ServerApp.JsonOf(new { Text = left == 0 ? "" : store.Setting("tuitionNotice").Replace("#AMT", Amount(left)) });
+            });
+
+            // The student's subjects that have an online room; null when there are none.
+            api.MapGet("WS_CLASSLISTBBB/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                if (user == null)
+                    return Results.Unauthorized();
+                var rooms = Enrolments(store, user).Where(e => e.Class["online"] != null).Select(e => new
+                {
+                    CALVIRIX_TERM = (string)e.Class["STRM"],
+                    CALVIRIX_SUBJECT = (string)e.Class["SUBJECT"] + " - " + (string)e.Class["DESCR"],
+                    CALVIRIX_BBB_STATUS = (bool)e.Class["online"]["open"] ? "true" : "false",
+                    CALVIRIX_SERVERNAME = (string)e.Class["online"]["server"],
+                    CALVIRIX_MEETINGID = (string)e.Class["online"]["meetingId"],
+                    CALVIRIX_SECRET = (string)e.Class["online"]["secret"]
+                }).ToList();
+                return ServerApp.JsonOf(rooms.Count == 0 ? null : rooms);
+            });
+
+            // user$$$$$$code&Servername=..&MeetingID=..&Fullname=..&Secret=..: the address that joins
+            // an open room of the student's, "<url>$$CALVIRIX$$<meeting id>", else "false".
+            api.MapGet("WS_JOINROOMBBB/{key}", (string key) =>
+            {
+                var parts = key.Split('&');
+                var user = store.Session(parts[0]);
+                if (user == null)
+                    return Results.Unauthorized();
+                var query = parts.Skip(1).Select(p => p.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+                string Query(string name) => query.TryGetValue(name, out var value) ? value : null;
+                var room = Enrolments(store, user).Select(e => e.Class["online"]).FirstOrDefault(r => r != null &&
+                    (string)r["server"] == Query("Servername") && (string)r["meetingId"] == Query("MeetingID") && (string)r["secret"] == Query("Secret"));
+                if (room == null || !(bool)room["open"])
+                    return ServerApp.JsonOf("false");
+                // A room server's join call, signed with the room's secret.
+                var join = $"fullName={Uri.EscapeDataString(Query("Fullname") ?? "")}&meetingID={Uri.EscapeDataString((string)room["meetingId"])}&redirect=true";
+                var checksum = Convert.ToHexStringLower(SHA1.HashData(Encoding.UTF8.GetBytes("join" + join + (string)room["secret"])));
+                return ServerApp.JsonOf($"https://{room["server"]}/bigbluebutton/api/join?{join}&checksum={checksum}$$CALVIRIX$${room["meetingId"]}");
             });
 
             // The exams of the student's classes.

@@ -114,5 +114,21 @@ namespace CALVIRIX.Tests
             phone.Run("tap 2410");
             Assert.Equal("alert: Thông báo: Số tiền thừa 500,000 đ đã được kết chuyển sang học kỳ sau. [Close]", phone.Driver.Alert);
         }
+
+        [Fact]
+        public void OnlineClassesJoinAnOpenRoomAndSayAClosedOneIsNotOpen()
+        {
+            using var phone = Student("Online classes");
+            var subjects = phone.Run("tap Term  2510");
+            Assert.Contains("[CS201 - Databases]\n[CS202 - Computer Networks]", subjects);
+
+            phone.Run("tap CS202");
+            Assert.Contains("The online class is not available yet.", phone.Run("tap Join the online class"));
+
+            phone.Run("tap CS201");
+            var joined = phone.Run("tap Join the online class");
+            Assert.StartsWith("open https://meet.greenvalley.example/bigbluebutton/api/join?fullName=SV1001&meetingID=CS201-2510-01&redirect=true&checksum=", joined);
+            Assert.DoesNotContain("not available", joined);
+        }
     }
 }

@@ -179,6 +179,29 @@ namespace CALVIRIX.Views
             }
             return accordion;
         }
+        /// <summary>
+        /// The content of an open subject: the link that joins its room, which carries the room's
+        /// server, meeting id and secret for OnJoinRoomTapped.
+        /// </summary>
+        private View GenerateStudentList(MonHocBBB subject)
+        {
+            var join = new Label()
+            {
+                FontSize = 13,
+                Text = AppResources.OnlineBBB_JoinRoom,
+                TextColor = Color.White,
+                StyleId = subject.CALVIRIX_SERVERNAME + "$$CALVIRIX$$" + subject.CALVIRIX_MEETINGID + "$$CALVIRIX$$" + subject.CALVIRIX_SECRET
+            };
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += OnJoinRoomTapped;
+            join.GestureRecognizers.Add(tap);
+            return new StackLayout()
+            {
+                Padding = new Thickness(5, 0.5, 0.5, 1),
+                BackgroundColor = Color.FromHex("#3399FF"),
+                Children = { join }
+            };
+        }
         private async void OnJoinRoomTapped(object s, EventArgs e)
         {
             try
