@@ -75,7 +75,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();

@@ -92,7 +92,7 @@ namespace CALVIRIX.Server
                     {
                         STRM = (string)c["STRM"],
                         CLASS_NBR = (string)c["CLASS_NBR"],
-                        MEETING_DT = now.ToString("dd/MM/yyyy"),
+                        MEETING_DT = now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
                         MEETING_TIME_START = (string)c["MEETING_TIME_START"],
                         MEETING_TIME_END = (string)c["MEETING_TIME_END"]
                     }));
@@ -114,14 +114,14 @@ namespace CALVIRIX.Server
                 lock (store)
                 {
                     var checkIns = store.List("checkIns");
-                    var today = now.ToString("yyyy-MM-dd");
+                    var today = now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     if (checkIns.OfType<JsonObject>().Any(c =>
                             (string)c["userName"] == (string)user["userName"] && (string)c["CLASS_NBR"] == parts[3] && (string)c["date"] == today))
                         return ServerApp.JsonOf("Bạn đã điểm danh lớp này hôm nay.");
                     checkIns.Add(new JsonObject
                     {
                         ["userName"] = (string)user["userName"], ["STRM"] = parts[2], ["CLASS_NBR"] = parts[3],
-                        ["date"] = today, ["time"] = now.ToString("HH:mm"), ["wifi"] = parts[4], ["ip"] = parts[5], ["BLDG_CD"] = parts[6]
+                        ["date"] = today, ["time"] = now.ToString("HH:mm", CultureInfo.InvariantCulture), ["wifi"] = parts[4], ["ip"] = parts[5], ["BLDG_CD"] = parts[6]
                     });
                 }
                 return ServerApp.JsonOf("Điểm danh thành công.");
@@ -215,6 +215,17 @@ namespace CALVIRIX.Server
                 return ServerApp.JsonOf($"https://{room["server"]}/bigbluebutton/api/join?{join}&checksum={checksum}$$CALVIRIX$${room["meetingId"]}");
             });
 
+            // The student's photocopy account, newest first: top-ups and copies as signed amounts.
+            api.MapGet("WS_PHOTOCOPY/{key}", (string key) =>
+            {
+                var user = store.Session(key);
+                return user == null ? Results.Unauthorized() : ServerApp.JsonOf(store.List("photocopies").OfType<JsonObject>()
+                    .Where(p => (string)p["userName"] == (string)user["userName"])
+                    .Select(p => (Date: DateTime.ParseExact((string)p["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture), Amount: (long)p["amount"]))
+                    .OrderByDescending(p => p.Date)
+                    .Select(p => new { DateUsed = p.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), p.Amount }));
+            });
+
             // The exams of the student's classes.
             api.MapGet("WS_LICHTHI/{key}", (string key) =>
             {
@@ -258,7 +269,7 @@ namespace CALVIRIX.Server
         /// <summary>A class of the current term that meets in the building at this time.</summary>
         private static bool InSession(Store store, JsonObject cls, string building, DateTime now)
         {
-            var time = now.ToString("HH:mm");
+            var time = now.ToString("HH:mm", CultureInfo.InvariantCulture);
             return (string)cls["STRM"] == store.Setting("currentTerm") && (string)cls["BLDG_CD"] == building &&
                 string.CompareOrdinal((string)cls["MEETING_TIME_START"], time) <= 0 &&
                 string.CompareOrdinal(time, (string)cls["MEETING_TIME_END"]) <= 0;

@@ -130,5 +130,12 @@ namespace CALVIRIX.Tests
             Assert.StartsWith("open https://meet.greenvalley.example/bigbluebutton/api/join?fullName=SV1001&meetingID=CS201-2510-01&redirect=true&checksum=", joined);
             Assert.DoesNotContain("not available", joined);
         }
+
+        [Fact]
+        public void PhotocopiesListTheAccountNewestFirstUnderItsBalance()
+        {
+            using var phone = Student("Copies");
+            Assert.Contains("Copies\nBalance: 83,500\n- 24/09/2025 · -4,000\n- 10/09/2025 · -12,500\n- 03/09/2025 · +100,000", phone.Screen);
+        }
     }
 }

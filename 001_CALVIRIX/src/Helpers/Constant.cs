@@ -83,6 +83,7 @@ namespace CALVIRIX.Helpers
             public static string WS_NOTIFICATION_LIST => Url();
             public static string WS_PERSONALDATA => Url();
             public static string WS_PERSONALDATA_CHAMCONG => Url();
+            public static string WS_PHOTOCOPY => Url();
             public static string WS_POPUP_NV => Url();
             public static string WS_POPUP_TUITION => Url();
             public static string WS_ROLE => Url();

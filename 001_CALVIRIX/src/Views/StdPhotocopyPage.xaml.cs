@@ -2,7 +2,6 @@ using CALVIRIX.Helpers;
 using Microcharts;
 using SkiaSharp;
 using Xamarin.Forms;
-using Entry = Microcharts.Entry;
 
 namespace CALVIRIX.Views
 {
