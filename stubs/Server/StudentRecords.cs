@@ -1,6 +1,6 @@
 // Stand-in for the college's web services: a student's records. Terms, classes and absences,
 // the Wi-Fi check-in to a class in session, exams, grades, tuition, online class rooms and
-// photocopy use, all from the student's enrolments in data.json.
+// photocopy use, from the terms, classes, enrolments, tuition and photocopies of data.json.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
@@ -152,6 +152,7 @@ namespace CALVIRIX.Server
                 }));
             });
 
+            // The student's tuition per term, amounts as shown; a row's note may hold #AMT.
             api.MapGet("WS_TUIV3/{key}", (string key) =>
             {
                 var user = store.Session(key);
