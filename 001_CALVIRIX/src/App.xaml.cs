@@ -66,17 +66,17 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<MenuPage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
-            // containerRegistry.RegisterForNavigation<ContactUsPage>();
+            containerRegistry.RegisterForNavigation<ContactUsPage>();
             // containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
+            containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
@@ -85,24 +85,24 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
@@ -111,17 +111,17 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_DSSVPage, StdHB_DSSVPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_DoanTNPage, StdHB_DoanTNPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CLBPage, StdHB_CLBPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_QTHDPage, StdHB_QTHDPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_NhaTroPage, StdHB_NhaTroPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CSVCPage, StdHB_CSVCPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_VanBanPage, StdHB_VanBanPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdHB_CLBDetailPage, StdHB_CLBDetailPageViewModel>();
 
 
             //NS1
@@ -129,10 +129,10 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
-            // containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerSubmitPage, EmpTimerSubmitPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerHistoryPage, EmpTimerHistoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
 
             //Cong viec ho tro
             // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
@@ -150,14 +150,14 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
             // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
-            // containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPMyRequestPage, SPMyRequestPageViewModel>();
+            containerRegistry.RegisterForNavigation<SPDetailPage, SPDetailPageViewModel>();
         }
 
         protected override void OnInitialized()

@@ -104,12 +104,14 @@ namespace CALVIRIX.Host
             target.Tap();
         });
 
-        /// <summary>"field text": the field by number, placeholder or the label before it.</summary>
+        /// <summary>"field text": the field by number, placeholder or the label before it; a stepper takes a number.</summary>
         public string Type(string fieldAndText) => Act(screen =>
         {
-            var (field, text) = Split(screen, fieldAndText, "entry", "editor");
+            var (field, text) = Split(screen, fieldAndText, "entry", "editor", "stepper");
             if (field.Element is Entry entry)
                 entry.Text = text;
+            else if (field.Element is Stepper stepper)
+                stepper.Value = double.Parse(text, CultureInfo.InvariantCulture);
             else
                 ((Editor)field.Element).Text = text;
         });
@@ -135,11 +137,17 @@ namespace CALVIRIX.Host
             }
         });
 
-        /// <summary>"picker yyyy-MM-dd".</summary>
+        /// <summary>"picker yyyy-MM-dd": sets a date picker, or taps that day on a calendar.</summary>
         public string Date(string pickerAndDate) => Act(screen =>
         {
-            var (field, text) = Split(screen, pickerAndDate, "date");
-            ((DatePicker)field.Element).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            var (field, text) = Split(screen, pickerAndDate, "date", "calendar");
+            var date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            switch (field.Element)
+            {
+                case DatePicker picker: picker.Date = date; break;
+                case XamForms.Controls.Calendar calendar: calendar.TapDate(date); break;
+                case Xamarin.Plugin.Calendar.Controls.Calendar calendar: calendar.TapDate(date); break;
+            }
         });
 
         public string Menu() => Act(screen =>
@@ -202,8 +210,12 @@ namespace CALVIRIX.Host
                         throw new HostException("answer one of the choices");
                     sheet.SetResult(choice);
                 }
-                _alert = null;
-                Alert = null;
+                // The answer may have run the app on to its next alert, which stays open.
+                if (_alert == alert)
+                {
+                    _alert = null;
+                    Alert = null;
+                }
                 return 0;
             });
             return Settle();

@@ -114,7 +114,7 @@ namespace CALVIRIX.Host
                 case "item":
                     return "- " + string.Join(" · ", item.Parts.Select(Line).Where(l => l.Length > 0));
                 case "button":
-                    return $"[{item.Text}]";
+                    return $"[{item.Text}]" + (((VisualElement)item.Element).IsEnabled ? "" : " (off)");
                 case "label":
                     return tap + item.Text;
                 default:
@@ -189,13 +189,18 @@ namespace CALVIRIX.Host
                     AddField("switch", toggle, Name(null), toggle.IsToggled ? "on" : "off");
                     return true;
                 case CheckBox box:
-                    AddField("checkbox", box, Name(null), box.IsChecked ? "checked" : "not checked");
+                    // A check box's caption is the label right after it, when there is one.
+                    var caption = (box.Parent as Layout<View>)?.Children.SkipWhile(v => v != box).Skip(1).FirstOrDefault() as Label;
+                    AddField("checkbox", box, caption?.Text ?? Name(null), box.IsChecked ? "checked" : "not checked");
                     return true;
                 case RadioButton radio:
                     AddField("radio", radio, radio.Content?.ToString() ?? Name(null), radio.IsChecked ? "selected" : "not selected");
                     return true;
                 case Picker picker:
-                    AddField("picker", picker, Name(picker.Title), $"{picker.SelectedItem ?? (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}  {{{string.Join(" | ", picker.Items)}}}");
+                    AddField("picker", picker, Name(picker.Title), $"{(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : picker.SelectedItem ?? "")}  {{{string.Join(" | ", picker.Items)}}}");
+                    return true;
+                case Stepper stepper:
+                    AddField("stepper", stepper, Name(null), stepper.Value.ToString(CultureInfo.InvariantCulture));
                     return true;
                 case DatePicker date:
                     AddField("date", date, Name(null), date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
@@ -208,6 +213,9 @@ namespace CALVIRIX.Host
                     return true;
                 case WebView web:
                     Add(new ScreenItem { Kind = "web", Element = web, Text = (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html });
+                    return true;
+                case Lottie.Forms.AnimationView animation:
+                    Add(new ScreenItem { Kind = "animation", Element = animation, Text = animation.Animation });
                     return true;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -224,9 +232,24 @@ namespace CALVIRIX.Host
                 case ItemsView items:
                     WalkItemsView(items);
                     return true;
+                case XamForms.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d.Date:yyyy-MM-dd} {d.BackgroundColor.ToHex()}")));
+                    return false;
+                case Xamarin.Plugin.Calendar.Controls.Calendar calendar:
+                    AddField("calendar", calendar, Name(null), Calendar(calendar.SelectedDate,
+                        calendar.MarkedDates.Select(d => $"{d:yyyy-MM-dd}")));
+                    return false;
             }
             return false;
         }
+
+        /// <summary>
+        /// A calendar's selected date and the marked dates of the month it shows; its title or
+        /// header and the day's events follow as its own views.
+        /// </summary>
+        private static string Calendar(DateTime? selected, IEnumerable<string> marked) =>
+            $"selected {selected:yyyy-MM-dd}, marked {(marked.Any() ? string.Join(", ", marked) : "none")}";
 
         private string Name(string placeholder) => !string.IsNullOrEmpty(placeholder) ? placeholder : _lastLabel;
 

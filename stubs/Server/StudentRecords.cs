@@ -18,7 +18,7 @@ namespace CALVIRIX.Server
             api.MapGet("WS_STRM/{key}", (string key) =>
                 store.Session(key) == null
                     ? Results.Unauthorized()
-                    : ServerApp.JsonOf(store.List("terms").Select(t => (string)t["STRM"])));
+                    : ServerApp.JsonOf(store.List("terms").Select(t => (string)t["code"]).OrderByDescending(t => t)));
 
             // user$$$$$$term$$$$$$code: the student's classes of the term with their absences.
             api.MapGet("WS_ATTENDANCE/{key}", (string key) =>
@@ -58,25 +58,14 @@ namespace CALVIRIX.Server
                 return user == null ? Results.Unauthorized() : ServerApp.JsonOf((string)user["empId"] + Separator + (string)user["name"]);
             });
 
-            // user$$$$$$code$$$$$$localIP, when the phone found no address of its own.
-            api.MapGet("WS_LOGIPFAIL/{key}", (string key) =>
-            {
-                if (store.Session(key) == null)
-                    return Results.Unauthorized();
-                lock (store)
-                    store.List("logs").Add(new JsonObject { ["ipFailure"] = key.Split(Separator).Last() });
-                return Results.Ok();
-            });
-
-            // user$$$$$$code$$$$$$publicIP$$$$$$localIP: the building whose network the phone is on,
-            // "" off campus.
+            // user$$$$$$code$$$$$$publicIP$$$$$$localIP: the building whose network the phone is on
+            // (the college's networks that time keeping uses), "" off campus.
             api.MapGet("WS_CHECKIP/{key}", (string key) =>
             {
                 var parts = key.Split(Separator);
-                if (store.Session(key) == null || parts.Length != 4)
-                    return Results.Unauthorized();
-                var network = store.List("campusNetworks").OfType<JsonObject>().FirstOrDefault(n => (string)n["publicIP"] == parts[2]);
-                return ServerApp.JsonOf(network == null ? "" : (string)network["BLDG_CD"]);
+                return store.Session(key) == null || parts.Length != 4
+                    ? Results.Unauthorized()
+                    : ServerApp.JsonOf(TimeKeeping.Building(store, parts[2], parts[3]));
             });
 
             // user$$$$$$code$$$$$$building: the classes of the current term in session there now.
@@ -236,7 +225,7 @@ namespace CALVIRIX.Server
                 return ServerApp.JsonOf(Enrolments(store, user).Where(e => e.Class["exam"] != null).Select(e => new
                 {
                     STRM = (string)e.Class["STRM"],
-                    DESCR_TERM = (string)store.List("terms").First(t => (string)t["STRM"] == (string)e.Class["STRM"])["DESCR"],
+                    DESCR_TERM = (string)store.List("terms").First(t => (string)t["code"] == (string)e.Class["STRM"])["description"],
                     CALVIRIX_CRSE_CODE = (string)e.Class["SUBJECT"],
                     COURSE_TITLE_LONG = (string)e.Class["DESCR"],
                     EXAM_DT = (string)e.Class["exam"]["EXAM_DT"],
