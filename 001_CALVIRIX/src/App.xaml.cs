@@ -67,14 +67,14 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<LogoutPage>();
             containerRegistry.RegisterForNavigation<ContactUsPage>();
-            // containerRegistry.RegisterForNavigation<MasterPage>();
+            containerRegistry.RegisterForNavigation<MasterPage>();
             containerRegistry.RegisterForNavigation<StdMainPage>();
             containerRegistry.RegisterForNavigation<EmpMainPage, EmpMainPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpTimeKeepingPage, EmpTimeKeepingPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
             containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
@@ -89,23 +89,23 @@ namespace CALVIRIX
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
-            // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
+            containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
+            containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
@@ -125,7 +125,7 @@ namespace CALVIRIX
 
 
             //NS1
-            // containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
+            containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
@@ -141,7 +141,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
-            // containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
+            containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
             // containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
 
             //Food Manage
@@ -152,7 +152,7 @@ namespace CALVIRIX
 
             containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 
-            // containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQRGiftPage, ScanQRGiftPageViewModel>();
 
             //NPH
             containerRegistry.RegisterForNavigation<SPRequestPage, SPRequestPageViewModel>();

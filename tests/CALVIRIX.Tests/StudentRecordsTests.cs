@@ -112,8 +112,8 @@ namespace CALVIRIX.Tests
         public void TuitionListsEachTermNoticesWhatIsLeftAndShowsARowsNote()
         {
             using var phone = Student("Tuition information");
-            Assert.Contains("- 2610 · 10,500,000 · 4,000,000 · 0 · 6,500,000\n- 2520 · 8,000,000 · 8,000,000 · 0 · 0\n- 2510 · 9,500,000 · 10,000,000 · 500,000 · 0", phone.Screen);
-            Assert.Equal("alert: Notification Tuition: Học phí còn phải đóng: 6,500,000 đ. Hạn đóng học phí: 15/10/2026. [Close]", phone.Driver.Alert);
+            Assert.Contains("- 2610 · 10,500,000 · 10,500,000 · 0 · 0\n- 2520 · 8,000,000 · 6,000,000 · 0 · 2,000,000\n- 2510 · 9,500,000 · 10,000,000 · 500,000 · 0", phone.Screen);
+            Assert.Equal("alert: Notification Tuition: Học phí còn phải đóng: 2,000,000 đ. Vui lòng đóng trước ngày 31/12/2026. [Close]", phone.Driver.Alert);
             phone.Run("accept");
 
             phone.Run("tap 2520");
