@@ -77,13 +77,13 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
@@ -99,8 +99,8 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
@@ -126,7 +126,7 @@ namespace CALVIRIX
 
             //NS1
             // containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
             // containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
@@ -135,7 +135,7 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
 
             //Cong viec ho tro
-            // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
 
             //Food
             // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();

@@ -30,6 +30,7 @@ namespace CALVIRIX.Server
                 Account.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Feedback.Map(group, store);
             }
             return app;
         }

@@ -76,6 +76,7 @@ namespace CALVIRIX.Helpers
             public static string WS_FACULTYTIMER_HISTORY => Url();
             public static string WS_FACULTYTIMER_TERM => Url();
             public static string WS_FEEDBACK => Url();
+            public static string WS_FEEDBACK_QUESTION => Url();
             public static string WS_GRD => Url();
             public static string WS_JOINROOMBBB => Url();
             public static string WS_LICHTHI => Url();
@@ -87,6 +88,7 @@ namespace CALVIRIX.Helpers
             public static string WS_POPUP_TUITION => Url();
             public static string WS_ROLE => Url();
             public static string WS_SAVECVHT => Url();
+            public static string WS_SAVEFEEDBACK => Url();
             public static string WS_SCHEDULING => Url();
             public static string WS_SCHEDULINGBYTERM => Url();
             public static string WS_SCHEDULING_TERMLIST => Url();

@@ -20,9 +20,9 @@ namespace CALVIRIX.Views
     {
         private AdvisorFB advisorFB;
 
-        private FeedbackQuestion[] questions;
+        protected FeedbackQuestion[] questions;
 
-        private FeedbackQuestion[] comments;
+        protected FeedbackQuestion[] comments;
 
         private Dictionary<string, View[]> questionList;
 
@@ -60,6 +60,22 @@ namespace CALVIRIX.Views
             }
         }
 
+        public StdCVHTDetailPage()
+        {
+            InitializeComponent();
+            questionList = new Dictionary<string, View[]>();
+            commentList = new Dictionary<string, View>();
+            finalAnswers = new Dictionary<string, string>();
+            steps = new Dictionary<string, View>();
+            normalColor = Color.Black;
+            normalColorActive = Color.FromHex("#0067B7");
+            errorColor = Color.Red;
+            errorColorActive = Color.DarkRed;
+            currentProcessing = string.Empty;
+            Oprid = UserName + "$$$$$$" + Code;
+            LoadData();
+        }
+
         public string Oprid
         {
             get
@@ -78,11 +94,14 @@ namespace CALVIRIX.Views
             }
         }
 
-        private async void LoadData()
+        /// <summary>
+        /// Loads the questions into questions and comments, then builds the steps (ProcessUI).
+        /// </summary>
+        protected virtual async void LoadData()
         {
             // Oprid must be set before this runs. When it is null, the URL ends with the bare base
             // path.
-            advisorFB = await LoadQuestion(Path.WS_ADVISOR + Oprid);
+            advisorFB = await LoadQuestion<AdvisorFB>(Path.WS_ADVISOR + Oprid);
             if (advisorFB == null)
             {
                 // A failed or non-success load leaves the page without questions, and the save
@@ -131,7 +150,7 @@ namespace CALVIRIX.Views
             ProcessUI();
         }
 
-        private async Task<AdvisorFB> LoadQuestion(string apiURL)
+        protected async Task<T> LoadQuestion<T>(string apiURL)
         {
             try
             {
@@ -142,16 +161,16 @@ namespace CALVIRIX.Views
                 HttpResponseMessage httpResponseMessage = await httpClient.GetAsync(requestUri);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
-                    return JsonConvert.DeserializeObject<AdvisorFB>(await httpResponseMessage.Content.ReadAsStringAsync());
+                    return JsonConvert.DeserializeObject<T>(await httpResponseMessage.Content.ReadAsStringAsync());
                 }
             }
             catch
             {
             }
-            return null;
+            return default;
         }
 
-        private void ProcessUI()
+        protected void ProcessUI()
         {
             try
             {
@@ -249,6 +268,42 @@ namespace CALVIRIX.Views
             catch
             {
             }
+            return stackLayout;
+        }
+
+        private StackLayout BuildOption(FeedbackQuestion question)
+        {
+            // One switch a level, each after its number; the switches of a question act as one
+            // radio group (answer_Clicked), and tapping a number turns its switch on.
+            StackLayout stackLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical
+            };
+            View[] options = new View[int.Parse(question.CALVIRIX_FB_ANS_LEVEL)];
+            for (int i = 0; i < options.Length; i++)
+            {
+                Label label = new Label
+                {
+                    Text = (i + 1).ToString(),
+                    StyleId = question.CALVIRIX_Q_ID + "#" + i,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
+                tapGestureRecognizer.Tapped += answerLabel_Tapped;
+                label.GestureRecognizers.Add(tapGestureRecognizer);
+                Switch option = new Switch
+                {
+                    StyleId = question.CALVIRIX_Q_ID + "#" + i
+                };
+                option.Toggled += answer_Clicked;
+                options[i] = option;
+                stackLayout.Children.Add(new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Children = { label, option }
+                });
+            }
+            questionList.Add(question.CALVIRIX_Q_ID, options);
             return stackLayout;
         }
 
@@ -391,13 +446,6 @@ namespace CALVIRIX.Views
                     btnSave.IsEnabled = true;
                     return;
                 }
-                TraLoiFeedbackCVHT traLoiFeedbackCVHT = new TraLoiFeedbackCVHT();
-                traLoiFeedbackCVHT.OPRID = UserName;
-                traLoiFeedbackCVHT.CODE = Code;
-                traLoiFeedbackCVHT.CALVIRIX_HOANTAT = "Y";
-                traLoiFeedbackCVHT.ADVISOR_ID = advisorFB.ADVISOR_ID;
-                traLoiFeedbackCVHT.PERIOD_ID = advisorFB.PERIOD_ID;
-                TraLoiFeedbackCVHT traLoiFeedbackCVHT2 = traLoiFeedbackCVHT;
                 List<ChiTietTraloiCVHT> list2 = new List<ChiTietTraloiCVHT>();
                 List<ChiTietTraloiCVHT> list3 = new List<ChiTietTraloiCVHT>();
                 foreach (string item2 in finalAnswers.Keys.ToList())
@@ -414,15 +462,13 @@ namespace CALVIRIX.Views
                         list3.Add(chiTietTraloiCVHT);
                     }
                 }
-                traLoiFeedbackCVHT2.lsChiTiet = list2;
-                traLoiFeedbackCVHT2.lsChiTietOpen = list3;
                 try
                 {
-                    // The method is async void and is not awaited. This catch only sees exceptions
+                    // The post is async void and is not awaited. This catch only sees exceptions
                     // thrown before its first await, and network failures never reach it. The
                     // "sending" text set below can therefore be overwritten later by the result
-                    // text that SaveFeedbackCVHT sets.
-                    SaveFeedbackCVHT(traLoiFeedbackCVHT2);
+                    // text that SaveFeedback sets.
+                    Send(list2, list3);
                     btnSave.IsEnabled = false;
                     btnSave.BackgroundColor = Color.LightGray;
                     lblResult.Text = AppResources.Feedback_Sending;
@@ -440,7 +486,24 @@ namespace CALVIRIX.Views
             }
         }
 
-        public async void SaveFeedbackCVHT(TraLoiFeedbackCVHT ObjTraLoiFeedback)
+        /// <summary>
+        /// Sends the choice answers and the comments, as the advisor survey's answers.
+        /// </summary>
+        protected virtual void Send(List<ChiTietTraloiCVHT> list2, List<ChiTietTraloiCVHT> list3)
+        {
+            TraLoiFeedbackCVHT traLoiFeedbackCVHT = new TraLoiFeedbackCVHT();
+            traLoiFeedbackCVHT.OPRID = UserName;
+            traLoiFeedbackCVHT.CODE = Code;
+            traLoiFeedbackCVHT.CALVIRIX_HOANTAT = "Y";
+            traLoiFeedbackCVHT.ADVISOR_ID = advisorFB.ADVISOR_ID;
+            traLoiFeedbackCVHT.PERIOD_ID = advisorFB.PERIOD_ID;
+            TraLoiFeedbackCVHT traLoiFeedbackCVHT2 = traLoiFeedbackCVHT;
+            traLoiFeedbackCVHT2.lsChiTiet = list2;
+            traLoiFeedbackCVHT2.lsChiTietOpen = list3;
+            SaveFeedback(traLoiFeedbackCVHT2, Path.WS_SAVECVHT);
+        }
+
+        protected async void SaveFeedback(object ObjTraLoiFeedback, string uri)
         {
             try
             {
@@ -452,7 +515,6 @@ namespace CALVIRIX.Views
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 StringContent content2 = new StringContent(content, Encoding.UTF8, "application/json");
-                string uri = Path.WS_SAVECVHT;
                 HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(uri, content2);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {

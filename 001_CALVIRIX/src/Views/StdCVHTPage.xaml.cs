@@ -53,6 +53,7 @@ namespace CALVIRIX.Views
 
         private async void LoadTinhTrangKhaoSat()
         {
+            Oprid = UserName + "$$$$$$" + Code;
             // Runs once the status request finishes; ProcessUI touches the labels, so it needs the
             // continuation to resume on the UI thread, which the awaited call from a page normally
             // gives.
@@ -106,8 +107,8 @@ namespace CALVIRIX.Views
 
         private async void LoadLoiChao()
         {
-            // Oprid is rebuilt here from the stored user name and code joined by "$$$$$$". The
-            // status request in LoadTinhTrangKhaoSat uses whatever Oprid held before this point.
+            // Oprid is rebuilt here from the stored user name and code joined by "$$$$$$", as the
+            // status request in LoadTinhTrangKhaoSat builds it.
             Oprid = UserName + "$$$$$$" + Code;
             questions = await LoadQuestion(Constant.Path.WS_ADVISOR_LOICHAO + Oprid);
             if (questions != null)
@@ -182,6 +183,11 @@ namespace CALVIRIX.Views
         private void ContentPage_Appearing(object sender, EventArgs e)
         {
             btnStart.BackgroundColor = Color.FromHex("#0067B7");
+            // Each appearance, a return from the questionnaire included, asks for the survey status
+            // again; the start button waits for it, enabled again.
+            btnStart.IsVisible = false;
+            btnStart.IsEnabled = true;
+            LoadTinhTrangKhaoSat();
         }
 
         async void btnStart_Clicked(object sender, EventArgs e)
