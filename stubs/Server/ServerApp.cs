@@ -28,9 +28,14 @@ namespace CALVIRIX.Server
             {
                 var group = app.MapGroup(api);
                 Account.Map(group, store);
+                Absence.Map(group, store);
+                Support.Map(group, store);
+                HomeExtras.Map(group, store);
+                TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
                 Feedback.Map(group, store);
+                StudentRequests.Map(group, store);
             }
             return app;
         }

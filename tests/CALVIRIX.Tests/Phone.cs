@@ -41,12 +41,12 @@ namespace CALVIRIX.Tests
         /// <summary>What the last command left on screen.</summary>
         public string Screen { get; private set; }
 
-        /// <summary>Starts the app again, as after the phone closed it.</summary>
-        public string Start()
+        /// <summary>Starts the app again, as after the phone closed it, or as from a notification.</summary>
+        public string Start(string notification = null)
         {
             Driver?.Dispose();
             Driver = new Driver();
-            return Screen = Driver.Start();
+            return Screen = Driver.Start(false, notification);
         }
 
         public string Run(string line) => Screen = Driver.Run(line);
@@ -64,6 +64,8 @@ namespace CALVIRIX.Tests
             Driver.Dispose();
             Assert.Empty(Driver.Crashes);
             _server.StopAsync().GetAwaiter().GetResult();
+            // Disposing frees the server's file watchers, of which a user may hold only a few.
+            _server.DisposeAsync().AsTask().GetAwaiter().GetResult();
             Directory.Delete(_data, true);
         }
     }
