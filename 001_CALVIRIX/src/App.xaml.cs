@@ -74,7 +74,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<EmpTimeKeepingHistoryPage, EmpTimeKeepingHistoryPageViewModel>();
             containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
             containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
@@ -89,21 +89,21 @@ namespace CALVIRIX
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpMySchedulePage, EmpMySchedulePageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpFeedbackRptPage, EmpFeedbackRptPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpTuitionPage, EmpTuitionPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAbsReqPage, EmpAbsReqPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpStdStatPage, EmpStdStatPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             // containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
             containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
-            // containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
+            containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaPage, MediaPageViewModel>();
             // containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
             // containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();

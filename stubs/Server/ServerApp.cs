@@ -35,7 +35,9 @@ namespace CALVIRIX.Server
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
                 Feedback.Map(group, store);
+                Planner.Map(group, store);
                 StudentRequests.Map(group, store);
+                Faculty.Map(group, store);
             }
             return app;
         }

@@ -6,6 +6,9 @@ namespace CALVIRIX.Tests
 {
     public class FeedbackTests
     {
+        private static JsonObject[] AnswersOfSV1001(Phone phone) =>
+            phone.Store.List("feedbackAnswers").OfType<JsonObject>().Where(a => (string)a["student"] == "SV1001").ToArray();
+
         private static Phone Student()
         {
             var phone = new Phone();
@@ -38,8 +41,8 @@ namespace CALVIRIX.Tests
             var list = phone.Run("tap Submit");
             Assert.Contains("- Subject: · Programming 1 · Lecturer: · Tran Thi Binh", list);
             Assert.DoesNotContain("English 3", list);
-            var answers = phone.Store.List("feedbackAnswers").OfType<JsonObject>().ToList();
-            Assert.All(answers, a => Assert.Equal("EN2603/NV3001/SV1001", $"{a["class"]}/{a["lecturer"]}/{a["student"]}"));
+            var answers = AnswersOfSV1001(phone);
+            Assert.All(answers, a => Assert.Equal("2610/EN2603/NV3001", $"{a["term"]}/{a["class"]}/{a["lecturer"]}"));
             Assert.Equal(new[] { "Q01=2", "Q02=3", "Q03=5", "Q04=More speaking practice" },
                 answers.Select(a => $"{a["question"]}={a["level"]}"));
         }
@@ -50,7 +53,7 @@ namespace CALVIRIX.Tests
             using var phone = Student();
             AnswerAllButTheSecond(phone);
             Assert.Contains("Please answer these questions:\nQ02", phone.Run("tap Submit"));
-            Assert.Empty(phone.Store.List("feedbackAnswers"));
+            Assert.Empty(AnswersOfSV1001(phone));
         }
 
         [Fact]

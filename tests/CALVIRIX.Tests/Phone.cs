@@ -64,7 +64,7 @@ namespace CALVIRIX.Tests
             Driver.Dispose();
             Assert.Empty(Driver.Crashes);
             _server.StopAsync().GetAwaiter().GetResult();
-            // Disposing frees the server's file watchers, of which a user may hold only a few.
+            // Disposed too, so that its configuration file watchers (inotify instances) are let go.
             _server.DisposeAsync().AsTask().GetAwaiter().GetResult();
             Directory.Delete(_data, true);
         }
