@@ -35,6 +35,7 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Feedback.Map(group, store);
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);
                 Faculty.Map(group, store);
