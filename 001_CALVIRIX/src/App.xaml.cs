@@ -75,16 +75,16 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<NotificationPage, NotificationPageViewModel>();
             containerRegistry.RegisterForNavigation<TimeTablePage, TimeTablePageViewModel>();
             containerRegistry.RegisterForNavigation<StdPlannerPage, StdPlannerPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdPhotocopyPage, StdPhotocopyPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestPage, StdRequestPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSurveyPage, StdSurveyPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdLearningPage, StdLearningPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAbsReportPage, StdAbsReportPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdGradingPage, StdGradingPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdTuitionPage, StdTuitionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAttendancePage, StdAttendancePageViewModel>();
+            containerRegistry.RegisterForNavigation<StdFeedbackPage, StdFeedbackPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdExaminationPage, StdExaminationPageViewModel>();
             containerRegistry.RegisterForNavigation<StdIntershipPage, StdIntershipPageViewModel>();
 
             containerRegistry.RegisterForNavigation<EmpSchedulePage, EmpSchedulePageViewModel>();
@@ -96,11 +96,11 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<EmpClassMngPage, EmpClassMngPageViewModel>();
             containerRegistry.RegisterForNavigation<ScanQrCodePage, ScanQrCodePageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAddAbsReqPage, EmpAddAbsReqPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdAbsReportDetailPage, StdAbsReportDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdPlannerTraverseSubjectPage, StdPlannerTraverseSubjectPageViewModel>();
             containerRegistry.RegisterForNavigation<StdRequestSubmitPage, StdRequestSubmitPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSurveyDetailPage, StdSurveyDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdFeedbackDetailPage, StdFeedbackDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdIntershipRequestPage, StdIntershipRequestPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpAbsApprovedPage, EmpAbsApprovedPageViewModel>();
             containerRegistry.RegisterForNavigation<EmpConfigPage, EmpConfigPageViewModel>();
@@ -126,7 +126,7 @@ namespace CALVIRIX
 
             //NS1
             containerRegistry.RegisterForNavigation<PageLetPage, PageLetPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdCVHTDetailPage, StdCVHTDetailPageViewModel>();
 
             //Cham cong lop hoc
             containerRegistry.RegisterForNavigation<EmpTimerClassPage, EmpTimerClassPageViewModel>();
@@ -135,7 +135,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<EmpTimerHistoryDetailPage, EmpTimerHistoryDetailPageViewModel>();
 
             //Cong viec ho tro
-            // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
 
             //Food
             // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();

@@ -36,9 +36,11 @@ namespace CALVIRIX.Server
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
                 Reflection.Map(group, store);
+                Feedback.Map(group, store);
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);
                 Faculty.Map(group, store);
+                StudentRecords.Map(group, store);
             }
             return app;
         }
