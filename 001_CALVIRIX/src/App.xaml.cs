@@ -108,9 +108,9 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<MediaDetailPage, MediaDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<StdReflectionPage, StdReflectionPageViewModel>();
             containerRegistry.RegisterForNavigation<StdSendReflectionPage, StdSendReflectionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
-            // containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdSendCommentReflectionPage, StdSendCommentReflectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdViewMediaReflectionPage, StdViewMediaReflectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<StdReflectionAnswerPage, StdReflectionAnswerPageViewModel>();
             containerRegistry.RegisterForNavigation<StdHandbookPage, StdHandbookPageViewModel>();
             containerRegistry.RegisterForNavigation<StdHB_ThucTapPage, StdHB_ThucTapPageViewModel>();
             containerRegistry.RegisterForNavigation<StdHB_HoatDongPage, StdHB_HoatDongPageViewModel>();

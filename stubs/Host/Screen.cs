@@ -333,6 +333,19 @@ namespace CALVIRIX.Host
                 case FontImageSource font:
                     var glyph = string.Join(" ", EnumerateRunes(font.Glyph ?? "").Select(r => $"U+{r:X4}"));
                     return font.Color == Color.Default ? $"glyph {glyph}" : $"glyph {glyph} {font.Color.ToHex()}";
+                case StreamImageSource stream:
+                    // The picture's bytes, read as a renderer would; one it cannot read shows nothing.
+                    try
+                    {
+                        using var bytes = new System.IO.MemoryStream();
+                        using (var read = stream.Stream(System.Threading.CancellationToken.None).GetAwaiter().GetResult())
+                            read.CopyTo(bytes);
+                        return $"{source.GetType().Name} {bytes.Length} bytes";
+                    }
+                    catch (Exception)
+                    {
+                        return $"{source.GetType().Name} unreadable";
+                    }
                 case null:
                     return "";
                 default:

@@ -36,6 +36,7 @@ namespace CALVIRIX.Server
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
                 Reflection.Map(group, store);
+                ReflectionFollowUp.Map(group, store);
                 Feedback.Map(group, store);
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);

@@ -178,6 +178,40 @@ namespace CALVIRIX.Views
             return accordionItemView;
         }
 
+        /// <summary>
+        /// An item's content: its category, student and content as the list shows them, the answer editor (registered in
+        /// EditorList) and the picture to attach (registered in MediaAnswerList), both with the
+        /// StyleId REQ_NUMBER; then the answer and view-pictures buttons, whose StyleId is
+        /// "REQ_NUMBER$$$CALVIRIX$$$TITLE$$$CALVIRIX$$$DATE".
+        /// </summary>
+        private View BuildContent(InfoReflection ItemInfoReflection)
+        {
+            var content = StdReflectionPage.TicketContent(ItemInfoReflection);
+
+            string reqNumber = ItemInfoReflection.REQ_NUMBER;
+            var editor = new Editor() { StyleId = reqNumber, Placeholder = AppResources.Reflection_Answer, MaxLength = LenghtResponseContent, AutoSize = EditorAutoSizeOption.TextChanges, HeightRequest = 100 };
+            editor.Completed += ObjEditorReflectionAnswer_Completed;
+            EditorList[reqNumber] = editor;
+            var mediaAnswer = new MediaAnswer()
+            {
+                ImageControl = new Image() { HeightRequest = 200 },
+                AttachButton = new Button() { Text = AppResources.Reflection_SelectImage, StyleId = reqNumber, FontSize = 13 }
+            };
+            mediaAnswer.AttachButton.Clicked += ObjButtonAttachFile_Clicked;
+            MediaAnswerList[reqNumber] = mediaAnswer;
+
+            string key = reqNumber + "$$$CALVIRIX$$$" + ItemInfoReflection.REFLECTION_TITLE + "$$$CALVIRIX$$$" + ItemInfoReflection.REFLECTION_DATE;
+            var btnAnswer = new Button() { Text = AppResources.Reflection_Answer, StyleId = key, FontSize = 13 };
+            btnAnswer.Clicked += ObjButtonAnswerReflection_Clicked;
+            var btnMedia = new Button() { Text = AppResources.Reflection_ViewInfoPicture, StyleId = key, FontSize = 13 };
+            btnMedia.Clicked += ObjButtonViewMedia_Clicked;
+            content.Children.Add(editor);
+            content.Children.Add(mediaAnswer.ImageControl);
+            content.Children.Add(mediaAnswer.AttachButton);
+            content.Children.Add(new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { btnAnswer, btnMedia } });
+            return content;
+        }
+
         private async void ObjButtonAttachFile_Clicked(object sender, EventArgs e)
         {
             MediaFile file;

@@ -878,11 +878,8 @@ namespace CALVIRIX.Views
         /// </summary>
         private View BuildContent(InfoReflection ItemInfoReflection)
         {
-            var content = new StackLayout() { Spacing = 4 };
-            void AddLine(string caption, string value) => content.Children.Add(new Label() { Text = caption + ": " + value, FontSize = 13 });
-            AddLine(AppResources.Reflection_Category, ItemInfoReflection.REFLECTION_CATEGORY);
-            AddLine(AppResources.Reflection_Student, ItemInfoReflection.OPRID + " - " + ItemInfoReflection.NAME);
-            AddLine(AppResources.Reflection_Content, ItemInfoReflection.REFLECTION_CONTENT);
+            var content = TicketContent(ItemInfoReflection);
+            void AddLine(string caption, string value) => content.Children.Add(Line(caption, value));
             AddLine(AppResources.Status, ItemInfoReflection.REFLECTION_STATUS +
                 (ItemInfoReflection.REFLECTION_STATUS_EXPIRE == null ? "" : " - " + ItemInfoReflection.REFLECTION_STATUS_EXPIRE));
             if (ItemInfoReflection.REFLECTION_STATUS == "Đã trả lời")
@@ -917,6 +914,20 @@ namespace CALVIRIX.Views
             content.Children.Add(new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { btnComment, btnMedia } });
             return content;
         }
+
+        /// <summary>An item's content as the answer page shows it too: its category, student and content.</summary>
+        internal static StackLayout TicketContent(InfoReflection ItemInfoReflection) => new StackLayout()
+        {
+            Spacing = 4,
+            Children =
+            {
+                Line(AppResources.Reflection_Category, ItemInfoReflection.REFLECTION_CATEGORY),
+                Line(AppResources.Reflection_Student, ItemInfoReflection.OPRID + " - " + ItemInfoReflection.NAME),
+                Line(AppResources.Reflection_Content, ItemInfoReflection.REFLECTION_CONTENT)
+            }
+        };
+
+        private static Label Line(string caption, string value) => new Label() { Text = caption + ": " + value, FontSize = 13 };
 
         #region Xử lý tập tin đa phương tiện
         private async void ObjButtonViewMedia_Clicked(object sender, EventArgs e)

@@ -2,7 +2,6 @@ using CALVIRIX.Helpers;
 using CALVIRIX.Models;
 using CALVIRIX.ViewModels;
 using Newtonsoft.Json;
-using Prism.Services.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
