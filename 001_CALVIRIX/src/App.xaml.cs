@@ -138,17 +138,17 @@ namespace CALVIRIX
             // containerRegistry.RegisterForNavigation<StdCVHTPage, StdCVHTPageViewModel>();
 
             //Food
-            // containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodPage, FoodPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodHistoryPage, FoodHistoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodRegisterPage, FoodRegisterPageViewModel>();
             containerRegistry.RegisterForNavigation<MyQRPage, MyQRPageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
 
             //Food Manage
-            // containerRegistry.RegisterForNavigation<FoodMangePage, FoodManagePageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodMCheckInPage, FoodMCheckInPageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
-            // containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodMangePage, FoodManagePageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodMCheckInPage, FoodMCheckInPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();
 
             containerRegistry.RegisterForNavigation<NotifyPopupPage, NotifyPopupPageViewModel>();
 

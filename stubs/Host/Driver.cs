@@ -90,8 +90,9 @@ namespace CALVIRIX.Host
                 case "scan": return Scan(rest);
                 case "photo": return Photo(rest);
                 case "push": return Push();
+                case "refresh": return Refresh();
                 default:
-                    _events.Add($"unknown command: {command} (show, tap, type, pick, check, date, menu, back, scan, photo, push, quit)");
+                    _events.Add($"unknown command: {command} (show, tap, type, pick, check, date, menu, back, scan, photo, push, refresh, quit)");
                     return Settle();
             }
         }
@@ -181,6 +182,14 @@ namespace CALVIRIX.Host
 
         /// <summary>A push notification arrives.</summary>
         public string Push() => Act(screen => MessagingCenter.Send("push", "FCM"));
+
+        /// <summary>The list on screen is pulled down, to refresh it.</summary>
+        public string Refresh() => Act(screen =>
+        {
+            var list = All(screen.Page).OfType<ListView>().FirstOrDefault(l => l.IsVisible && l.IsPullToRefreshEnabled)
+                ?? throw new HostException("no list to refresh on screen");
+            ((IListViewController)list).SendRefreshing();
+        });
 
         /// <summary>Answers the open alert: accept, cancel, or an action sheet's choice.</summary>
         public string Answer(string answer)

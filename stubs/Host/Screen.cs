@@ -81,7 +81,11 @@ namespace CALVIRIX.Host
         public ScreenItem FindTap(string text)
         {
             var all = Tappables().ToList();
+            // "text #n": the n-th of several that show that text.
+            var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(.+) #(\d+)$");
             return all.FirstOrDefault(i => i.Parts == null && Same(i.Text, text))
+                ?? (nth.Success ? all.Where(i => i.Parts == null && i.Text?.IndexOf(nth.Groups[1].Value, StringComparison.OrdinalIgnoreCase) >= 0)
+                    .Skip(int.Parse(nth.Groups[2].Value) - 1).FirstOrDefault() : null)
                 ?? all.FirstOrDefault(i => i.Texts.Any(t => Same(t, text)))
                 ?? all.FirstOrDefault(i => i.Texts.Any(t => t != null && t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
         }
@@ -149,7 +153,8 @@ namespace CALVIRIX.Host
             if (element is View view)
             {
                 var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                if (tap != null)
+                // A view that is off takes no tap.
+                if (tap != null && view.IsEnabled)
                     _tapScope = () => tap.SendTapped(view);
             }
             try

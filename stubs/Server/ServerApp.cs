@@ -38,6 +38,7 @@ namespace CALVIRIX.Server
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);
                 Faculty.Map(group, store);
+                Canteen.Map(group, store);
             }
             return app;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -21,6 +22,15 @@ namespace CALVIRIX.Helpers
                     sb.Append(b.ToString("x2"));
                 return sb.ToString();
             }
+        }
+
+        /// <summary>
+        /// The Monday of next week, at midnight: the first Monday after today.
+        /// </summary>
+        public static DateTime GetNextMonday()
+        {
+            var days = ((int)DayOfWeek.Monday - (int)DateTime.Today.DayOfWeek + 7) % 7;
+            return DateTime.Today.AddDays(days == 0 ? 7 : days);
         }
 
         /// <summary>

@@ -121,6 +121,89 @@ namespace CALVIRIX.Services
         }
 
         /// <summary>
+        /// The user's lunch registration for today, or null when there is none.
+        /// </summary>
+        public async Task<FoodRegisterResponseModel> GetFoodToday(UserHash user)
+        {
+            return await Post<FoodRegisterResponseModel>(Url("FoodToday"), user);
+        }
+
+        /// <summary>
+        /// The campuses whose canteen serves lunch, with the window in which a registration can
+        /// be changed.
+        /// </summary>
+        public async Task<IEnumerable<FoodConfig>> GetFoodConfig(string userName, string code)
+        {
+            return await Get<IEnumerable<FoodConfig>>(
+                Url($"FoodConfig?userName={WebUtility.UrlEncode(userName)}&code={WebUtility.UrlEncode(code)}"));
+        }
+
+        /// <summary>
+        /// The user's lunch registrations: with the cancelled ones when withCancelled is true.
+        /// </summary>
+        public async Task<IEnumerable<FoodRegisterResponseModel>> GetFoodHistory(UserHash user, bool withCancelled)
+        {
+            return await Post<IEnumerable<FoodRegisterResponseModel>>(Url($"FoodHistory?withCancelled={withCancelled}"), user);
+        }
+
+        /// <summary>
+        /// Registers each day; the days that could not be registered (dd-MM-yyyy).
+        /// </summary>
+        public async Task<List<string>> FoodRegister(List<FoodRegisterModel> days)
+        {
+            return await Post<List<string>>(Url("FoodRegister"), days);
+        }
+
+        /// <summary>
+        /// Rates the lunch the user checked in to; the point kept, or empty when refused.
+        /// </summary>
+        public async Task<string> RateFoodRecord(FoodRateModel rate)
+        {
+            return await Post<string>(Url("FoodRate"), rate);
+        }
+
+        /// <summary>
+        /// Cancels a registration; non-empty when done.
+        /// </summary>
+        public async Task<string> CancelFoodRecord(FoodEditModel edit)
+        {
+            return await Post<string>(Url("FoodEdit"), edit);
+        }
+
+        /// <summary>
+        /// Moves a registration to edit.Campus; non-empty when done.
+        /// </summary>
+        public async Task<string> UpdateFoodRecord(FoodEditModel edit)
+        {
+            return await Post<string>(Url("FoodEdit"), edit);
+        }
+
+        /// <summary>
+        /// Every user's registrations in the report's days, to a canteen manager.
+        /// </summary>
+        public async Task<IEnumerable<FoodRegisterResponseModel>> GetFoodReport(ReportRequest request)
+        {
+            return await Post<IEnumerable<FoodRegisterResponseModel>>(Url("FoodReport"), request);
+        }
+
+        /// <summary>
+        /// Checks a user in to today's lunch, as the canteen's QR code does; the check-in code, or
+        /// empty when refused.
+        /// </summary>
+        public async Task<string> CheckInFood(FoodCheckInModel checkIn)
+        {
+            return await Post<string>(Constant.Path.FoodCheckin, checkIn);
+        }
+
+        /// <summary>
+        /// The rated lunches of a campus, to a canteen manager.
+        /// </summary>
+        public async Task<IEnumerable<FoodRegisterResponseModel>> GetFoodReportRate(ReportRateRequest request)
+        {
+            return await Post<IEnumerable<FoodRegisterResponseModel>>(Url("FoodReportRate"), request);
+        }
+
+        /// <summary>
         /// The answer of a URL as plain text.
         /// </summary>
         public async Task<string> GetData(string url)

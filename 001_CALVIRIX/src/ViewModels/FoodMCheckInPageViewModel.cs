@@ -197,7 +197,7 @@ namespace CALVIRIX.ViewModels
                         CampusCheckIn = UserReg.Campus,
                         CheckInBy = UserName,
                         UserName = UserReg.UserName,
-                        Hash = Util.GenerateHashKey(UserReg.UserName + "@school.example", Settings.SerectKey)
+                        Hash = Util.GenerateHashKey(new UserHash(UserReg.UserName).Email, Settings.SerectKey)
                     };
 
                     var dataResponse = await HsService.Instance.CheckInFood(model);

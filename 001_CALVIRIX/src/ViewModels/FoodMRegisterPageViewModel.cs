@@ -165,7 +165,7 @@ namespace CALVIRIX.ViewModels
             if (!string.IsNullOrEmpty(SearchUser))
             {
                 History = await LoadHistoryData();
-                if (History != null && History.Count() > 0)
+                if (History != null)
                 {
                     await InitData();
                 }
@@ -182,7 +182,7 @@ namespace CALVIRIX.ViewModels
                     return;
                 }
 
-                var hash = Util.GenerateHashKey(SearchUser.ToUpper() + "@university.example", Settings.SerectKey);
+                var hash = Util.GenerateHashKey(new UserHash(SearchUser.ToUpper()).Email, Settings.SerectKey);
                 var listToReg = new List<FoodRegisterModel>();
                 foreach (var item in ItemsSource)
                 {

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace CALVIRIX.Views
+{
+    public partial class FoodPage : ContentPage
+    {
+        public FoodPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
