@@ -82,6 +82,7 @@ namespace CALVIRIX.Host
                 case "show": return Show();
                 case "tap": return Tap(rest);
                 case "type": return Type(rest);
+                case "enter": return Enter(rest);
                 case "pick": return Pick(rest);
                 case "check": return Check(rest);
                 case "date": return Date(rest);
@@ -92,7 +93,7 @@ namespace CALVIRIX.Host
                 case "push": return Push();
                 case "refresh": return Refresh();
                 default:
-                    _events.Add($"unknown command: {command} (show, tap, type, pick, check, date, menu, back, scan, photo, push, refresh, quit)");
+                    _events.Add($"unknown command: {command} (show, tap, type, enter, pick, check, date, menu, back, scan, photo, push, refresh, quit)");
                     return Settle();
             }
         }
@@ -108,13 +109,25 @@ namespace CALVIRIX.Host
         /// <summary>"field text": the field by number, placeholder or the label before it; a stepper takes a number.</summary>
         public string Type(string fieldAndText) => Act(screen =>
         {
-            var (field, text) = Split(screen, fieldAndText, "entry", "editor", "stepper");
+            var (field, text) = Split(screen, fieldAndText, "entry", "editor", "stepper", "search");
             if (field.Element is Entry entry)
                 entry.Text = text;
             else if (field.Element is Stepper stepper)
                 stepper.Value = double.Parse(text, CultureInfo.InvariantCulture);
+            else if (field.Element is SearchBar search)
+                search.Text = text;
             else
                 ((Editor)field.Element).Text = text;
+        });
+
+        /// <summary>The keyboard's enter key in a field: an entry completes, a search bar searches.</summary>
+        public string Enter(string name) => Act(screen =>
+        {
+            var field = screen.FindField(name, "entry", "search") ?? throw new HostException($"no entry or search bar named \"{name}\"");
+            if (field.Element is Entry entry)
+                entry.SendCompleted();
+            else
+                ((SearchBar)field.Element).OnSearchButtonPressed();
         });
 
         public string Pick(string pickerAndItem) => Act(screen =>

@@ -190,6 +190,9 @@ namespace CALVIRIX.Host
                 case Editor editor:
                     AddField("editor", editor, Name(editor.Placeholder), editor.Text);
                     return true;
+                case SearchBar search:
+                    AddField("search", search, Name(search.Placeholder), search.Text);
+                    return true;
                 case Button button:
                     Add(new ScreenItem { Kind = "button", Element = button, Text = button.Text, Name = button.Text, Tap = button.SendClicked });
                     return true;
@@ -231,6 +234,11 @@ namespace CALVIRIX.Host
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                         Add(new ScreenItem { Kind = "busy", Element = indicator, Text = "working..." });
+                    return true;
+                case Microcharts.Forms.ChartView chart:
+                    if (chart.Chart != null)
+                        Add(new ScreenItem { Kind = "chart", Element = chart, Text = $"{chart.Chart.GetType().Name} " +
+                            string.Join(" | ", chart.Chart.Entries.Select(e => $"{e.Label} {e.ValueLabel} {e.Color}")) });
                     return true;
                 case ListView list:
                     WalkListView(list);

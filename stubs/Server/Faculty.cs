@@ -117,11 +117,11 @@ namespace CALVIRIX.Server
         private static IEnumerable<JsonObject> FacultyStudents(Store store, JsonObject faculty) =>
             store.List("students").OfType<JsonObject>().Where(s => (string)s["ACAD_GROUP"] == (string)faculty["ACAD_GROUP"]);
 
-        private static JsonObject Student(Store store, string userName) =>
+        internal static JsonObject Student(Store store, string userName) =>
             store.List("students").OfType<JsonObject>().FirstOrDefault(s => string.Equals((string)s["userName"], userName, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>The student's ID or name: a student who signs in has them in their user.</summary>
-        private static string Of(Store store, JsonObject student, string field) =>
+        internal static string Of(Store store, JsonObject student, string field) =>
             (string)student[field] ?? (string)store.User((string)student["userName"])?[field == "EMPLID" ? "empId" : "name"];
 
         /// <summary>The student's entry in a table of data.json keyed by user (academic status or plans).</summary>

@@ -35,10 +35,13 @@ namespace CALVIRIX.Server
                 TimeKeeping.Map(group, store);
                 Schedule.Map(group, store);
                 Handbook.Map(group, store);
+                Reflection.Map(group, store);
+                Feedback.Map(group, store);
                 Planner.Map(group, store);
                 StudentRequests.Map(group, store);
                 Faculty.Map(group, store);
                 Canteen.Map(group, store);
+                StudentRecords.Map(group, store);
             }
             return app;
         }

@@ -150,7 +150,7 @@ namespace CALVIRIX.Server
         /// The building code of the workplace network that holds the device's address, when the app
         /// names the workplace's address too; "" for any other address.
         /// </summary>
-        private static string Building(Store store, string workplaceIp, string deviceIp)
+        internal static string Building(Store store, string workplaceIp, string deviceIp)
         {
             var network = IPAddress.TryParse(deviceIp, out var address)
                 ? store.List("workplaceNetworks").OfType<JsonObject>().FirstOrDefault(n => (string)n["CALVIRIX_IP"] == workplaceIp &&

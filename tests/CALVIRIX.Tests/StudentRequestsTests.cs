@@ -54,8 +54,8 @@ namespace CALVIRIX.Tests
             phone.Run("pick Term Spring 2026");
             phone.Run("pick 3 " + type);
             if (company != null)
-                phone.Run("pick 4 " + company);
-            phone.Run("pick 6 CS2");
+                phone.Run("pick 5 " + company);
+            phone.Run("pick 7 CS2");
         }
 
         private static Phone LetterForm(string type, string company)
@@ -81,7 +81,7 @@ namespace CALVIRIX.Tests
         {
             using var phone = LetterForm("Work placement", "Other company");
             Assert.Contains("Please enter the company name.", phone.Run("tap Submit request"));
-            phone.Run("type 5 City Museum");
+            phone.Run("type 6 City Museum");
             phone.Run("tap Submit request");
             Assert.Contains("Company:\nCity Museum", phone.Run("tap 000052 - Introduction letter"));
         }

@@ -78,6 +78,7 @@ namespace CALVIRIX.Helpers
             public static string WS_FACULTYTIMER_SUBMIT => Url();
             public static string WS_FACULTYTIMER_TERM => Url();
             public static string WS_FEEDBACK => Url();
+            public static string WS_FEEDBACK_QUESTION => Url();
             public static string WS_GRD => Url();
             public static string WS_JOINROOMBBB => Url();
             public static string WS_LICHTHI => Url();
@@ -85,10 +86,12 @@ namespace CALVIRIX.Helpers
             public static string WS_NOTIFICATION_LIST => Url();
             public static string WS_PERSONALDATA => Url();
             public static string WS_PERSONALDATA_CHAMCONG => Url();
+            public static string WS_PHOTOCOPY => Url();
             public static string WS_POPUP_NV => Url();
             public static string WS_POPUP_TUITION => Url();
             public static string WS_ROLE => Url();
             public static string WS_SAVECVHT => Url();
+            public static string WS_SAVEFEEDBACK => Url();
             public static string WS_SCHEDULING => Url();
             public static string WS_SCHEDULINGBYTERM => Url();
             public static string WS_SCHEDULING_TERMLIST => Url();
