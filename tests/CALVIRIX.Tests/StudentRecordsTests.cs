@@ -15,7 +15,7 @@ namespace CALVIRIX.Tests
         }
 
         /// <summary>Whatever the phone's address, a campus network of building A1 holds it.</summary>
-        private static JsonObject AnyAddressInA1() =>
+        internal static JsonObject AnyAddressInA1() =>
             new JsonObject { ["CALVIRIX_IP"] = "203.0.113.10", ["subnet"] = "0.0.0.0/0", ["BLDG_CD"] = "A1" };
 
         [Fact]

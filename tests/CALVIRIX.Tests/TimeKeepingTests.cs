@@ -15,6 +15,7 @@ namespace CALVIRIX.Tests
         public void StaffChecksInThenOutOnTheWorkplaceNetworkAndSeesTheDayInTheHistory()
         {
             using var phone = new Phone();
+            phone.Store.List("workplaceNetworks").Insert(0, StudentRecordsTests.AnyAddressInA1());
             phone.SignIn("GV2001", "staff1");
             var page = phone.Run("tap Timekeeping");
             Assert.Contains("Faculty of Information Technology", page);
@@ -58,6 +59,7 @@ namespace CALVIRIX.Tests
         public void LecturerClocksASessionInAndOutAndSeesItInTheClassHistory()
         {
             using var phone = new Phone();
+            phone.Store.List("workplaceNetworks").Insert(0, StudentRecordsTests.AnyAddressInA1());
             phone.SignIn("GV2001", "staff1");
             var classes = phone.Run("tap Teaching check-in");
             Assert.Contains("- Programming 1 (Lecture) · (Class number: 2101 - Section: 01)", classes);
