@@ -30,7 +30,7 @@ namespace CALVIRIX.Server
                 if (user == null)
                     return Results.Unauthorized();
                 lock (store)
-                    return ServerApp.JsonOf(Registrations(store).Where(r => Same(r["UserName"], user["userName"]) &&
+                    return ServerApp.JsonOf(Registrations(store).Where(r => ServerApp.Same(r["UserName"], user["userName"]) &&
                         (withCancelled || !Cancelled(r))).Select(Response).ToList());
             });
 
@@ -45,7 +45,7 @@ namespace CALVIRIX.Server
                         var user = Hashed(store, day);
                         var date = Day(day["DateReg"]);
                         var taken = user == null ? null : Registrations(store).FirstOrDefault(r =>
-                            Same(r["UserName"], user["userName"]) && Day(r["DateReg"]) == date);
+                            ServerApp.Same(r["UserName"], user["userName"]) && Day(r["DateReg"]) == date);
                         if (user == null || date < DateTime.Today || Config(store, (string)day["Campus"]) == null ||
                             (taken != null && !Cancelled(taken)))
                         {
@@ -120,7 +120,7 @@ namespace CALVIRIX.Server
                 if (!Manager(store, request["UserName"]))
                     return Results.Unauthorized();
                 lock (store)
-                    return ServerApp.JsonOf(Registrations(store).Where(r => !Cancelled(r) && Same(r["Campus"], request["OnCampus"]) &&
+                    return ServerApp.JsonOf(Registrations(store).Where(r => !Cancelled(r) && ServerApp.Same(r["Campus"], request["OnCampus"]) &&
                         !string.IsNullOrEmpty((string)r["RatePoint"])).OrderByDescending(r => Day(r["DateReg"])).Select(Response).ToList());
             });
 
@@ -129,15 +129,15 @@ namespace CALVIRIX.Server
             api.MapPost("FoodCheckin", (JsonObject checkIn) =>
             {
                 var user = Hashed(store, checkIn);
-                if (user == null || !(Same(checkIn["CheckInBy"], user["userName"]) || Manager(store, checkIn["CheckInBy"])))
+                if (user == null || !(ServerApp.Same(checkIn["CheckInBy"], user["userName"]) || Manager(store, checkIn["CheckInBy"])))
                     return ServerApp.JsonOf("");
                 lock (store)
                 {
                     var registration = Find(store, user, DateTime.Today);
-                    if (registration == null || !Same(registration["Campus"], checkIn["CampusCheckIn"]) || (string)registration["Status"] == "checkin")
+                    if (registration == null || !ServerApp.Same(registration["Campus"], checkIn["CampusCheckIn"]) || (string)registration["Status"] == "checkin")
                         return ServerApp.JsonOf("");
                     var served = Registrations(store).Count(r => Day(r["DateReg"]) == DateTime.Today &&
-                        Same(r["Campus"], registration["Campus"]) && (string)r["Status"] == "checkin");
+                        ServerApp.Same(r["Campus"], registration["Campus"]) && (string)r["Status"] == "checkin");
                     var code = $"{registration["Campus"]}-{served + 1:D4}";
                     registration["Status"] = "checkin";
                     registration["Code"] = code;
@@ -164,7 +164,7 @@ namespace CALVIRIX.Server
 
         /// <summary>The user's registration in force (not cancelled) of that day, else null.</summary>
         private static JsonObject Find(Store store, JsonObject user, DateTime date) => user == null ? null :
-            Registrations(store).FirstOrDefault(r => Same(r["UserName"], user["userName"]) && Day(r["DateReg"]) == date && !Cancelled(r));
+            Registrations(store).FirstOrDefault(r => ServerApp.Same(r["UserName"], user["userName"]) && Day(r["DateReg"]) == date && !Cancelled(r));
 
         /// <summary>The user of a user name and the hash of their e-mail at the college's domain.</summary>
         private static JsonObject Hashed(Store store, JsonNode body) => store.HashedUser(new JsonObject
@@ -176,7 +176,7 @@ namespace CALVIRIX.Server
         private static bool Manager(Store store, JsonNode userName) => (bool?)store.User((string)userName)?["isManageFood"] == true;
 
         private static JsonObject Config(Store store, string campus) =>
-            store.List("foodConfig").OfType<JsonObject>().FirstOrDefault(c => Same(c["Building"], campus));
+            store.List("foodConfig").OfType<JsonObject>().FirstOrDefault(c => ServerApp.Same(c["Building"], campus));
 
         /// <summary>
         /// A registration can be changed until hour EditHour of the day EditDay + 1 days before it.
@@ -189,9 +189,6 @@ namespace CALVIRIX.Server
         }
 
         private static bool Cancelled(JsonNode registration) => (string)registration["IsCancel"] == "1";
-
-        private static bool Same(JsonNode a, JsonNode b) =>
-            string.Equals((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
 
         private static DateTime Day(JsonNode value) => DateTime.Parse((string)value, CultureInfo.InvariantCulture).Date;
 

@@ -59,8 +59,7 @@ namespace CALVIRIX.Server
                 });
                 if (user == null)
                     return Results.Unauthorized();
-                bool Same(JsonNode a, JsonNode b, string name) =>
-                    string.Equals((string)a[name], (string)b[name], StringComparison.OrdinalIgnoreCase);
+                bool Same(JsonNode a, JsonNode b, string name) => ServerApp.Same(a[name], b[name]);
                 bool IsGift(JsonObject g) => Same(g, body, "Campus") && Same(g, body, "Type") && Same(g, body, "Target");
                 lock (store)
                 {

@@ -77,7 +77,7 @@ namespace CALVIRIX.Server
             api.MapGet("WS_TUITION_ACADGROUP/{key}", (string key) => Tuition(store, key, (f, term, rows) => new
             {
                 MAKHOA = (string)f["ACAD_GROUP"], TENKHOA = (string)f["name"], HOCKY = TermName(store, term),
-                TONGTIEN = Money(rows.Sum(t => (long)t["charged"])), DADONG = Money(rows.Sum(t => (long)t["paid"]))
+                TONGTIEN = ServerApp.Money(rows.Sum(t => (long)t["charged"])), DADONG = ServerApp.Money(rows.Sum(t => (long)t["paid"]))
             }));
 
             // USER$$$$$$0000$$$$$$CODE: of that term, the students billed, those who owe and what they owe.
@@ -88,7 +88,7 @@ namespace CALVIRIX.Server
                 {
                     TONGSVDK = rows.Select(t => (string)t["userName"]).Distinct().Count().ToString(CultureInfo.InvariantCulture),
                     TONGSVNOFEE = owing.Select(t => (string)t["userName"]).Distinct().Count().ToString(CultureInfo.InvariantCulture),
-                    TONGTIEN = Money(owing.Sum(t => (long)t["charged"] - (long)t["paid"]))
+                    TONGTIEN = ServerApp.Money(owing.Sum(t => (long)t["charged"] - (long)t["paid"]))
                 };
             }));
         }
@@ -130,6 +130,5 @@ namespace CALVIRIX.Server
         private static string TermName(Store store, string term) =>
             (string)store.List("terms").OfType<JsonObject>().FirstOrDefault(t => (string)t["code"] == term)?["description"] ?? term;
 
-        private static string Money(long amount) => amount.ToString("#,##0", CultureInfo.InvariantCulture);
     }
 }

@@ -37,7 +37,7 @@ namespace CALVIRIX.Server
             api.MapPost("WS_SAVEFEEDBACK/{key}", (string key, JsonObject body) =>
             {
                 var user = store.Session(key);
-                if (user == null || !Same(body["CALVIRIX_OPRID"], user["userName"]))
+                if (user == null || !ServerApp.Same(body["CALVIRIX_OPRID"], user["userName"]))
                     return Results.Unauthorized();
                 var questions = store.List("feedbackQuestions").OfType<JsonObject>()
                     .Select(q => ((string)q["CALVIRIX_Q_ID"], (string)q["CALVIRIX_FB_ANS_LEVEL"])).ToList();
@@ -148,19 +148,19 @@ namespace CALVIRIX.Server
 
         private static IEnumerable<JsonObject> OpenClasses(Store store, JsonObject user) =>
             store.List("feedbackClasses").OfType<JsonObject>().Where(c =>
-                (string)c["term"] == (string)store.Root["feedbackTerm"] && Same(c["student"], user["userName"]) &&
+                (string)c["term"] == (string)store.Root["feedbackTerm"] && ServerApp.Same(c["student"], user["userName"]) &&
                 !store.List("feedbackAnswers").OfType<JsonObject>().Any(a =>
-                    (string)a["term"] == (string)c["term"] && (string)a["class"] == (string)c["class"] && Same(a["student"], user["userName"])));
+                    (string)a["term"] == (string)c["term"] && (string)a["class"] == (string)c["class"] && ServerApp.Same(a["student"], user["userName"])));
 
         /// <summary>The user's advisor, a user of data.json; null for no user or no advisor.</summary>
         private static JsonObject Advisor(Store store, JsonObject user) =>
             user == null ? null : store.User((string)store.List("advisors").OfType<JsonObject>()
-                .FirstOrDefault(a => Same(a["student"], user["userName"]))?["advisor"]);
+                .FirstOrDefault(a => ServerApp.Same(a["student"], user["userName"]))?["advisor"]);
 
         private static JsonObject Survey(Store store) => store.Root["advisorSurvey"].AsObject();
 
         private static bool Done(Store store, JsonObject user, string period) =>
-            store.List("advisorAnswers").OfType<JsonObject>().Any(a => (string)a["period"] == period && Same(a["student"], user["userName"]));
+            store.List("advisorAnswers").OfType<JsonObject>().Any(a => (string)a["period"] == period && ServerApp.Same(a["student"], user["userName"]));
 
         /// <summary>
         /// The posted answers ({CALVIRIX_Q_ID, CALVIRIX_FB_ANS_LEVEL}) as rows, when each choice
@@ -174,8 +174,5 @@ namespace CALVIRIX.Server
                 rows.All(r => levels.TryGetValue(r.Item1 ?? "", out var n) && int.TryParse(r.Item2, out var level) && level >= 1 && level <= n);
             return valid ? rows : null;
         }
-
-        private static bool Same(JsonNode a, JsonNode b) =>
-            string.Equals((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
     }
 }

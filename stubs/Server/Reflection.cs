@@ -116,7 +116,7 @@ namespace CALVIRIX.Server
                 lock (store)
                 {
                     var ticket = Ticket(store, (string)rating["REQ_NBR"]);
-                    if (ticket == null || !Same(ticket["OPRID"], rating["OPRID"]) || !IsAnswered(ticket))
+                    if (ticket == null || !ServerApp.Same(ticket["OPRID"], rating["OPRID"]) || !IsAnswered(ticket))
                         return ServerApp.JsonOf("fail");
                     ticket["CALVIRIX_HAILONG"] = (short)rating["CALVIRIX_HAILONG"];
                 }
@@ -136,7 +136,7 @@ namespace CALVIRIX.Server
         public static IEnumerable<JsonObject> Pending(Store store, JsonObject user) =>
             store.List("reflections").OfType<JsonObject>().Where(t => !IsAnswered(t) &&
                 (Category(store, (string)t["PHANANH_TYPE"])?["handlers"] as JsonArray ?? new JsonArray())
-                    .Any(h => Same(h, user["userName"])));
+                    .Any(h => ServerApp.Same(h, user["userName"])));
 
         /// <summary>The ticket as the app's InfoReflection.</summary>
         public static JsonObject Info(Store store, JsonObject ticket)
@@ -171,7 +171,7 @@ namespace CALVIRIX.Server
             bool Has(JsonNode text) => ((string)text ?? "").Contains(value, StringComparison.OrdinalIgnoreCase);
             switch (option)
             {
-                case "0": return tickets.Where(t => Same(t["OPRID"], user["userName"]));
+                case "0": return tickets.Where(t => ServerApp.Same(t["OPRID"], user["userName"]));
                 case "1": return tickets;
                 case "2": return tickets.Where(IsAnswered);
                 case "3": return tickets.Where(t => !IsAnswered(t));
@@ -179,7 +179,7 @@ namespace CALVIRIX.Server
                 case "5": return tickets.Where(t => Has(t["CALVIRIX_TITLE"]) || Has(t["DESCRLONG"]));
                 case "6": return tickets.Where(t => Date((string)t["DATE"]) == Date(value));
                 case "7": return tickets.Where(t => Date((string)t["DATE"]) >= Date(value) && Date((string)t["DATE"]) <= Date(to));
-                case "8": return tickets.Where(t => Same(t["OPRID"], value) || Author(t, "EMPLID") == value);
+                case "8": return tickets.Where(t => ServerApp.Same(t["OPRID"], value) || Author(t, "EMPLID") == value);
                 case "9": return tickets.Where(t => value.Length > 0 && Has(Author(t, "NAME")));
                 case "10": return tickets.Where(t => (string)Info(store, t)["REFLECTION_STATUS_EXPIRE"] == Overdue);
                 default: return Enumerable.Empty<JsonObject>();
@@ -193,8 +193,5 @@ namespace CALVIRIX.Server
         /// <summary>A day written yyyy-M-d (zero padding or not), else null.</summary>
         private static DateTime? Date(string text) =>
             DateTime.TryParseExact(text, "yyyy-M-d", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : null;
-
-        private static bool Same(JsonNode a, JsonNode b) =>
-            string.Equals((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for the college's web services: the core. It loads data.json, serves every area below
 // the API base and the test API base alike, and answers from that data and the request.
+using System.Globalization;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace CALVIRIX.Server
 {
@@ -53,5 +55,12 @@ namespace CALVIRIX.Server
 
         /// <summary>A plain text answer.</summary>
         public static IResult Text(string value) => Results.Text(value, "text/plain; charset=utf-8");
+
+        /// <summary>Two codes or names alike but for case.</summary>
+        public static bool Same(JsonNode a, JsonNode b) =>
+            string.Equals((string)a, (string)b, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>An amount of money as the app shows it: 1,234,500.</summary>
+        public static string Money(long amount) => amount.ToString("#,##0", CultureInfo.InvariantCulture);
     }
 }

@@ -149,10 +149,10 @@ namespace CALVIRIX.Server
                 {
                     Emplid = (string)user["empId"],
                     Strm = t.Strm,
-                    SoTienPhaiDong = Amount(t.Charged),
-                    SoTienDaDong = Amount(t.Paid),
-                    KetChuyenHoanTra = Amount(t.Carried),
-                    SoTienConLai = Amount(t.Left),
+                    SoTienPhaiDong = ServerApp.Money(t.Charged),
+                    SoTienDaDong = ServerApp.Money(t.Paid),
+                    KetChuyenHoanTra = ServerApp.Money(t.Carried),
+                    SoTienConLai = ServerApp.Money(t.Left),
                     GhiChu = t.Note ?? ""
                 }));
             });
@@ -164,7 +164,7 @@ namespace CALVIRIX.Server
                 if (user == null)
                     return Results.Unauthorized();
                 var left = Tuition(store, user).Sum(t => t.Left);
-                return ServerApp.JsonOf(new { Text = left == 0 ? "" : store.Setting("tuitionNotice").Replace("#AMT", Amount(left)) });
+                return ServerApp.JsonOf(new { Text = left == 0 ? "" : store.Setting("tuitionNotice").Replace("#AMT", ServerApp.Money(left)) });
             });
 
             // The student's subjects that have an online room; null when there are none.
@@ -247,7 +247,6 @@ namespace CALVIRIX.Server
             let paid = (long)t["paid"]
             select ((string)t["STRM"], charged, paid, Math.Max(0, paid - charged), Math.Max(0, charged - paid), (string)t["note"]);
 
-        private static string Amount(long amount) => amount.ToString("#,##0", CultureInfo.InvariantCulture);
 
         /// <summary>
         /// The grade point (0-4) of a final grade on the 0-10 scale; null while there is none.
