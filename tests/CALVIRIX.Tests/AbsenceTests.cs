@@ -27,8 +27,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void LeaveRequestsShowTheBalancesAndTheHistoryWithTheApproversComments()
         {
-            using var phone = new Phone();
-            phone.SignIn("NV3001", "staff2");
+            using var phone = Phone.SignedIn("NV3001", "staff2");
 
             var page = phone.Run("tap Leave requests");
             Assert.Contains("Days\n12\n5\nHours\n96\n40", page);
@@ -86,10 +85,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TheApproverApprovesARequestThatThenLeavesTheListAndLowersTheBalance()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
-            phone.Run("tap Approvals");
-            phone.Run("tap 11/01/2027 - Pham Thi Dung");
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Approvals", "11/01/2027 - Pham Thi Dung");
             phone.Run("type Approver comments: Fine, good luck");
 
             var after = phone.Run("tap Approve");

@@ -28,15 +28,7 @@ namespace CALVIRIX.Tests
             });
 
         /// <summary>GV2001, consumer and manager, on the tile's page, or on the page it links to.</summary>
-        private static Phone Open(string tile, string page = null)
-        {
-            var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
-            phone.Run("tap " + tile);
-            if (page != null)
-                phone.Run("tap " + page);
-            return phone;
-        }
+        private static Phone Open(params string[] tileThenPage) => Phone.SignedIn("GV2001", "staff1", tileThenPage);
 
         [Fact]
         public void TheConsumerChecksInByTheCanteensQrAndRatesTheLunchOnce()

@@ -13,8 +13,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TheCalendarListsTheEventsToComeByStartAndOpensTheirPage()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var calendar = phone.Run("tap Event calendar");
             var events = calendar.Split('\n').Where(l => l.StartsWith("- ")).ToList();
@@ -27,10 +26,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void ScanningAnEventsQrChecksTheUserIn()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            phone.Run("tap Event calendar");
-            phone.Run("tap glyph U+F433");
+            using var phone = Phone.SignedIn("SV1001", "student1", "Event calendar", "glyph U+F433");
 
             Assert.EndsWith("alert: Alert: Successful scanning. [OK]", phone.Run("scan " + OpenDayQr));
             Assert.StartsWith("== CALVIRIX ==\nEvent calendar", phone.Run("accept").Replace("\r", ""));
@@ -41,10 +37,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void AQrThatFailsItsHashOrAnEventNotRunningChecksNoOneIn()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            phone.Run("tap Event calendar");
-            phone.Run("tap glyph U+F433");
+            using var phone = Phone.SignedIn("SV1001", "student1", "Event calendar", "glyph U+F433");
 
             Assert.EndsWith("alert: Alert: Invalid QR Coding. [OK]", phone.Run("scan EV01-7e4da227-Open Day"));
             phone.Run("accept");
@@ -55,8 +48,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void PoliciesOfTheUsersTypeAreNumberedAndANonPdfOneWarnsBeforeItOpens()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
 
             var policies = phone.Run("tap Information & policies");
             Assert.Contains("- 1. Academic regulations\n- 2. Student conduct code", policies.Replace("\r", ""));
@@ -68,8 +60,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void StaffSeeTheStaffPolicies()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var policies = phone.Run("tap Information & policies");
             Assert.Contains("- 1. Staff working hours", policies);
@@ -79,8 +70,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void AVideoTappedIsShownByItsUrl()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             phone.Run("menu");
 
             Assert.Contains("- 2. Using the library", phone.Run("tap Video"));
@@ -90,8 +80,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void MyQrShowsTheNameAndACodeOfTheProfile()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
             phone.Run("menu");
 
             var myQr = phone.Run("tap My QR code");
@@ -101,8 +90,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void AGiftIsGivenOnceAUser()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             phone.Run("menu");
             phone.Run("tap My QR code");
             phone.Run("tap glyph U+F433");

@@ -8,8 +8,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void ClassManagementListsTheTermsClassesAndAClassesStudents()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var terms = phone.Run("tap Class management");
             Assert.Contains("100201 - Tran Thi Binh\n[Term: 2610 - 2 Classes]\n[Term: 2520 - 1 Class]", terms);
@@ -38,8 +37,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void StudentStatisticsCountTheDeansFacultyPerIntakeYearWithATotal()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var years = phone.Run("tap Student statistics");
             Assert.Contains("Student statistics\n[ Total ]\n[Year 2024 (IT)]\n[Year 2023 (IT)]\n[Year 2022 (IT)]\n[Year 2021 (IT)]", years);
@@ -50,8 +48,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TuitionSumsTheDeansFacultyForItsLatestTermBilled()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var tuition = phone.Run("tap Tuition");
 
@@ -61,8 +58,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void ShowingAllIconsOpensEveryTileToStaffWithNoRoleWhoFindNothingThere()
         {
-            using var phone = new Phone();
-            phone.SignIn("NV3001", "staff2");
+            using var phone = Phone.SignedIn("NV3001", "staff2");
             Assert.DoesNotContain("· Tuition", phone.Run("show"));
 
             phone.Run("tap Settings");

@@ -9,12 +9,7 @@ namespace CALVIRIX.Tests
         private static JsonObject[] AnswersOfSV1001(Phone phone) =>
             phone.Store.List("feedbackAnswers").OfType<JsonObject>().Where(a => (string)a["student"] == "SV1001").ToArray();
 
-        private static Phone Student()
-        {
-            var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            return phone;
-        }
+        private static Phone Student() => Phone.SignedIn("SV1001", "student1");
 
         /// <summary>Opens English 3's form and answers its first and third question.</summary>
         private static void AnswerAllButTheSecond(Phone phone)

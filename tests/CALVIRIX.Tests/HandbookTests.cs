@@ -7,12 +7,7 @@ namespace CALVIRIX.Tests
 {
     public class HandbookTests
     {
-        private static Phone Student()
-        {
-            var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            return phone;
-        }
+        private static Phone Student() => Phone.SignedIn("SV1001", "student1");
 
         [Fact]
         public void TheHandbookShowsTheLinksBySectionAndOpensThem()

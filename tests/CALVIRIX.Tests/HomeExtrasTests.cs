@@ -28,8 +28,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TheBellListsTheAnnouncementsOfTheUserWithTheirHtmlBodyAsText()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var list = phone.Run("tap " + Bell);
 
@@ -82,8 +81,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void APushOnTheStaffHomeOpensTheAnnouncementsWhenTheHomeAppearsAgain()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
             Assert.DoesNotContain("Staff meeting", phone.Run("push"));
 
             phone.Run("menu");
@@ -96,8 +94,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TheStudentHomeOpensTheAnnouncementsFromTheBellAndWhenStartedFromANotification()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             Assert.Contains("- 02/05/2025 · Tuition of the second term · Please pay before 31 May:", phone.Run("tap Notification"));
             Assert.Contains("• at the finance office", phone.Screen);
 

@@ -9,8 +9,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void SignOutUnsubscribesAndKeepsTheUserNameForTheNextSignIn()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
             phone.Run("menu");
 
             var asked = phone.Run("tap Sign out");
@@ -28,8 +27,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void DecliningSignOutGoesBackHome()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             phone.Run("menu");
             phone.Run("tap Sign out");
 
@@ -42,8 +40,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TheMenuLeadsHomeAndTheHotlineOpensThePhone()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
             var menu = phone.Run("menu");
             Assert.StartsWith("== Tran Thi Binh ==", menu);
             Assert.DoesNotContain("· Video", menu);

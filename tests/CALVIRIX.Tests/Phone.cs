@@ -51,6 +51,16 @@ namespace CALVIRIX.Tests
 
         public string Run(string line) => Screen = Driver.Run(line);
 
+        /// <summary>A new phone signed in as the user, on the screen that the taps then lead to.</summary>
+        public static Phone SignedIn(string user, string password, params string[] taps)
+        {
+            var phone = new Phone();
+            phone.SignIn(user, password);
+            foreach (var tap in taps)
+                phone.Run("tap " + tap);
+            return phone;
+        }
+
         public string SignIn(string user, string password)
         {
             Run($"type Username {user}");

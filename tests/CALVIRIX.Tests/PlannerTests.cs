@@ -7,13 +7,7 @@ namespace CALVIRIX.Tests
     public class PlannerTests
     {
         /// <summary>SV1001 on the planner: 12 units in 2610, 9 in 2620, MATH 201 and IT 203 unassigned.</summary>
-        private static Phone Planner()
-        {
-            var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            phone.Run("tap Student planner");
-            return phone;
-        }
+        private static Phone Planner() => Phone.SignedIn("SV1001", "student1", "Student planner");
 
         private static string Term(Phone phone, string courseId) =>
             (string)phone.Store.List("planners")[0]["courses"].AsArray().Single(c => (string)c["CRSE_ID"] == courseId)["STRM"];

@@ -15,11 +15,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void AStudentCommentsOnATicketAndAnEmptyCommentIsRefused()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            phone.Run("tap Student reflections");
-            phone.Run("tap 2");
-            phone.Run("tap Exam schedule conflict");
+            using var phone = Phone.SignedIn("SV1001", "student1", "Student reflections", "2", "Exam schedule conflict");
             var thread = phone.Run("tap Discussion");
             Assert.Contains("Exam schedule conflict - 21/09/2026\n" +
                 "22/09/2026 08:30 Nguyen Van An (SV1001): Which room is the afternoon exam in?\n" +

@@ -9,13 +9,7 @@ namespace CALVIRIX.Tests
 {
     public class ReflectionTests
     {
-        private static Phone SignedIn(string user, string password)
-        {
-            var phone = new Phone();
-            phone.SignIn(user, password);
-            phone.Run("tap Student reflections");
-            return phone;
-        }
+        private static Phone SignedIn(string user, string password) => Phone.SignedIn(user, password, "Student reflections");
 
         private static JsonNode Ticket(Phone phone, string number) =>
             phone.Store.List("reflections").First(t => (string)t["REQ_NUMBER"] == number);

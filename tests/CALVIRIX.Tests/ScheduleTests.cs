@@ -8,9 +8,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void WeeklyScheduleMarksTheWorkDaysAndListsATappedDaysItems()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
-            phone.Run("tap Weekly schedule");
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Weekly schedule");
 
             var monday = phone.Run("date Weekly schedule 2026-12-07");
             Assert.Contains("[1] calendar Weekly schedule: selected 2026-12-07, marked 2026-12-03 #FFFF8C00, 2026-12-07 #FF1E90FF,", monday);
@@ -21,9 +19,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void MyScheduleShowsASelectedDaysTeachingSessionsAndChangesMonth()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
-            phone.Run("tap My schedule");
+            using var phone = Phone.SignedIn("GV2001", "staff1", "My schedule");
 
             var tuesday = phone.Run("date 1 2026-12-08");
             Assert.Contains("marked 2026-12-01, 2026-12-08, 2026-12-15, 2026-12-22", tuesday);
@@ -38,8 +34,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void TimetableShowsTheFirstTermAtOnceAndAnotherTermAfterRefresh()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             var timetable = phone.Run("tap Timetable");
             Assert.Contains("[1] picker Term: 2610--Fall 2026  {2610--Fall 2026 | 2620--Spring 2027}", timetable);
 

@@ -82,8 +82,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void AStoredSignInGoesStraightHomeOnTheNextStart()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             var next = phone.Start();
 
@@ -94,8 +93,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void SignInIsLoggedToTheServer()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
+            using var phone = Phone.SignedIn("GV2001", "staff1");
 
             Assert.Contains(phone.Store.List("logs"), log =>
                 (string)log["UserName"] == "GV2001" && (string)log["Tag"] == "LoginPageViewModel" && (string)log["Message"] == "CheckLogin");

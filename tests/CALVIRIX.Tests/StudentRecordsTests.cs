@@ -6,13 +6,7 @@ namespace CALVIRIX.Tests
 {
     public class StudentRecordsTests
     {
-        private static Phone Student(string tile)
-        {
-            var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            phone.Run("tap " + tile);
-            return phone;
-        }
+        private static Phone Student(string tile) => Phone.SignedIn("SV1001", "student1", tile);
 
         /// <summary>Whatever the phone's address, a campus network of building A1 holds it.</summary>
         internal static JsonObject AnyAddressInA1() =>
@@ -38,8 +32,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void StudentChecksInToTheClassInSessionOnceADay()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             phone.Store.List("workplaceNetworks").Insert(0, AnyAddressInA1());
             Assert.Contains("Student ID: 20231001", phone.Run("tap Attendance"));
             Assert.DoesNotContain("[Submit attendance]", phone.Screen);
@@ -60,8 +53,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void CheckInIsRefusedOffCampusOutsideTheClassTimeAndToAClassNotTaken()
         {
-            using var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
+            using var phone = Phone.SignedIn("SV1001", "student1");
             var networks = phone.Store.List("workplaceNetworks");
             networks.Clear();
             var off = phone.Run("tap Attendance");

@@ -6,12 +6,7 @@ namespace CALVIRIX.Tests
 {
     public class StudentRequestsTests
     {
-        private static Phone Student()
-        {
-            var phone = new Phone();
-            phone.SignIn("SV1001", "student1");
-            return phone;
-        }
+        private static Phone Student() => Phone.SignedIn("SV1001", "student1");
 
         private static JsonObject Last(Phone phone, string list) => (JsonObject)phone.Store.List(list).Last();
 

@@ -83,9 +83,7 @@ namespace CALVIRIX.Tests
         [Fact]
         public void PickingATermListsItsClassesAndAClassOpensItsSessions()
         {
-            using var phone = new Phone();
-            phone.SignIn("GV2001", "staff1");
-            phone.Run("tap Teaching check-in");
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Teaching check-in");
             var terms = phone.Run("tap Teaching check-in history");
             Assert.Contains("[1] picker Term: 2610  {2520 | 2610}\n[Show]\n- Programming 1 (2101 - 01)\n- Databases (2102 - 01)", terms);
 
