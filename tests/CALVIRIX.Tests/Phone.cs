@@ -51,6 +51,9 @@ namespace CALVIRIX.Tests
 
         public string Run(string line) => Screen = Driver.Run(line);
 
+        /// <summary>The server stops answering, as when the phone loses the network.</summary>
+        public void ServerDown() => _server.StopAsync().GetAwaiter().GetResult();
+
         /// <summary>A new phone signed in as the user, on the screen that the taps then lead to.</summary>
         public static Phone SignedIn(string user, string password, params string[] taps)
         {
