@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.Text.Json.Nodes;
 using CALVIRIX.Helpers;
 using Xunit;
 
@@ -14,6 +17,19 @@ namespace CALVIRIX.Tests
             Assert.Contains("[1] calendar Weekly schedule: selected 2026-12-07, marked 2026-12-03 #FFFF8C00, 2026-12-07 #FF1E90FF,", monday);
             Assert.Contains("08:00-11:30 \nOffice hours, room B2.04\n\n13:30-16:00 \nAdmissions desk, hall A", monday);
             Assert.DoesNotContain("Office hours", phone.Run("date 1 2026-12-08"));
+        }
+
+        [Fact]
+        public void WeeklyScheduleListsTodaysItemsWhenItOpens()
+        {
+            using var phone = new Phone();
+            var today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            phone.Store.List("terms").Add(new JsonObject { ["code"] = "9999", ["description"] = "Today", ["from"] = today, ["to"] = today });
+            phone.Store.List("schedules").Add(new JsonObject { ["kind"] = "work", ["userName"] = "GV2001", ["term"] = "9999",
+                ["day"] = DateTime.Today.DayOfWeek.ToString(), ["name"] = "Open day desk, hall B", ["startTime"] = "09:00", ["endTime"] = "12:00", ["color"] = "#2E8B57" });
+            phone.SignIn("GV2001", "staff1");
+
+            Assert.Contains("09:00-12:00 \nOpen day desk, hall B", phone.Run("tap Weekly schedule"));
         }
 
         [Fact]

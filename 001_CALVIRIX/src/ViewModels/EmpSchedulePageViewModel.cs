@@ -203,8 +203,8 @@ namespace CALVIRIX.ViewModels
                 {
                     DateClick();
                 }));
-                // LoadDate is not awaited, so ShowValue runs against the still-empty table and
-                // usually sets Detail to an empty string until a date is tapped.
+                // LoadDate is not awaited, so ShowValue here runs against the still-empty table;
+                // LoadDate shows the selected day again once the table is filled.
                 LoadDate().GetAwaiter();
                 ShowValue();
             }
@@ -307,6 +307,7 @@ namespace CALVIRIX.ViewModels
                 // Today's date with no time part, which matches the keys built from year, month
                 // and day.
                 SelectedDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                ShowValue();
             }
             catch { }
             // IsBusy is reset after the catch, so it clears whether or not the load failed.
