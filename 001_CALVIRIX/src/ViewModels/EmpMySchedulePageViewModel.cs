@@ -32,11 +32,11 @@ namespace CALVIRIX.ViewModels
         public string Code => Settings.Code;
         public ICommand DayTappedCommand => new Command<DateTime>(async (date) => await DayTapped(date));
         /// <summary>
-        /// Each swipe moves the shown month by two months, not one, and notifies the swipe commands
-        /// so bindings fetch a fresh instance.
+        /// Each swipe moves the shown month by one month, and notifies the swipe commands so
+        /// bindings fetch a fresh instance.
         /// </summary>
-        public ICommand SwipeLeftCommand => new Command(() => { MonthYear = MonthYear.AddMonths(2); });
-        public ICommand SwipeRightCommand => new Command(() => { MonthYear = MonthYear.AddMonths(-2); });
+        public ICommand SwipeLeftCommand => new Command(() => { MonthYear = MonthYear.AddMonths(1); });
+        public ICommand SwipeRightCommand => new Command(() => { MonthYear = MonthYear.AddMonths(-1); });
         public ICommand SwipeUpCommand => new Command(() => { MonthYear = DateTime.Today; });
         public ICommand EventSelectedCommand => new Command(async (item) => await ExecuteEventSelectedCommand(item));
 
