@@ -490,7 +490,7 @@ namespace CALVIRIX.ViewModels
         {
             if (string.IsNullOrEmpty(this.CurrentTerm))
             {
-                return JsonConvert.DeserializeObject<List<ScheduleModel>>(Settings.StdTimeTable);
+                return JsonConvert.DeserializeObject<List<ScheduleModel>>(Settings.StdTimeTable) ?? new List<ScheduleModel>();
             }
             else
             {
