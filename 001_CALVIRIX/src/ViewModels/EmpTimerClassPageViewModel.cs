@@ -231,7 +231,7 @@ namespace CALVIRIX.ViewModels
                     
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { Message = AppResources.TryAgain; }
         }
         #endregion
 

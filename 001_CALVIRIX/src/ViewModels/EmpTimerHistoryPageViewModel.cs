@@ -192,11 +192,11 @@ namespace CALVIRIX.ViewModels
         {
             try
             {
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // The user name and code are joined with a literal separator and appended to the
                 // term endpoint, so the service must split on that exact separator.
                 var url = new Uri(string.Format("{0}{1}$$$$$${2}", Path.WS_FACULTYTIMER_TERM, UserName, Code));
-                var response = await client.GetAsync(url);
+                using var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
