@@ -8,9 +8,11 @@ namespace CALVIRIX.Server
     {
         public static void Map(RouteGroupBuilder api, Store store)
         {
-            // "true" and the session code, as a JSON string, for a right password.
-            api.MapGet("WS_AUTHENTICATE", (string u, string p) =>
+            // "true" and the session code, as a JSON string, for a right password posted in the form.
+            api.MapPost("WS_AUTHENTICATE", async (HttpRequest request) =>
             {
+                var form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
+                string u = form["u"], p = form["p"];
                 var user = store.User(u);
                 var right = user != null && !string.IsNullOrEmpty(p) && (string)user["password"] == p;
                 return ServerApp.JsonOf(right ? "true" + store.CodeOf(user) : "false");

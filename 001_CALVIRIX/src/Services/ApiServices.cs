@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace CALVIRIX.Services
@@ -32,8 +33,9 @@ namespace CALVIRIX.Services
         {
             username = WebUtility.UrlEncode(username.ToUpper());
             password = WebUtility.UrlEncode(password);
-            var url = new Uri($"{Constant.Path.WS_AUTHENTICATE}?u={username}&p={password}");
-            var response = await _client.GetAsync(url);
+            var url = new Uri(Constant.Path.WS_AUTHENTICATE);
+            var form = new StringContent($"u={username}&p={password}", Encoding.UTF8, "application/x-www-form-urlencoded");
+            var response = await _client.PostAsync(url, form);
 
             if (response.IsSuccessStatusCode)
             {
