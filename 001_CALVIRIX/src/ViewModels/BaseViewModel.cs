@@ -229,7 +229,7 @@ namespace CALVIRIX.ViewModels
         public async Task<bool> Confirm(string message)
         {           
             // Only the single-argument constructor leaves Dialog unset, so Confirm then answers
-            // false without showing anything.
+            // false, and Alert returns, without showing anything.
             if (Dialog == null)
                 return false;
             return await Dialog.DisplayAlertAsync(AppResources.Confirmation, message, AppResources.Accept, AppResources.Cancel);
@@ -237,10 +237,14 @@ namespace CALVIRIX.ViewModels
 
         public async Task Alert(string message)
         {
+            if (Dialog == null)
+                return;
             await Dialog.DisplayAlertAsync(AppResources.Alert, message, AppResources.Cancel);
         }
         public async Task Alert(string title, string message)
         {
+            if (Dialog == null)
+                return;
             await Dialog.DisplayAlertAsync(title, message, AppResources.Cancel);
         }
     }
