@@ -80,6 +80,23 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ANextUserWhoseRoleLookupFailsKeepsTheirOwnProfile()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1");
+            phone.Run("menu");
+            phone.Run("tap Sign out");
+            phone.Run("accept");
+            // A role flag stored as text makes the role service fail for this user.
+            phone.Store.User("SV1001")["isFaculty"] = "no";
+
+            phone.SignIn("SV1001", "student1");
+            phone.Run("menu");
+            var myQr = phone.Run("tap My QR code");
+
+            Assert.Contains("qr: {\"UserName\":\"SV1001\",\"IsStudent\":true,", myQr);
+        }
+
+        [Fact]
         public void AStoredSignInGoesStraightHomeOnTheNextStart()
         {
             using var phone = Phone.SignedIn("GV2001", "staff1");

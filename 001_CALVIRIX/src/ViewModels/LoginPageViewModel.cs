@@ -323,7 +323,7 @@ namespace CALVIRIX.ViewModels
 
         /// <summary>
         /// Failures are only logged, so login continues without role data and Settings.Profile
-        /// keeps its previous value.
+        /// holds the new user's profile without a role.
         /// </summary>
         private async Task GetEmpRole()
         {
@@ -336,13 +336,13 @@ namespace CALVIRIX.ViewModels
                     // Double quotes in the name are replaced with spaces.
                     Settings.Name = ret.Name.Replace('"', ' ');
                     MyProfile.Role = ret;
-                    Settings.Profile = JsonConvert.SerializeObject(MyProfile);
                 }
             }
             catch (Exception ex)
             {
                 LogDb.Instance.Error("LoginPageViewModel", "GetEmpRole::" + ex.Message);
             }
+            Settings.Profile = JsonConvert.SerializeObject(MyProfile);
         }
 
         /// <summary>
