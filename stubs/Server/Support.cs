@@ -132,11 +132,12 @@ namespace CALVIRIX.Server
 
         private static DateTime Date(JsonNode value) => DateTime.Parse((string)value, CultureInfo.InvariantCulture);
 
-        /// <summary>The ticket with its times as the app shows them and whether each incident is done.</summary>
+        /// <summary>The ticket with its times as the app shows them and whether each incident is done; a
+        /// ticket that no one has taken may come with no update list (null).</summary>
         private static JsonObject Response(JsonObject ticket)
         {
             var answer = ticket.DeepClone().AsObject();
-            var updates = ticket["UpdatedContent"].AsArray();
+            var updates = ticket["UpdatedContent"]?.AsArray() ?? new JsonArray();
             foreach (var issue in answer["Issues"].AsArray())
                 issue["IsDone"] = updates.Any(u => Dept(u["Supporter"]) == (string)issue["DeptID"] && (string)u["Status"] == "done");
             var done = answer["Issues"].AsArray().All(i => (bool)i["IsDone"]);

@@ -143,5 +143,20 @@ namespace CALVIRIX.Tests
             Assert.Contains("- Projector shows no picture · image: glyph U+F134", done);
             Assert.DoesNotContain("[Assign to me]", done);
         }
+
+        [Fact]
+        public void ATicketSentWithNoUpdateListShowsItsIncidentsAndOffersToTakeIt()
+        {
+            using var phone = new Phone();
+            AddTicket(phone, "NV3001", "NVT", "A.101", 0, 1, 3);
+            phone.Store.List("tickets")[0]["UpdatedContent"] = null;
+            phone.SignIn("GV2001", "staff1");
+            phone.Run("tap Support requests");
+
+            var detail = phone.Run("tap A.101");
+
+            Assert.Contains("- Computer does not start", detail);
+            Assert.Contains("[Assign to me]", detail);
+        }
     }
 }

@@ -339,10 +339,11 @@ namespace CALVIRIX.ViewModels
                 ShowButtonDone = false;
                 ShowButtonAssign = false;
                 // Update Contents
-                UpdateContents = new List<SP_UpdateContentModel>(Ticket.UpdatedContent);
+                // A ticket that no one has taken may come with no update list; it counts as empty.
+                UpdateContents = new List<SP_UpdateContentModel>(Ticket.UpdatedContent ??= new List<SP_UpdateContentModel>());
                 // Incidents
                 List<SP_IncidentModel> temps = new List<SP_IncidentModel>();
-                // When either list is null, no incidents are shown, since temps stays empty.
+                // When the incident list is null, no incidents are shown, since temps stays empty.
                 if (Ticket.Issues != null && Ticket.UpdatedContent != null)
                 {
                     foreach (var inc in Ticket.Issues)
