@@ -8,6 +8,7 @@ namespace CALVIRIX.Views
     {
         public RootPage()
         {
+            InitializeComponent();
         }
     }
 }
