@@ -24,6 +24,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ACalendarThatCannotLoadIsNotLeftBusy()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1");
+            phone.ServerDown();
+
+            var calendar = phone.Run("tap Event calendar");
+
+            Assert.StartsWith("== CALVIRIX ==\nEvent calendar", calendar.Replace("\r", ""));
+            Assert.DoesNotContain("working...", calendar);
+        }
+
+        [Fact]
         public void ScanningAnEventsQrChecksTheUserIn()
         {
             using var phone = Phone.SignedIn("SV1001", "student1", "Event calendar", "glyph U+F433");

@@ -90,6 +90,7 @@ namespace CALVIRIX.ViewModels
             catch (Exception ex)
             {
                 Message = AppResources.Fail;
+                IsBusy = false;
                 LogDb.Instance.Error("LoginPageViewModel", "MasterPageViewModel::LoadData::" + ex.Message);
             }
         }
