@@ -120,5 +120,19 @@ namespace CALVIRIX.Tests
             Assert.DoesNotContain("Code:", again);
             Assert.Single(phone.Store.List("giftCheckins"));
         }
+
+        [Fact]
+        public void AQrThatIsNoGiftIsPassedOverAndTheScannerGoesOn()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Run("menu");
+            phone.Run("tap My QR code");
+            phone.Run("tap glyph U+F433");
+            phone.Run("accept");
+
+            Assert.DoesNotContain("Failed", phone.Run("scan hello"));
+            Assert.Contains("Code:  TET-0001", phone.Run("scan " + GiftQr));
+            Assert.Single(phone.Store.List("giftCheckins"));
+        }
     }
 }

@@ -27,14 +27,21 @@ namespace CALVIRIX.Views
             try
             {
                 // ZXing raises OnScanResult off the UI thread, so label and visibility updates
-                // must be marshalled to the main thread. The outer try only covers queuing;
-                // exceptions thrown inside the lambda, such as malformed QR JSON, are not caught
-                // here.
+                // must be marshalled to the main thread. The outer try only covers queuing, so a
+                // QR whose text is not a gift's JSON is caught inside the lambda.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (string.IsNullOrEmpty(result.Text) == false)
                     {
-                        var m = JsonConvert.DeserializeObject<GiftQRModel>(result.Text);
+                        GiftQRModel m = null;
+                        try
+                        {
+                            m = JsonConvert.DeserializeObject<GiftQRModel>(result.Text);
+                        }
+                        catch (JsonException)
+                        {
+                            // Not a gift's QR: it is passed over and the scanner goes on.
+                        }
                         if (m != null)
                         {
                             await ProcessGiftScan(m);
@@ -60,6 +67,11 @@ namespace CALVIRIX.Views
             // The hash ties the request to the signed-in e-mail and the stored key.
             var hash = Util.GenerateHashKey(Settings.Email, serectKey);
 
+            // Hiding and stopping the scanner before the request keeps it from firing further
+            // results, so each page visit registers at most one gift.
+            _scanView.IsVisible = false;
+            _scanView.IsScanning = false;
+
             var giftCode = await InsertGift(hash, m.Campus, m.Type, Username,m.Target);
 
             LogDb.Instance.Information("ProcessGiftScan",Username+":"+ giftCode);
@@ -78,10 +90,6 @@ namespace CALVIRIX.Views
             }
 
             txtResult.Text = "";
-            // Hiding and stopping the scanner keeps it from firing further results, so each page
-            // visit registers at most one gift.
-            _scanView.IsVisible = false;
-            _scanView.IsScanning = false;
 
             // Forces the two panels to be mutually exclusive, so exactly one of success or fail is
             // shown after every scan.
