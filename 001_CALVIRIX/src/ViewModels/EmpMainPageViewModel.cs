@@ -223,9 +223,10 @@ namespace CALVIRIX.ViewModels
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                LogDb.Instance.Error("EmpMainPageViewModel", "OnPageAppearing::Err - " + ex.Message);
+                await Dialog.DisplayAlertAsync(AppResources.Alert, AppResources.Fatal_Restart, AppResources.Close);
             }
         }
 

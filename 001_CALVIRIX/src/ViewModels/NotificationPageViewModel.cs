@@ -87,11 +87,11 @@ namespace CALVIRIX.ViewModels
             {
                 IsBusy = true;
                 // Init ws client
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 // Endpoint, user name, six dollar signs, then code: user "u" and code "7" give
                 // "...u$$$$$$7".
                 var uri = new Uri(string.Format("{0}{1}$$$$$${2}", Path.WS_NOTIFICATION_LIST, UserName, Code));
-                var response = await client.GetAsync(uri);
+                using var response = await client.GetAsync(uri);
                 // A failed status changes nothing: no new items and no message.
                 if (response.IsSuccessStatusCode)
                 {

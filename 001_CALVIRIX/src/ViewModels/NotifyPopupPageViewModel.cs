@@ -47,6 +47,7 @@ namespace CALVIRIX.ViewModels
             }
         }
         public string UserName => Settings.UserName;
+        private readonly Task preNameTask;
         private string _preName;
         public string PreName
         {
@@ -220,9 +221,9 @@ namespace CALVIRIX.ViewModels
         }
         public NotifyPopupPageViewModel(INavigationService navigationService, IPageDialogService dialog) : base(navigationService, dialog)
         {
-            // Not awaited; a template can bind before the honorific arrives, and then {PRENAME} is
-            // removed from the text.
-            GetPreName().GetAwaiter();
+            // Not awaited here; LoadTemplate awaits it before the template binds, so {PRENAME}
+            // gets the honorific once it has arrived.
+            preNameTask = GetPreName();
             // Every branch of ScreenWith overwrites this, so 450 never remains.
             FrameHeight = 450;
             // Runs before any template binds, so VisibleLottie is still false here and large
@@ -317,8 +318,8 @@ namespace CALVIRIX.ViewModels
                 // Deserialized again on every call, once per template field.
                 var emp = JsonConvert.DeserializeObject<EmpRoleModel>(Settings.EmpRoleModel);
                 input = input.Replace("{NAME}", emp.Name);
-                // String.Replace with a null value removes the placeholder; with PreName still
-                // null, "{PRENAME} {NAME}" and name "A" become " A".
+                // String.Replace with a null value removes the placeholder; with no honorific
+                // known, "{PRENAME} {NAME}" and name "A" become " A".
                 input = input.Replace("{DYNAMIC}", NotifyPara.Dynamic);
                 input = input.Replace("{OPRID}", UserName);
                 input = input.Replace("{EMPID}", emp.EmpId);
@@ -364,6 +365,7 @@ namespace CALVIRIX.ViewModels
                 if (res != null)
                 {
                     LogDb.Instance.Information("NotifyPopupPageViewModel", "IdTemplate: " + NotifyPara.IdTemplate + "::Dynamic: " + NotifyPara.Dynamic);
+                    await preNameTask;
                     BindingValue(res);
                 }
             }

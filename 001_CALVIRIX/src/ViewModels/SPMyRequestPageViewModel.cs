@@ -277,14 +277,15 @@ namespace CALVIRIX.ViewModels
                 
 
                 // Report viewers drop the campus and user filters, but a supporter's department
-                // filter stays. FromDate is already fixed, so -14 only takes effect on later loads
-                // through the own-tickets branch; the supporter branch resets it each time.
+                // filter stays. Through the own-tickets branch they see fourteen days; the
+                // supporter branch keeps its own one or seven days.
                 if (Profile.Role.ViewReportSupport)
                 {
                     r.OnCampus = "";
                     r.OnUser = "";
                     DayDisplay = -14;
-
+                    if (staff == null)
+                        r.FromDate = DateTime.Now.AddDays(DayDisplay);
                 }
                 r.UserName = UserName;
 
