@@ -24,6 +24,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ACalendarThatCannotLoadIsNotLeftBusy()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1");
+            phone.ServerDown();
+
+            var calendar = phone.Run("tap Event calendar");
+
+            Assert.StartsWith("== CALVIRIX ==\nEvent calendar", calendar.Replace("\r", ""));
+            Assert.DoesNotContain("working...", calendar);
+        }
+
+        [Fact]
         public void ScanningAnEventsQrChecksTheUserIn()
         {
             using var phone = Phone.SignedIn("SV1001", "student1", "Event calendar", "glyph U+F433");
@@ -106,6 +118,20 @@ namespace CALVIRIX.Tests
             var again = phone.Run("scan " + GiftQr);
             Assert.Contains("Failed", again);
             Assert.DoesNotContain("Code:", again);
+            Assert.Single(phone.Store.List("giftCheckins"));
+        }
+
+        [Fact]
+        public void AQrThatIsNoGiftIsPassedOverAndTheScannerGoesOn()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Run("menu");
+            phone.Run("tap My QR code");
+            phone.Run("tap glyph U+F433");
+            phone.Run("accept");
+
+            Assert.DoesNotContain("Failed", phone.Run("scan hello"));
+            Assert.Contains("Code:  TET-0001", phone.Run("scan " + GiftQr));
             Assert.Single(phone.Store.List("giftCheckins"));
         }
     }
