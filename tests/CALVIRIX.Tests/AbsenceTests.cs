@@ -71,6 +71,63 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AFormThatCannotBeCheckedIsNotSent()
+        {
+            using var phone = new Phone();
+            phone.Store.Root["absence"]["types"]["ODD"] = new JsonObject
+            {
+                ["DESCR"] = "Odd leave",
+                ["PinTakes"] = new JsonObject { ["500"] = new JsonObject { ["PIN_NUM"] = "500", ["DESCR"] = "Odd leave" } },
+                ["AbsenseReasons"] = new JsonObject { ["NKL"] = new JsonObject { ["ABSENCE_REASON"] = "NKL", ["DESCR"] = "Personal matters" } }
+            };
+
+            var odd = NewRequest(phone, "Odd leave", Monday, Monday, "");
+            Assert.EndsWith("Please fill in all required fields.", odd);
+            phone.Run("back");
+            phone.Run("tap New request");
+            Assert.EndsWith("Please fill in all required fields.", phone.Run("tap Submit request"));
+            Assert.Equal(3, Requests(phone).Count);
+        }
+
+        [Fact]
+        public void ATypeWhoseOptionIsOneTakesASingleFullDayOnly()
+        {
+            using var phone = new Phone();
+            phone.Store.Root["absence"]["types"]["ONE"] = new JsonObject
+            {
+                ["DESCR"] = "One-day leave",
+                ["ABS_TYPE_OPTN"] = "1",
+                ["PinTakes"] = new JsonObject { ["500"] = new JsonObject { ["PIN_NUM"] = "500", ["DESCR"] = "One-day leave" } },
+                ["AbsenseReasons"] = new JsonObject { ["NKL"] = new JsonObject { ["ABSENCE_REASON"] = "NKL", ["DESCR"] = "Personal matters" } }
+            };
+
+            var twoDays = NewRequest(phone, "One-day leave", Monday, Monday.AddDays(1), "Errand");
+            Assert.EndsWith("The date range is not allowed for this absence type.", twoDays);
+            Assert.Equal(3, Requests(phone).Count);
+
+            phone.Run($"date End date {Monday:yyyy-MM-dd}");
+            Assert.StartsWith("== CALVIRIX ==\nLeave requests", phone.Run("tap Submit request"));
+            Assert.Equal(4, Requests(phone).Count);
+        }
+
+        [Fact]
+        public void TheDatesTheFormOpensWithAreFlaggedOnAHoliday()
+        {
+            using var phone = new Phone();
+            phone.Store.Root["absence"]["holidays"].AsArray().Add(DateTime.Today.ToString("s"));
+            phone.SignIn("NV3001", "staff2");
+            phone.Run("tap Leave requests");
+            phone.Run("tap New request");
+            phone.Run("pick Absence type Sick leave");
+            phone.Run("type Comments flu");
+
+            var answer = phone.Run("tap Submit request");
+
+            Assert.EndsWith("The start or end date cannot be a weekend or holiday.", answer);
+            Assert.Equal(3, Requests(phone).Count);
+        }
+
+        [Fact]
         public void ARequestOverlappingAnotherIsRefusedAsDuplicated()
         {
             using var phone = new Phone();

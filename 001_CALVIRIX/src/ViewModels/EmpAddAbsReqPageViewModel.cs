@@ -368,10 +368,10 @@ namespace CALVIRIX.ViewModels
                 FilterSelectedIndexChanged();
             });
 
-            // Both dates start at the current moment, so EndDate is never before StartDate when
-            // the page opens.
-            StartDate = DateTime.Now;
-            EndDate = DateTime.Now;
+            // Both dates start at today's date, with no time of day, so EndDate is never before
+            // StartDate when the page opens and both compare equal to a holiday of today.
+            StartDate = DateTime.Today;
+            EndDate = DateTime.Today;
             Comments = AppResources.AbsenseRequest_RequestorComments;
 
             // With no passed absence payload, no options load and the pickers stay empty.
@@ -536,11 +536,11 @@ namespace CALVIRIX.ViewModels
 
                 // An option containing "1" allows a single full day. Otherwise, an option
                 // containing "3" allows at most a gap of 2 days and no partial day.
-                if (option.IndexOf("1", StringComparison.Ordinal) > 0 && (days != 0d || SelectedPartialDay.PARTIAL_DAY_CODE != "N"))
+                if (option.IndexOf("1", StringComparison.Ordinal) >= 0 && (days != 0d || SelectedPartialDay.PARTIAL_DAY_CODE != "N"))
                 {
                     sb.Append(AppResources.AbsenseRequest_DateRangeInvalid + "\n");
                 }
-                else if (option.IndexOf("3", StringComparison.Ordinal) > 0 && (days > 2d || SelectedPartialDay.PARTIAL_DAY_CODE != "N"))
+                else if (option.IndexOf("3", StringComparison.Ordinal) >= 0 && (days > 2d || SelectedPartialDay.PARTIAL_DAY_CODE != "N"))
                 {
                     sb.Append(AppResources.AbsenseRequest_DateRangeInvalid + "\n");
                 }
@@ -600,7 +600,7 @@ namespace CALVIRIX.ViewModels
             catch (Exception ex)
             {
                 LogDb.Instance.Error(ToString(), MethodBase.GetCurrentMethod().Name + "::ex:" + ex.Message);
-                return "";
+                return AppResources.AbsenseRequest_ValidateMessage + "\n";
             }
             return sb.ToString();
         }
