@@ -153,5 +153,16 @@ namespace CALVIRIX.Tests
             Assert.Equal("Fine, good luck", (string)request["COMMENTS"]);
             Assert.Equal(10, (double)phone.Store.Root["absence"]["balances"]["DEV4001"]["NP"]);
         }
+
+        [Fact]
+        public void AnApprovalLostOnTheNetworkSaysSoAndCanBeSentAgain()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Approvals", "11/01/2027 - Pham Thi Dung");
+            phone.ServerDown();
+
+            var after = phone.Run("tap Approve");
+
+            Assert.EndsWith("[Approve]\n[Deny]\nThe action failed. Please try again.", after);
+        }
     }
 }

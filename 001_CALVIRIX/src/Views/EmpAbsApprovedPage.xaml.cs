@@ -198,7 +198,8 @@ namespace CALVIRIX.Views
             }
             catch
             {
-
+                validateLabel.Text = AppResources.AbsenseApproval_Failed;
+                EnableButton(button1, button2, null, true);
             }
         }
 
