@@ -32,11 +32,11 @@ namespace CALVIRIX.Views
         {
             try
             {
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // The query appends UserName, then the literal "$$$$$$", then Code to the roster
                 // path, so both values must not contain that separator themselves.
                 var uri = new Uri($"{Constant.Path.WS_CLASS_ROSTER}{UserName}$$$$$${Code}");
-                var response = await client.GetAsync(uri);
+                using var response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
@@ -55,6 +55,7 @@ namespace CALVIRIX.Views
             }
             catch (Exception ex)
             {
+                ((BaseViewModel)BindingContext).MessageError(AppResources.TryAgain);
             }
         }
 

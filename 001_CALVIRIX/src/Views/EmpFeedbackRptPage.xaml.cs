@@ -21,19 +21,19 @@ namespace CALVIRIX.Views
         }
 
         /// <summary>
-        /// async void so the constructor can start the load; any failure, including a non-success
-        /// status, leaves the list empty with no message.
+        /// async void so the constructor can start the load; a non-success status leaves the list
+        /// empty with no message, and any exception shows a try-again alert.
         /// </summary>
         private async void LoadFeedback()
         {
             try
             {
-                var client = new HttpClient();                 
+                using var client = new HttpClient();                 
                 // The URL is the feedback base path followed by the user name and code, joined by
                 // the literal "$$$$$$" separator the service expects between them.
                 var _url = new Uri(string.Format("{0}{1}$$$$$${2}", Path.WS_FEEDBACK, UserName, Code));               
                 List<FeedbackModel> _ls = new List<FeedbackModel>();
-                var _response = await client.GetAsync(_url);
+                using var _response = await client.GetAsync(_url);
                 if (_response.IsSuccessStatusCode)
                 {
                     var content = await _response.Content.ReadAsStringAsync();
@@ -43,7 +43,10 @@ namespace CALVIRIX.Views
                     LstViewHistory.ItemsSource = _ls;
                 }
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert(AppResources.Notification, AppResources.TryAgain, AppResources.Cancel);
+            }
         }
     }
 }

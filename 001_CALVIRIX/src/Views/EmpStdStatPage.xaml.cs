@@ -34,13 +34,13 @@ namespace CALVIRIX.Views
         {
             try
             {
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 // The request path is the service base, then the user name, the literal separator,
                 // then the code, joined with no encoding.
                 var uri = new Uri(string.Format("{0}{1}$$$$$${2}",
                                  Path.WS_THONGKE_SV, UserName, Code));                
 
-                var response = await httpClient.GetAsync(uri);
+                using var response = await httpClient.GetAsync(uri);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -67,6 +67,7 @@ namespace CALVIRIX.Views
             }
             catch
             {
+                ((ViewModels.BaseViewModel)BindingContext).MessageError(AppResources.TryAgain);
             }
 
         }
