@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading;
 using CALVIRIX.Helpers;
+using Xamarin.Forms;
 using Xunit;
+using ZXing.Net.Mobile.Forms;
 
 namespace CALVIRIX.Tests
 {
@@ -47,6 +53,57 @@ namespace CALVIRIX.Tests
             phone.Run("accept");
             Assert.Equal("4", (string)Registration(phone, "GV2001", DateTime.Today)["RatePoint"]);
             Assert.DoesNotContain("alert:", phone.Run("tap glyph U+F4D2 #1"));
+        }
+
+        [Fact]
+        public void TheCameraHeldOnTheCodeWhileTheCheckInIsOutPostsItOnce()
+        {
+            using var phone = Open("Lunch");
+            phone.Run("check I agree to the lunch policy");
+            phone.Run("tap glyph U+F433");
+            var scanner = Find<ZXingScannerView>(Application.Current.MainPage);
+            var checkIns = new CheckIns();
+
+            using (DiagnosticListener.AllListeners.Subscribe(checkIns))
+            {
+                // The server holds the check-in while the camera reports the code again.
+                lock (phone.Store)
+                {
+                    scanner.Scan(NvtQr);
+                    Device.InvokeOnMainThreadAsync(() => { }).Wait();
+                    scanner.Scan(NvtQr);
+                    Device.InvokeOnMainThreadAsync(() => { }).Wait();
+                }
+                Assert.Contains("Code:  NVT-0001", phone.Run("show"));
+            }
+            Assert.Equal(1, checkIns.Posted);
+        }
+
+        private static T Find<T>(Element element) where T : Element => element as T ??
+            ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
+
+        /// <summary>Counts the check-ins that the app posts, from HttpClient's diagnostic events.</summary>
+        private sealed class CheckIns : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public int Posted;
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(this);
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start" &&
+                    e.Value.GetType().GetProperty("Request")?.GetValue(e.Value) is HttpRequestMessage request &&
+                    request.RequestUri.AbsolutePath.EndsWith("/FoodCheckin/"))
+                    Interlocked.Increment(ref Posted);
+            }
+
+            public void OnCompleted() { }
+
+            public void OnError(Exception error) { }
         }
 
         [Fact]

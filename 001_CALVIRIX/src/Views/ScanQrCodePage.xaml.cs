@@ -62,6 +62,8 @@ namespace CALVIRIX.Views
 
             var email =CALVIRIX.Helpers.Settings.Email;
             var hashCode= Helpers.Util.GenerateHashKey(email, serectKey);
+            _scanView.IsVisible = false;
+            _scanView.IsScanning = false;
 
             var  code= await CheckInFood(hashCode, m.Campus);
             if(!string.IsNullOrEmpty(code))
@@ -78,8 +80,6 @@ namespace CALVIRIX.Views
             }
 
             txtResult.Text = "";
-            _scanView.IsVisible = false;
-            _scanView.IsScanning = false;
            
             fail.IsVisible =!success.IsVisible;
         }
