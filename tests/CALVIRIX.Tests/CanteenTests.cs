@@ -118,6 +118,17 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void TheLunchPageShownAgainWhenTheServerIsLostNoLongerShowsTodaysRegistration()
+        {
+            using var phone = Open("Lunch", "History");
+            phone.ServerDown();
+
+            var lunch = phone.Run("back");
+            Assert.Contains("You have not registered for lunch today.", lunch);
+            Assert.DoesNotContain("Campus:", lunch);
+        }
+
+        [Fact]
         public void TheHistoryListsRegistrationsNewestFirstAndAPastOneIsReadOnly()
         {
             using var phone = Open("Lunch", "History");

@@ -386,6 +386,8 @@ namespace CALVIRIX.ViewModels
             try
             {
                 AllowCheckIn = false;
+                HasValueToday = false;
+                IsCheckIn = false;
                 // Rating starts enabled on every load and is locked below only when the server
                 // already holds a valid score.
                 AllowRate = true;
