@@ -232,6 +232,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ASearchForNoOneTakesAwayTheDaysOfThePersonFoundBefore()
+        {
+            using var phone = Open("Lunch management", "Register");
+            phone.Run("type Username nv3001");
+            Assert.Contains("[Register]", phone.Run("tap Search"));
+            phone.Run("type Username nv3002");
+
+            Assert.EndsWith("alert: Alert: Please try again. [Close]", phone.Run("tap Search"));
+            Assert.DoesNotContain("[Register]", phone.Run("accept"));
+        }
+
+        [Fact]
         public void TheRatingReportCountsEachDaysStarsAndAverage()
         {
             using var phone = Open("Lunch management", "Quality rating");

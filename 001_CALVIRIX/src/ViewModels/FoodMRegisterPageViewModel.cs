@@ -169,6 +169,11 @@ namespace CALVIRIX.ViewModels
                 {
                     await InitData();
                 }
+                else
+                {
+                    IsAllowReg = false;
+                    await Dialog.DisplayAlertAsync(AppResources.Alert, AppResources.TryAgain, AppResources.Close);
+                }
             }
         }
         private async Task Submit()
