@@ -204,9 +204,10 @@ namespace CALVIRIX.ViewModels
                     if (!string.IsNullOrEmpty(dataResponse))
                     {
                         await Dialog.DisplayAlertAsync(AppResources.Notification, AppResources.Food_CheckIn + " " + AppResources.Success, AppResources.Close);
-                        // Disables the button after success so the same person is not submitted
-                        // twice.
+                        // Disables the button after success, and marks the cached registration
+                        // checked in, so the same person is not submitted twice.
                         AllowCheckIn = false;
+                        UserReg.IsCheckIn = true;
                     }
                     else
                     {
