@@ -75,11 +75,10 @@ namespace CALVIRIX.ViewModels
                ResetRadioButton();
            });
 
-            // InitData is not awaited, so IsBusy returns to false as soon as the first await
-            // inside it yields, before the report has arrived.
+            // InitData is not awaited; IsBusy returns to false once it has completed, when the
+            // report has arrived.
             IsBusy = true;
-            InitData().GetAwaiter();
-            IsBusy = false;
+            InitData().GetAwaiter().OnCompleted(() => IsBusy = false);
         }
 
         /// <summary>
