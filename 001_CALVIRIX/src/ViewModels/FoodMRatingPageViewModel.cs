@@ -104,12 +104,15 @@ namespace CALVIRIX.ViewModels
         {
             try
             {
-                // A null SelectedItem throws here, and the empty catch leaves the current campus
-                // and data unchanged.
+                // A null SelectedItem throws here, and the catch leaves the current campus and
+                // data unchanged and asks for a campus.
                 Campus = SelectedItem.Building;
                 await InitData(Campus);
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                await Dialog.DisplayAlertAsync(AppResources.Alert, AppResources.Request_Error_Campus, AppResources.Close);
+            }
         }
 
         private async Task LoadCampus()
