@@ -153,7 +153,7 @@ namespace CALVIRIX.Server
                     SoTienDaDong = ServerApp.Money(t.Paid),
                     KetChuyenHoanTra = ServerApp.Money(t.Carried),
                     SoTienConLai = ServerApp.Money(t.Left),
-                    GhiChu = t.Note ?? ""
+                    GhiChu = t.Note
                 }));
             });
 

@@ -115,6 +115,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ATuitionRowWithNoNoteShowsNothingWhenTapped()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Store.List("tuition").First(t => (string)t["userName"] == "SV1001" && (string)t["STRM"] == "2520")["note"] = null;
+            phone.Run("tap Tuition information");
+            phone.Run("accept");
+
+            phone.Run("tap 2520");
+            Assert.Null(phone.Driver.Alert);
+        }
+
+        [Fact]
         public void OnlineClassesJoinAnOpenRoomAndSayAClosedOneIsNotOpen()
         {
             using var phone = Student("Online classes");

@@ -184,7 +184,7 @@ namespace CALVIRIX.ViewModels
         public async Task GetNote()
         {
             if (SelectedItem != null)
-                if (SelectedItem.GhiChu != "")
+                if (!String.IsNullOrEmpty(SelectedItem.GhiChu))
                     await Dialog.DisplayAlertAsync("Thông báo", SelectedItem.GhiChu.Replace("#AMT", SelectedItem.KetChuyenHoanTra), "Close");
         }
     }
