@@ -30,6 +30,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AbsenceDetailsThatCannotBeLoadedSaySo()
+        {
+            using var phone = Student("Absence report");
+            phone.Run("pick Term 2510");
+            phone.Run("tap View");
+            phone.ServerDown();
+
+            phone.Run("tap EN101");
+            Assert.Equal("alert: Alert: Failed [Cancel]", phone.Driver.Alert);
+        }
+
+        [Fact]
         public void StudentChecksInToTheClassInSessionOnceADay()
         {
             using var phone = Phone.SignedIn("SV1001", "student1");

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using CALVIRIX.Helpers;
 using CALVIRIX.Models;
 using Prism.Navigation;
+using Prism.Services;
 using Newtonsoft.Json;
 using static CALVIRIX.Helpers.Constant;
 
@@ -19,7 +20,7 @@ namespace CALVIRIX.ViewModels
     public class StdAbsReportDetailPageViewModel : BaseViewModel
     {
         public INavigationService _nav;
-        public StdAbsReportDetailPageViewModel(INavigationService navigationService) : base(navigationService)
+        public StdAbsReportDetailPageViewModel(INavigationService navigationService, IPageDialogService dialog) : base(navigationService, dialog)
         {
             _nav = navigationService;
             // With no stored parameter, the title fields stay null and ListItems is never set.
@@ -125,6 +126,7 @@ namespace CALVIRIX.ViewModels
             }
             catch
             {
+                await Alert(AppResources.Fail);
             }
         }
         #endregion
