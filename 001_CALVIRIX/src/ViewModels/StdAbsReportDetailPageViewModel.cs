@@ -98,13 +98,13 @@ namespace CALVIRIX.ViewModels
             try
             {
                 List<StdAbsDetailModel> lst = new List<StdAbsDetailModel>();
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // Fields are joined with six dollar signs, e.g. user "u01", STRM "2210", CLASS_NBR
                 // "1234" give WS_ABS + "u01$$$$$$2210$$$$$$1234".
                 var url = new Uri(string.Format("{0}{1}$$$$$${2}$$$$$${3}", Path.WS_ABS, UserName, chuyencan.STRM, chuyencan.CLASS_NBR));
 
                 List<string> ret = new List<string>();
-                var resp = await client.GetAsync(url);
+                using var resp = await client.GetAsync(url);
                 // A non-success status still publishes an empty list below.
                 if (resp.IsSuccessStatusCode)
                 {
