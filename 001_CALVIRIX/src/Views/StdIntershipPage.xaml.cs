@@ -33,19 +33,19 @@ namespace CALVIRIX.Views
 
         /// <summary>
         /// Runs as async void from OnAppearing, so nothing awaits it; any network or JSON failure
-        /// is swallowed and the page simply keeps its cleared accordion with no notice shown.
+        /// is caught there and shows the no-data panel under the cleared accordion.
         /// </summary>
         private async void LoadData()
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 // The service address is the base path followed by user name, code and language,
                 // each pair joined by the literal "$$$$$$" separator, so the order of the three
                 // values must match what the service expects.
                 var uri = new Uri(string.Format("{0}{1}$$$$$${2}$$$$$${3}", Constant.Path.WS_TGT,
                                                 UserName, Code, Settings.Lang));
-                var response = await client.GetAsync(uri);
+                using var response = await client.GetAsync(uri);
                 // A non-success status leaves both the accordion and the no-data panel untouched,
                 // so the panel keeps whatever visibility it had before.
                 if (response.IsSuccessStatusCode)
@@ -57,6 +57,7 @@ namespace CALVIRIX.Views
             }
             catch
             {
+                panelNoData.IsVisible = true;
             }
         }
 
