@@ -82,6 +82,14 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ALetterThatCannotBeSentSaysSoAndCanBeSentAgain()
+        {
+            using var phone = LetterForm("Graduation internship", "Green Valley Bank");
+            phone.ServerDown();
+            Assert.EndsWith("[Submit request]\nThe request could not be submitted.", phone.Run("tap Submit request"));
+        }
+
+        [Fact]
         public void ALetterWithNoCompanyIsRefused()
         {
             using var phone = Student();

@@ -240,7 +240,7 @@ namespace CALVIRIX.Views
                 if (lblMessage.Text == "")
                 {
                     // The button is disabled before the async save so a second tap cannot post
-                    // twice; DoSave enables it again only when the service reports failure.
+                    // twice; DoSave enables it again only when the save fails.
                     btnSave.IsEnabled = false;
                     btnSave.BackgroundColor = Color.LightGray;
                     DoSave();
@@ -358,7 +358,6 @@ namespace CALVIRIX.Views
                 var content = new StringContent(Json, Encoding.UTF8, "application/json");
                 var result = Path.WS_TGT_ADDNEW;
                 var request = await client.PostAsync(result, content);
-                // On a non-success status nothing is shown and the button stays disabled.
                 if (request.IsSuccessStatusCode)
                 {
                     string responeResult = await request.Content.ReadAsStringAsync();
@@ -381,10 +380,18 @@ namespace CALVIRIX.Views
                     }
 
                 }
+                else
+                {
+                    lblMessage.Text = AppResources.Request_Add_Error;
+                    btnSave.IsEnabled = true;
+                    btnSave.BackgroundColor = Color.FromHex("#0067B7");
+                }
             }
             catch
             {
-
+                lblMessage.Text = AppResources.Request_Add_Error;
+                btnSave.IsEnabled = true;
+                btnSave.BackgroundColor = Color.FromHex("#0067B7");
             }
         }
     }
