@@ -33,6 +33,20 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ARequestThatCannotBeSentSaysSo()
+        {
+            using var phone = Student();
+            phone.Run("tap New request");
+            phone.Run("tap Submit request");
+            phone.Run("pick Request type Certificate of enrolment");
+            phone.Run("pick Campus Quang Trung campus");
+            phone.Run("type 4 For my visa application");
+            phone.ServerDown();
+            phone.Run("tap Submit request");
+            Assert.EndsWith("[Submit request]\nThe request could not be submitted.", phone.Run("accept"));
+        }
+
+        [Fact]
         public void ARequestWithNoTypeCampusOrDetailIsRefused()
         {
             using var phone = Student();

@@ -475,9 +475,14 @@ namespace CALVIRIX.ViewModels
                     // Navigation back happens only after the success alert has been dismissed.
                     GoBack();
                 }
+                else
+                {
+                    MessageError(AppResources.Request_Add_Error);
+                }
             }
             catch (Exception)
             {
+                MessageError(AppResources.Request_Add_Error);
             }
         }
     }
