@@ -389,6 +389,7 @@ namespace CALVIRIX.ViewModels
         async Task Submit()
         {
             IsBusy = true;
+            SaveCommand.RaiseCanExecuteChanged();
 
             try
             {
@@ -412,6 +413,7 @@ namespace CALVIRIX.ViewModels
             }
 
             IsBusy = false;
+            SaveCommand.RaiseCanExecuteChanged();
         }
 
         /// <summary>
