@@ -63,6 +63,20 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ACheckInThatCannotBeSentSaysSoAndOffersTheClassInfoAgain()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Store.List("workplaceNetworks").Insert(0, AnyAddressInA1());
+            phone.Run("tap Attendance");
+            phone.Run("tap Check class info");
+            phone.ServerDown();
+
+            var failed = phone.Run("tap Submit attendance");
+            Assert.EndsWith("Attendance was not recorded.", failed);
+            Assert.Contains("[Check class info]\n", failed);
+        }
+
+        [Fact]
         public void CheckInIsRefusedOffCampusOutsideTheClassTimeAndToAClassNotTaken()
         {
             using var phone = Phone.SignedIn("SV1001", "student1");

@@ -208,7 +208,7 @@ namespace CALVIRIX.Views
             }
             catch
             {
-
+                result.Text = AppResources.AttendancePage_LoginWifi;
             }
         }
 
@@ -267,6 +267,8 @@ namespace CALVIRIX.Views
             }
             catch
             {
+                result.Text = AppResources.AttendancePage_NoSuccess;
+                btnGet.IsEnabled = true;
             }
         }
 
