@@ -58,6 +58,7 @@ namespace CALVIRIX.Views
             }
             catch
             {
+                await DisplayAlert(AppResources.Notification, AppResources.Fail, AppResources.Close);
             }
         }
 

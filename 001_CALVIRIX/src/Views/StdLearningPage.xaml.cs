@@ -39,7 +39,7 @@ namespace CALVIRIX.Views
         }
         /// <summary>
         /// Because this is async void, the catch is the only place its exceptions are handled. Any
-        /// failure just restores the title and leaves lblError as it was.
+        /// failure restores the title and shows lblError with the failure text.
         /// </summary>
         private async void LoadData()
         {
@@ -71,6 +71,8 @@ namespace CALVIRIX.Views
             catch
             {
                 lbTitle.Text = AppResources.OnlineBBB_Title;
+                lblError.Text = AppResources.Fail;
+                lblError.IsVisible = true;
             }
         }
         private void ProcessContent(List<MonHocBBB> lichthi)
