@@ -30,6 +30,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AbsenceDetailsThatCannotBeLoadedSaySo()
+        {
+            using var phone = Student("Absence report");
+            phone.Run("pick Term 2510");
+            phone.Run("tap View");
+            phone.ServerDown();
+
+            phone.Run("tap EN101");
+            Assert.Equal("alert: Alert: Failed [Cancel]", phone.Driver.Alert);
+        }
+
+        [Fact]
         public void StudentChecksInToTheClassInSessionOnceADay()
         {
             using var phone = Phone.SignedIn("SV1001", "student1");
@@ -48,6 +60,20 @@ namespace CALVIRIX.Tests
             phone.Run("tap Check class info");
             Assert.EndsWith("Bạn đã điểm danh lớp này hôm nay.", phone.Run("tap Submit attendance"));
             Assert.Single(phone.Store.List("checkIns"));
+        }
+
+        [Fact]
+        public void ACheckInThatCannotBeSentSaysSoAndOffersTheClassInfoAgain()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Store.List("workplaceNetworks").Insert(0, AnyAddressInA1());
+            phone.Run("tap Attendance");
+            phone.Run("tap Check class info");
+            phone.ServerDown();
+
+            var failed = phone.Run("tap Submit attendance");
+            Assert.EndsWith("Attendance was not recorded.", failed);
+            Assert.Contains("[Check class info]\n", failed);
         }
 
         [Fact]
@@ -112,6 +138,18 @@ namespace CALVIRIX.Tests
             Assert.Null(phone.Driver.Alert);
             phone.Run("tap 2510");
             Assert.Equal("alert: Thông báo: Số tiền thừa 500,000 đ đã được kết chuyển sang học kỳ sau. [Close]", phone.Driver.Alert);
+        }
+
+        [Fact]
+        public void ATuitionRowWithNoNoteShowsNothingWhenTapped()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.Store.List("tuition").First(t => (string)t["userName"] == "SV1001" && (string)t["STRM"] == "2520")["note"] = null;
+            phone.Run("tap Tuition information");
+            phone.Run("accept");
+
+            phone.Run("tap 2520");
+            Assert.Null(phone.Driver.Alert);
         }
 
         [Fact]

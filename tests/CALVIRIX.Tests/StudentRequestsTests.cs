@@ -33,6 +33,20 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ARequestThatCannotBeSentSaysSo()
+        {
+            using var phone = Student();
+            phone.Run("tap New request");
+            phone.Run("tap Submit request");
+            phone.Run("pick Request type Certificate of enrolment");
+            phone.Run("pick Campus Quang Trung campus");
+            phone.Run("type 4 For my visa application");
+            phone.ServerDown();
+            phone.Run("tap Submit request");
+            Assert.EndsWith("[Submit request]\nThe request could not be submitted.", phone.Run("accept"));
+        }
+
+        [Fact]
         public void ARequestWithNoTypeCampusOrDetailIsRefused()
         {
             using var phone = Student();
@@ -79,6 +93,14 @@ namespace CALVIRIX.Tests
             phone.Run("type 6 City Museum");
             phone.Run("tap Submit request");
             Assert.Contains("Company:\nCity Museum", phone.Run("tap 000052 - Introduction letter"));
+        }
+
+        [Fact]
+        public void ALetterThatCannotBeSentSaysSoAndCanBeSentAgain()
+        {
+            using var phone = LetterForm("Graduation internship", "Green Valley Bank");
+            phone.ServerDown();
+            Assert.EndsWith("[Submit request]\nThe request could not be submitted.", phone.Run("tap Submit request"));
         }
 
         [Fact]

@@ -389,6 +389,7 @@ namespace CALVIRIX.ViewModels
         async Task Submit()
         {
             IsBusy = true;
+            SaveCommand.RaiseCanExecuteChanged();
 
             try
             {
@@ -412,6 +413,7 @@ namespace CALVIRIX.ViewModels
             }
 
             IsBusy = false;
+            SaveCommand.RaiseCanExecuteChanged();
         }
 
         /// <summary>
@@ -475,9 +477,14 @@ namespace CALVIRIX.ViewModels
                     // Navigation back happens only after the success alert has been dismissed.
                     GoBack();
                 }
+                else
+                {
+                    MessageError(AppResources.Request_Add_Error);
+                }
             }
             catch (Exception)
             {
+                MessageError(AppResources.Request_Add_Error);
             }
         }
     }
