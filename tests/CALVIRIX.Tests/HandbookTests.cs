@@ -41,6 +41,18 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AClubStillShownOpensWhenTheListCannotBeLoadedAgain()
+        {
+            using var phone = Student();
+            phone.Run("tap Student activities");
+            phone.Run("tap Clubs");
+            phone.Run("tap Music Club");
+            phone.ServerDown();
+            phone.Run("back");
+            Assert.Contains("Pham Thi Dung", phone.Run("tap Music Club"));
+        }
+
+        [Fact]
         public void TheUnionTilesOpenTheirLinks()
         {
             using var phone = Student();
@@ -105,6 +117,15 @@ namespace CALVIRIX.Tests
             phone.Run("pick 4 11:00");
             Assert.Contains("Submitted successfully.", phone.Run("tap Submit"));
             Assert.Equal(2, phone.Store.List("roomBookings").Count);
+        }
+
+        [Fact]
+        public void TheBookingFormIsSetUpWhenTheTimeSlotsCannotBeLoaded()
+        {
+            using var phone = Student();
+            phone.Run("tap Student life");
+            phone.ServerDown();
+            Assert.Contains("[6] entry Attendees: 3", phone.Run("tap Book a room"));
         }
 
         [Fact]

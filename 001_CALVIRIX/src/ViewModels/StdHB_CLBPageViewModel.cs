@@ -320,12 +320,12 @@ namespace CALVIRIX.ViewModels
         #endregion
 
         /// <summary>
-        /// When LoadData gives null, the three lists, their heights and the titles keep their
-        /// previous values.
+        /// When LoadData gives null, ClubList, the three lists, their heights and the titles keep
+        /// their previous values, so a club still shown can be opened.
         /// </summary>
         async Task LoadMenu()
         {
-            ClubList = await LoadData();
+            ClubList = await LoadData() ?? ClubList;
             if (ClubList != null)
             {
                 MenuItems = new ObservableCollection<MainMenuItem>();

@@ -260,8 +260,8 @@ namespace CALVIRIX.ViewModels
         }
 
         /// <summary>
-        /// TimeRange must be assigned before First() and Last() below. With an empty slot list,
-        /// First() throws and the defaults after it are never set.
+        /// TimeRange must be assigned before FirstOrDefault() and LastOrDefault() below. With an
+        /// empty slot list no slot is selected, and the defaults after it are still set.
         /// </summary>
         async Task LoadData()
         {
@@ -297,8 +297,8 @@ namespace CALVIRIX.ViewModels
 
             // By default the range runs from the first listed slot to the last. With a single slot
             // both ends are equal, and validation rejects the booking until the user changes them.
-            TimeStartSelected = TimeRange.First();
-            TimeEndSelected = TimeRange.Last();
+            TimeStartSelected = TimeRange.FirstOrDefault();
+            TimeEndSelected = TimeRange.LastOrDefault();
 
             // These fields start as "" rather than null, so the Length checks in IsValidData do
             // not throw.

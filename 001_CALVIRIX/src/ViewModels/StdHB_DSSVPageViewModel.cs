@@ -156,11 +156,11 @@ namespace CALVIRIX.ViewModels
         {
             try
             {
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 // The user name and code are appended to HandBookLink with a literal "$$$$$$"
                 // between them. For example, "a" and "b" give HandBookLink + "a$$$$$$b".
                 var uri = new Uri(string.Format("{0}{1}$$$$$${2}", Path.HandBookLink, UserName, Code));
-                var response = await httpClient.GetAsync(uri);
+                using var response = await httpClient.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     var json = await response.Content.ReadAsStringAsync();

@@ -149,10 +149,10 @@ namespace CALVIRIX.ViewModels
             try
             {
                 var param = $"{UserName}$$$$$${Code}";
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 var uri = new Uri($"{Constant.Path.HandBookLink}{param}");
 
-                var response = await client.GetAsync(uri);
+                using var response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
