@@ -79,6 +79,31 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AnswersThatCannotBeSentSayItAndSubmitComesBack()
+        {
+            using var phone = Student();
+            phone.Run("tap Academic advisor survey");
+            phone.Run("tap Start survey");
+            phone.Run("tap 1. My advisor is easy to reach");
+            phone.Run("tap 4");
+            phone.Run("tap 2. My advisor helps me");
+            phone.Run("check 5");
+            phone.ServerDown();
+
+            Assert.Contains("[Submit]\nYour answers could not be sent.", phone.Run("tap Submit"));
+        }
+
+        [Fact]
+        public void TheSurveyStartsAgainAfterComingBack()
+        {
+            using var phone = Student();
+            phone.Run("tap Academic advisor survey");
+            phone.Run("tap Start survey");
+            phone.Run("back");
+            Assert.Contains("Advisor:\nTran Thi Binh", phone.Run("tap Start survey"));
+        }
+
+        [Fact]
         public void TheQualityRatingLeadsToTheSurveyPage()
         {
             using var phone = Student();

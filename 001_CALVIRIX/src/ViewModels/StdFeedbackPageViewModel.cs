@@ -193,15 +193,14 @@ namespace CALVIRIX.ViewModels
         {
             itemList = new List<LopMonHoc1>();
 
-            // A new HttpClient is created on every call to this method; the instance is never
-            // disposed here.
-            var httpClient = new HttpClient();
+            // A new HttpClient is created on every call to this method and disposed at its end.
+            using var httpClient = new HttpClient();
             // Oprid is appended to the endpoint path as is, without URL encoding, so the service
             // receives the user name, the literal separator and the code concatenated in one
             // segment.
             var listEndPoint = new Uri(Helpers.Constant.Path.WS_CLASSLIST1 + this.Oprid);
 
-            var response = await httpClient.GetAsync(listEndPoint);
+            using var response = await httpClient.GetAsync(listEndPoint);
 
             // On a non-success status the list stays empty and the screen shows the notice instead
             // of an error; failures that throw go to the caller's catch.

@@ -465,9 +465,9 @@ namespace CALVIRIX.Views
                 try
                 {
                     // The post is async void and is not awaited. This catch only sees exceptions
-                    // thrown before its first await, and network failures never reach it. The
-                    // "sending" text set below can therefore be overwritten later by the result
-                    // text that SaveFeedback sets.
+                    // thrown before its first await; SaveFeedback's own catch handles network
+                    // failures. The "sending" text set below can therefore be overwritten later by
+                    // the result text that SaveFeedback sets.
                     Send(list2, list3);
                     btnSave.IsEnabled = false;
                     btnSave.BackgroundColor = Color.LightGray;
@@ -507,15 +507,15 @@ namespace CALVIRIX.Views
         {
             try
             {
-                // Blocks input to the answers while the request is in flight. It is never turned
-                // back on, because the page is popped afterward.
+                // Blocks input to the answers while the request is in flight. An answer ends by
+                // popping the page; only a request that fails turns it back on.
                 accordion.InputTransparent = true;
                 string content = JsonConvert.SerializeObject(ObjTraLoiFeedback);
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                StringContent content2 = new StringContent(content, Encoding.UTF8, "application/json");
-                HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(uri, content2);
+                using StringContent content2 = new StringContent(content, Encoding.UTF8, "application/json");
+                using HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(uri, content2);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     // Success is judged by a substring match on the raw body, not by parsing JSON.
@@ -540,6 +540,11 @@ namespace CALVIRIX.Views
             }
             catch
             {
+                // As DoSave does when the send fails: the user can answer again and retry.
+                accordion.InputTransparent = false;
+                btnSave.IsEnabled = true;
+                btnSave.BackgroundColor = Color.FromHex("#0067B7");
+                lblResult.Text = AppResources.Feedback_Answer_NoSuccess;
             }
         }
 
