@@ -53,6 +53,20 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AMoveThatCannotBeSentIsShownAndCanBeTriedAgain()
+        {
+            using var phone = Planner();
+            phone.Run("tap Unassigned");
+            phone.Run("check IT 203 Computer networks (3)");
+            phone.Run("pick Term 2620");
+            phone.ServerDown();
+
+            Assert.EndsWith("alert: Warning: Update failed. [OK]", phone.Run("tap Move"));
+            Assert.Contains("[2] switch IT 203 Computer networks (3): on\n[3] picker Term: 2620  {2510 | 2520 | 2610 | 2620 | Unassigned}\n[Move]",
+                phone.Run("accept"));
+        }
+
+        [Fact]
         public void TwoCoursesAddedFromTheCatalogueAreUnassigned()
         {
             using var phone = Planner();
@@ -69,6 +83,44 @@ namespace CALVIRIX.Tests
             var added = phone.Store.List("planners")[0]["courses"].AsArray().Skip(9).ToList();
             Assert.Equal(new[] { "200304:10", "200305:11" }, added.Select(c => $"{c["CRSE_ID"]}:{c["SAA_PLNR_CRSE_SEQ"]}"));
             Assert.Contains("IT 305 Artificial intelligence (3)", phone.Run("tap Unassigned"));
+        }
+
+        [Fact]
+        public void AnAddThatCannotBeSentIsShownAndCanBeTriedAgain()
+        {
+            using var phone = Planner();
+            phone.Run("tap Browse subjects");
+            phone.Run("tap Information technology");
+            phone.Run("check Cloud computing");
+            phone.ServerDown();
+
+            Assert.EndsWith("alert: Warning: Update failed. [OK]", phone.Run("tap Add"));
+            Assert.Contains("[7] switch Cloud computing: on", phone.Run("accept"));
+            Assert.Contains("[Next]\n[Last]\n[Add]", phone.Screen);
+        }
+
+        [Fact]
+        public void AnAddIsRefusedWhenTheLastSequenceCannotBeRead()
+        {
+            using var phone = Planner();
+            phone.Store.List("planners")[0]["courses"][8]["SAA_PLNR_CRSE_SEQ"] = null;
+            phone.Run("tap Browse subjects");
+            phone.Run("tap Information technology");
+            phone.Run("check Cloud computing");
+
+            Assert.EndsWith("alert: Warning: Update failed. [OK]", phone.Run("tap Add"));
+            phone.Run("accept");
+            Assert.Equal(9, phone.Store.List("planners")[0]["courses"].AsArray().Count);
+        }
+
+        [Fact]
+        public void TheCatalogueSaysWhenItCannotBeLoaded()
+        {
+            using var phone = Planner();
+            phone.ServerDown();
+            var catalogue = phone.Run("tap Browse subjects");
+            Assert.Contains("Failed", catalogue);
+            Assert.DoesNotContain("Loading...", catalogue);
         }
 
         [Fact]

@@ -505,7 +505,7 @@ namespace CALVIRIX.Views
 				{
 					accordion.Children[x].IsEnabled = false;
 				}
-				DoUpdateTerm();
+				DoUpdateTerm(sen);
 			}
 			if (validate == false)
 			{
@@ -568,7 +568,7 @@ namespace CALVIRIX.Views
 
 		}
 
-		async void DoUpdateTerm()
+		async void DoUpdateTerm(Button sen)
 		{
 			try
 			{
@@ -626,16 +626,24 @@ namespace CALVIRIX.Views
 				if (response.IsSuccessStatusCode)
 				{
 					// After a successful save the page clears the selection and reloads the
-					// planner. On any other response nothing is reset.
+					// planner. On any other response or a failed request the terms and the button
+					// come back, with the selection kept, and the failure is shown.
 					accordion.Children.Clear();
 					ListSelectSubject.Clear();
 					lblStudentPlanner.Text = AppResources.Planner_TitleLoading;
 					LoadData();
+					return;
 				}
 			}
 			catch
 			{
 			}
+			for (int x = 0; x < accordion.Children.Count; x++)
+			{
+				accordion.Children[x].IsEnabled = true;
+			}
+			sen.Text = "Move";
+			await DisplayAlert(AppResources.Planner_Warning, AppResources.Update_Fail, AppResources.Planner_OK);
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace CALVIRIX.Views
         public string PreviousButtonClick;
         Dictionary<string, int> PlannerSubjectPosition;
         Dictionary<string, List<PlannerSubject>> PlannerSubject;
-        public int MaxSeq;
+        public int? MaxSeq;
         public List<string> ListSelectSubject;
         public string SelectView;
         public string AcadCareer;
@@ -52,8 +52,8 @@ namespace CALVIRIX.Views
 
         /// <summary>
         /// Both loads start here as fire-and-forget async void calls and run at the same time.
-        /// MaxSeq stays 0 until its response arrives. Any failure in either load is swallowed,
-        /// leaving the title on the loading text or MaxSeq at 0.
+        /// MaxSeq stays null until its response arrives. A failed subject load shows the failure in
+        /// the title; a failed MaxSeq load leaves it null, so that an insert fails.
         /// </summary>
         public StdPlannerTraverseSubjectPage()
         {
@@ -96,12 +96,14 @@ namespace CALVIRIX.Views
                     ProcessContent(PlannerSubject);
 
                     InitialPlannerSubjectPosition(PlannerSubject);
+                    return;
                 }
             }
             catch
             {
                 
             }
+            lblTitleSubjectList.Text = AppResources.Fail;
         }
 
         async void GetMaxSeq()
@@ -116,7 +118,7 @@ namespace CALVIRIX.Views
                 if (response.IsSuccessStatusCode)
                 {
                     // The body is a JSON string holding a number. A null string gives 0, and a
-                    // non-numeric one throws into the empty catch, so MaxSeq keeps its old value.
+                    // non-numeric one throws into the empty catch, so MaxSeq stays null.
                     MaxSeq = Convert.ToInt32(JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync()));
                 }
             }
@@ -363,13 +365,13 @@ namespace CALVIRIX.Views
                 pAddSubject.Text = AppResources.Planner_TitleInformation;
 
                 // Sections are disabled so the selection cannot change while the insert is in
-                // progress. They stay disabled if the insert fails.
+                // progress. They come back if the insert fails.
                 for (int index = 0; index < accordion.Children.Count; index++)
                 {
                     accordion.Children[index].IsEnabled = false;
                 }
 
-                DoInsertSubject();
+                DoInsertSubject(pAddSubject);
             }
             else
             {
@@ -497,7 +499,7 @@ namespace CALVIRIX.Views
             }
         }
 
-        async void DoInsertSubject()
+        async void DoInsertSubject(Button pAddSubject)
         {
             try
             {
@@ -512,9 +514,9 @@ namespace CALVIRIX.Views
                     SSS_CRSPLN_ITEM.SAA_PLNR_SEQ = "1";
                     // Incremented before use, so numbering continues after the stored maximum.
                     // With MaxSeq 5 and three courses the items get 6, 7 and 8, and MaxSeq ends at
-                    // 8. If GetMaxSeq has not finished, numbering starts at 1.
+                    // 8. If GetMaxSeq has not finished or failed, MaxSeq is null and Value throws.
                     MaxSeq++;
-                    SSS_CRSPLN_ITEM.SAA_PLNR_CRSE_SEQ = MaxSeq.ToString();
+                    SSS_CRSPLN_ITEM.SAA_PLNR_CRSE_SEQ = MaxSeq.Value.ToString();
                     SSS_CRSPLN_ITEM.CRSE_OFFER_NBR = "1";
                     SSS_CRSPLN_ITEM.LASTUPDOPRID = UserName;
 
@@ -551,14 +553,21 @@ namespace CALVIRIX.Views
                 {
                     var result = await response.Content.ReadAsStringAsync();
                     // The page closes only on a success status. Any other status or exception
-                    // leaves it open.
+                    // leaves it open, with the sections and the button back and the failure shown.
                     await Navigation.PopAsync();
+                    return;
                 }
             }
             catch
             {
                 
             }
+            for (int index = 0; index < accordion.Children.Count; index++)
+            {
+                accordion.Children[index].IsEnabled = true;
+            }
+            pAddSubject.Text = "Add";
+            await DisplayAlert(AppResources.Planner_Warning, AppResources.Update_Fail, AppResources.Planner_OK);
         }
     }
 }
