@@ -120,6 +120,69 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void APicturePickedThenCancelledIsNotSent()
+        {
+            using var phone = SignedIn("SV1001", "student1");
+            var picture = Path.Combine(Path.GetTempPath(), $"chair-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+            try
+            {
+                phone.Run("tap Send a reflection");
+                phone.Run("pick Category FAC-Facilities");
+                phone.Run("type Title Broken chair");
+                phone.Run("type Content A chair in B2-101 is broken.");
+                phone.Run($"photo {picture}");
+                phone.Run("tap Select image");
+                Assert.Contains("image: \n", phone.Run("tap Select image"));
+
+                Assert.Contains($"[Broken chair - {DateTime.Today:dd/MM/yyyy}]", phone.Run("tap Submit"));
+                Assert.Empty((JsonArray)Ticket(phone, "PA000013")["CALVIRIX_PHANANH_IMG"]);
+            }
+            finally
+            {
+                File.Delete(picture);
+            }
+        }
+
+        [Fact]
+        public void ATicketThatFailsToSendSaysSoAndCanBeSentAgain()
+        {
+            using var phone = SignedIn("SV1001", "student1");
+            var empty = Path.Combine(Path.GetTempPath(), $"empty-{Guid.NewGuid():N}.png");
+            var picture = Path.Combine(Path.GetTempPath(), $"chair-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(empty, new byte[0]);
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+            try
+            {
+                phone.Run("tap Send a reflection");
+                phone.Run("pick Category FAC-Facilities");
+                phone.Run("type Title Broken chair");
+                phone.Run("type Content A chair in B2-101 is broken.");
+                // The service answers 404.
+                var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+                Assert.EndsWith("[Select image]\n[Submit]\nYour reflection could not be sent.", phone.Run("tap Submit"));
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+
+                // The server refuses the empty picture.
+                phone.Run($"photo {empty}");
+                phone.Run("tap Select image");
+                Assert.EndsWith("[Select image]\n[Submit]\nYour reflection could not be sent.", phone.Run("tap Submit"));
+                Assert.Equal(12, phone.Store.List("reflections").Count);
+
+                phone.Run($"photo {picture}");
+                phone.Run("tap Select image");
+                Assert.Contains($"[Broken chair - {DateTime.Today:dd/MM/yyyy}]", phone.Run("tap Submit"));
+                Assert.NotEmpty((JsonArray)Ticket(phone, "PA000013")["CALVIRIX_PHANANH_IMG"]);
+            }
+            finally
+            {
+                File.Delete(empty);
+                File.Delete(picture);
+            }
+        }
+
+        [Fact]
         public void ATicketWithNoTitleIsRefused()
         {
             using var phone = SignedIn("SV1001", "student1");

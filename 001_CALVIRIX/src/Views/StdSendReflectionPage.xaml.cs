@@ -148,11 +148,15 @@ namespace CALVIRIX.Views
             }
             var file = await CrossMedia.Current.PickPhotoAsync(null);
 
-            // Cancelling the picker sets the file to null but leaves AttachFileName from any
-            // earlier pick.
+            // Cancelling the picker sets the file to null and clears any earlier pick, its name
+            // and its image.
             _mediaFile = file;
             if (_mediaFile == null)
+            {
+                AttachFileName = string.Empty;
+                FileImage.Source = null;
                 return;
+            }
 
             GetFileName(_mediaFile.Path);
             FileImage.Source = ImageSource.FromStream(() =>
@@ -269,7 +273,15 @@ namespace CALVIRIX.Views
                         }
 
                     }
+                    else
+                    {
+                        lblSendResult.Text = AppResources.Reflection_SendReflectionFail;
+                        btnSendReflection.IsEnabled = true;
+                        btnAddtachFile.IsEnabled = true;
+                    }
                 }
+                else
+                    lblSendResult.Text = AppResources.Reflection_SendReflectionFail;
             }
             catch (Exception ex)
             {
