@@ -34,6 +34,46 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AnAnswerThatFailsToSendSaysSoAndAPictureCancelledIsNotSent()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Student reflections", "Reply to reflections", "Air conditioning");
+            var picture = Path.Combine(Path.GetTempPath(), $"fixed-{Guid.NewGuid():N}.png");
+            var empty = Path.Combine(Path.GetTempPath(), $"empty-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 4, 5, 6, 7 });
+            File.WriteAllBytes(empty, new byte[0]);
+            try
+            {
+                phone.Run("type Answer The air conditioning was repaired.");
+                // The server refuses the empty picture.
+                phone.Run($"photo {empty}");
+                phone.Run("tap Select image");
+                phone.Run("tap Answer");
+                Assert.Contains("[Select image]\n[Sending failed. Tap to retry.]\n", phone.Run("accept"));
+
+                phone.Run($"photo {picture}");
+                phone.Run("tap Select image");
+                Assert.Contains("image: \n[Select image]", phone.Run("tap Select image"));
+                // The service answers 404.
+                var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+                phone.Run("tap Sending failed. Tap to retry.");
+                Assert.Contains("[Select image]\n[Sending failed. Tap to retry.]\n", phone.Run("accept"));
+                Assert.Null(Ticket(phone, "PA000006")["ANSWER"]);
+
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+                phone.Run("tap Sending failed. Tap to retry.");
+                Assert.DoesNotContain("Air conditioning", phone.Run("accept"));
+                Assert.Equal("The air conditioning was repaired.", (string)Ticket(phone, "PA000006")["ANSWER"]);
+                Assert.Empty((JsonArray)Ticket(phone, "PA000006")["ANSWER_IMG"]);
+            }
+            finally
+            {
+                File.Delete(picture);
+                File.Delete(empty);
+            }
+        }
+
+        [Fact]
         public void StaffAnswerATicketWithAPictureAndTheStudentSeesItAnswered()
         {
             using var phone = new Phone();

@@ -229,10 +229,14 @@ namespace CALVIRIX.Views
                     return;
                 }
                 // Cancelling the picker returns null, which clears any photo picked earlier for
-                // this request before the method returns.
+                // this request, its name and its image, before the method returns.
                 MediaAnswerTemp.CrossMediaFile = file = await CrossMedia.Current.PickPhotoAsync();
                 if (MediaAnswerTemp.CrossMediaFile == null)
+                {
+                    MediaAnswerTemp.AttachFileName = string.Empty;
+                    MediaAnswerTemp.ImageControl.Source = null;
                     return;
+                }
 
                 MediaAnswerTemp.AttachFileName = GetFileName(MediaAnswerTemp.CrossMediaFile.Path);
                 // The stream is opened lazily each time the image loads, so the picked file has to
@@ -411,6 +415,20 @@ namespace CALVIRIX.Views
                             ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
                         }
                     }
+                    else
+                    {
+                        ClickedButton.IsEnabled = true;
+                        MediaAnswerTemp.AttachButton.IsEnabled = true;
+                        AnswerEditor.IsEnabled = true;
+                        ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
+                    }
+                }
+                else
+                {
+                    ClickedButton.IsEnabled = true;
+                    MediaAnswerTemp.AttachButton.IsEnabled = true;
+                    AnswerEditor.IsEnabled = true;
+                    ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
                 }
 
             }
