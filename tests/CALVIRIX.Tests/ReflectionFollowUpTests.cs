@@ -34,6 +34,22 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ACommentThatFailsToSendSaysSoAndCanBeSentAgain()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1", "Student reflections", "2", "Exam schedule conflict", "Discussion");
+            phone.Run("type Discussion Is the room accessible?");
+            // The service answers 404.
+            var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+            var failed = phone.Run("tap Submit");
+            Assert.Contains("[Submit]\nYour comment could not be sent.", failed);
+
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+            Assert.Contains("Your comment has been sent.", phone.Run("tap Submit"));
+            Assert.Equal(3, ((JsonArray)Ticket(phone, "PA000002")["COMMENTS"]).Count);
+        }
+
+        [Fact]
         public void AnAnswerThatFailsToSendSaysSoAndAPictureCancelledIsNotSent()
         {
             using var phone = Phone.SignedIn("GV2001", "staff1", "Student reflections", "Reply to reflections", "Air conditioning");

@@ -173,8 +173,7 @@ namespace CALVIRIX.Views
                 if (response.IsSuccessStatusCode)
                 {
                     var responseString = await response.Content.ReadAsStringAsync();
-                    // Success is detected by the substring in the body, not by parsing it. A
-                    // non-success status leaves the button disabled and the sending text showing.
+                    // Success is detected by the substring in the body, not by parsing it.
                     if (responseString.Contains("Success"))
                     {
                         lblSendResult.IsVisible = true;
@@ -191,6 +190,11 @@ namespace CALVIRIX.Views
                         btnSendReflectionDiscussion.IsEnabled = true;                        
                     }
 
+                }
+                else
+                {
+                    lblSendResult.Text = AppResources.Reflection_SendDiscussionFail;
+                    btnSendReflectionDiscussion.IsEnabled = true;
                 }
 
             }
