@@ -183,6 +183,27 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void AListThatFailsToLoadAsksToTryAgain()
+        {
+            using var phone = SignedIn("SV1001", "student1");
+            // The service answers 404.
+            var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+            var failed = phone.Run("tap My reflections");
+            Assert.Contains("Please try again.", failed);
+            Assert.DoesNotContain("Loading...", failed);
+            Assert.DoesNotContain("/2026]", failed);
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+            Assert.Contains("[Refund request - 23/11/2026]", phone.Run("tap Not answered"));
+
+            phone.ServerDown();
+            failed = phone.Run("tap My reflections");
+            Assert.Contains("Please try again.", failed);
+            Assert.DoesNotContain("Loading...", failed);
+            Assert.DoesNotContain("/2026]", failed);
+        }
+
+        [Fact]
         public void ATicketWithNoTitleIsRefused()
         {
             using var phone = SignedIn("SV1001", "student1");

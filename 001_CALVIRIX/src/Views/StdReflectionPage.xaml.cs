@@ -621,13 +621,13 @@ namespace CALVIRIX.Views
             }    
             else
             {
-                // Cleared before the request, so the page shows nothing if the call fails or
-                // returns an error status.
+                // Cleared before the request, so the page shows no rows, and the message to try
+                // again, if the call fails or returns an error status.
                 ListInfoReflection.Clear();
                 Uri p_objUriGet=null;
                 try
                 {    
-                    HttpClient p_objHttpClient = new HttpClient();
+                    using HttpClient p_objHttpClient = new HttpClient();
                     switch(LoadDataOption)
                     {
                         case "0":
@@ -666,7 +666,7 @@ namespace CALVIRIX.Views
                             
                     }    
 
-                    var response = await p_objHttpClient.GetAsync(p_objUriGet);
+                    using var response = await p_objHttpClient.GetAsync(p_objUriGet);
                     if (response.IsSuccessStatusCode)
                     {
                         string json = await response.Content.ReadAsStringAsync();
@@ -681,10 +681,18 @@ namespace CALVIRIX.Views
                         ProcessUI(ListInfoReflection,DisplayPage);
                         
                     }
+                    else
+                    {
+                        ProcessUI(ListInfoReflection, DisplayPage);
+                        lblDisplayMessage.IsVisible = true;
+                        lblDisplayMessage.Text = AppResources.TryAgain;
+                    }
                 }
                 catch
                 {
-                    
+                    ProcessUI(ListInfoReflection, DisplayPage);
+                    lblDisplayMessage.IsVisible = true;
+                    lblDisplayMessage.Text = AppResources.TryAgain;
                 }
             }
         }
