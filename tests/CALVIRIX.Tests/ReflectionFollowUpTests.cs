@@ -162,5 +162,23 @@ namespace CALVIRIX.Tests
             phone.Run("tap Exam schedule conflict");
             Assert.Contains("No picture", phone.Run("tap Attached pictures"));
         }
+
+        [Fact]
+        public void PicturesThatFailToLoadAskToTryAgain()
+        {
+            using var phone = new Phone();
+            var lost = new JsonObject { ["ATTACHSYSFILENAME"] = $"{Guid.NewGuid():N}.png", ["ATTACHUSERFILE"] = "lost.png" };
+            Ticket(phone, "PA000001")["CALVIRIX_PHANANH_IMG"] = new JsonArray(lost);
+            phone.SignIn("SV1001", "student1");
+            phone.Run("tap Student reflections");
+            phone.Run("tap 2");
+            phone.Run("tap Broken projector");
+            // The picture's file is not on the server.
+            Assert.EndsWith("Broken projector in B2-204 - 14/09/2026\nStudent's pictures\nPlease try again.", phone.Run("tap Attached pictures"));
+
+            phone.Run("back");
+            phone.ServerDown();
+            Assert.EndsWith("== CALVIRIX ==\nAttached pictures\nPlease try again.", phone.Run("tap Attached pictures"));
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using CALVIRIX.Helpers;
 
 using Newtonsoft.Json;
@@ -80,23 +81,26 @@ namespace CALVIRIX.Views
                 Uri url = new Uri(string.Format("{0}{1}$$$$$${2}$$$$$${3}", Constant.Path.WS_STUDENT_REFLECTION_MEDIA_CUSTOM, UserName, this.Code, this.REQ_NBR));
 
                 HttpResponseMessage response = await client.GetAsync(url);
-                // On a non-success status, or any exception, the loading label stays visible and
-                // nothing is added.
+                // On a non-success status, or any exception, the loading label asks to try again
+                // and nothing is added.
                 if (response.IsSuccessStatusCode)
                 {
                     ListReflectionMedia = JsonConvert.DeserializeObject<List<string>>(await response.Content.ReadAsStringAsync());
-                    BuildGUIMediaContent();
-                    // The loading label is hidden only after the build has finished, and also when
-                    // that build failed silently.
+                    await BuildGUIMediaContent();
+                    // The loading label is hidden only after the build has finished; a build that
+                    // failed has added the message to try again below what it drew.
                     lblThongBao.IsVisible = false;
                 }
+                else
+                    lblThongBao.Text = CALVIRIX.Helpers.AppResources.TryAgain;
             }
             catch (Exception ex)
             {
+                lblThongBao.Text = CALVIRIX.Helpers.AppResources.TryAgain;
             }
         }
 
-        public void BuildGUIMediaContent()
+        public async Task BuildGUIMediaContent()
         {
             try
             {
@@ -106,7 +110,8 @@ namespace CALVIRIX.Views
                 bool isHaveResponseMedia = false;
                 // Each entry is "<url>$$$CALVIRIX$$$<flag>", where flag "0" is a student picture
                 // and "1" a reply picture. An entry without the separator has no index 1, so the
-                // throw is swallowed by the catch below and the page stops part-built.
+                // throw is caught below and the page stops part-built, with the message to try
+                // again after what it drew.
                 for (int i = 0; i < ListReflectionMedia.Count; i++)
                 {
                     // The separator must match what the service emits exactly;
@@ -144,10 +149,10 @@ namespace CALVIRIX.Views
                         if (arrListMedia[1] == "0")
                         {
                             WebClient wc = new WebClient();
-                            // DownloadData blocks the calling thread until each picture arrives,
-                            // and a failure on one picture ends the whole build, leaving later
+                            // Each picture is awaited in turn without blocking the calling thread;
+                            // a failure on one picture ends the whole build, leaving later
                             // pictures and headings undrawn.
-                            byte[] ByteArray = wc.DownloadData(arrListMedia[0]);
+                            byte[] ByteArray = await wc.DownloadDataTaskAsync(arrListMedia[0]);
                             Image image = new Image
                             {
                                 Source = ImageSource.FromStream(() => new MemoryStream(ByteArray)),
@@ -175,7 +180,7 @@ namespace CALVIRIX.Views
                         if (arrListMedia[1] == "1")
                         {
                             WebClient wc = new WebClient();
-                            byte[] ByteArray = wc.DownloadData(arrListMedia[0]);
+                            byte[] ByteArray = await wc.DownloadDataTaskAsync(arrListMedia[0]);
                             Image image = new Image
                             {
                                 Source = ImageSource.FromStream(() => new MemoryStream(ByteArray)),
@@ -202,6 +207,7 @@ namespace CALVIRIX.Views
             }
             catch (Exception ex)
             {
+                StackMedia.Children.Add(new Label { FontSize = 12, Text = CALVIRIX.Helpers.AppResources.TryAgain, HorizontalOptions = LayoutOptions.Start, TextColor = Color.Black });
             }
         }
     }
