@@ -90,6 +90,16 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void TicketsToAnswerThatFailToLoadAskToTryAgain()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Student reflections");
+            phone.ServerDown();
+            var failed = phone.Run("tap Reply to reflections");
+            Assert.Contains("Please try again.", failed);
+            Assert.DoesNotContain("Loading...", failed);
+        }
+
+        [Fact]
         public void StaffAnswerATicketWithAPictureAndTheStudentSeesItAnswered()
         {
             using var phone = new Phone();

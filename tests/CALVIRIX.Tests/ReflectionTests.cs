@@ -63,6 +63,19 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ARatingThatFailsToSendSaysSo()
+        {
+            using var phone = SignedIn("SV1001", "student1");
+            phone.Run("tap 2");
+            phone.Run("tap Exam schedule conflict");
+            // The service answers 404.
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", Environment.GetEnvironmentVariable("CALVIRIX_SERVER") + "moved/");
+            Assert.EndsWith("alert: Notification: Your rating could not be sent. [OK]", phone.Run("check Satisfied"));
+            phone.Run("accept");
+            Assert.Null(Ticket(phone, "PA000002")["CALVIRIX_HAILONG"]);
+        }
+
+        [Fact]
         public void StaffFilterByStudentAndByDates()
         {
             using var phone = SignedIn("GV2001", "staff1");

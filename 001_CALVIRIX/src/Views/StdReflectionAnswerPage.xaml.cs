@@ -100,14 +100,23 @@ namespace CALVIRIX.Views
                 var response = await http.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
-                    // A non-success status leaves the previous list and the loading label as they
-                    // are; only a successful reply rebuilds the screen.
+                    // A non-success status, or a failure, removes the previous list, whose
+                    // controls are no longer registered, and asks to try again; only a successful
+                    // reply rebuilds the screen.
                     ListInfoReflection = JsonConvert.DeserializeObject<List<InfoReflection>>(await response.Content.ReadAsStringAsync());
                     ProcessUI(ListInfoReflection);
                 }
+                else
+                {
+                    AccordionReflectionAnswer.Children.Clear();
+                    lblDisplayMessage.Text = AppResources.TryAgain;
+                }
             }
             catch (Exception)
-            { }
+            {
+                AccordionReflectionAnswer.Children.Clear();
+                lblDisplayMessage.Text = AppResources.TryAgain;
+            }
         }
 
         private void ProcessUI(List<InfoReflection> ListInfoReflection)

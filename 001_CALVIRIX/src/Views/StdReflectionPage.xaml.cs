@@ -1107,12 +1107,16 @@ namespace CALVIRIX.Views
                 var result = await client.PostAsync(requestUri, httpContent);
 
                 // Success is judged by the word "Success" in the response body. An error status
-                // code shows no alert at all.
+                // code shows the failure alert.
                 if (result.IsSuccessStatusCode)
+                {
                     if ((await result.Content.ReadAsStringAsync()).Contains("Success"))
                         await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateSuccess , AppResources.Reflection_OK);
                     else
                         await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateFail, AppResources.Reflection_OK);
+                }
+                else
+                    await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateFail, AppResources.Reflection_OK);
 
             }
             catch (Exception)
