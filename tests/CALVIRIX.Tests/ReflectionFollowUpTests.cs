@@ -34,6 +34,72 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ACommentThatFailsToSendSaysSoAndCanBeSentAgain()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1", "Student reflections", "2", "Exam schedule conflict", "Discussion");
+            phone.Run("type Discussion Is the room accessible?");
+            // The service answers 404.
+            var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+            var failed = phone.Run("tap Submit");
+            Assert.Contains("[Submit]\nYour comment could not be sent.", failed);
+
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+            Assert.Contains("Your comment has been sent.", phone.Run("tap Submit"));
+            Assert.Equal(3, ((JsonArray)Ticket(phone, "PA000002")["COMMENTS"]).Count);
+        }
+
+        [Fact]
+        public void AnAnswerThatFailsToSendSaysSoAndAPictureCancelledIsNotSent()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Student reflections", "Reply to reflections", "Air conditioning");
+            var picture = Path.Combine(Path.GetTempPath(), $"fixed-{Guid.NewGuid():N}.png");
+            var empty = Path.Combine(Path.GetTempPath(), $"empty-{Guid.NewGuid():N}.png");
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 4, 5, 6, 7 });
+            File.WriteAllBytes(empty, new byte[0]);
+            try
+            {
+                phone.Run("type Answer The air conditioning was repaired.");
+                // The server refuses the empty picture.
+                phone.Run($"photo {empty}");
+                phone.Run("tap Select image");
+                phone.Run("tap Answer");
+                Assert.Contains("[Select image]\n[Sending failed. Tap to retry.]\n", phone.Run("accept"));
+
+                phone.Run($"photo {picture}");
+                phone.Run("tap Select image");
+                Assert.Contains("image: \n[Select image]", phone.Run("tap Select image"));
+                // The service answers 404.
+                var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+                phone.Run("tap Sending failed. Tap to retry.");
+                Assert.Contains("[Select image]\n[Sending failed. Tap to retry.]\n", phone.Run("accept"));
+                Assert.Null(Ticket(phone, "PA000006")["ANSWER"]);
+
+                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+                phone.Run("tap Sending failed. Tap to retry.");
+                Assert.DoesNotContain("Air conditioning", phone.Run("accept"));
+                Assert.Equal("The air conditioning was repaired.", (string)Ticket(phone, "PA000006")["ANSWER"]);
+                Assert.Empty((JsonArray)Ticket(phone, "PA000006")["ANSWER_IMG"]);
+            }
+            finally
+            {
+                File.Delete(picture);
+                File.Delete(empty);
+            }
+        }
+
+        [Fact]
+        public void TicketsToAnswerThatFailToLoadAskToTryAgain()
+        {
+            using var phone = Phone.SignedIn("GV2001", "staff1", "Student reflections");
+            phone.ServerDown();
+            var failed = phone.Run("tap Reply to reflections");
+            Assert.Contains("Please try again.", failed);
+            Assert.DoesNotContain("Loading...", failed);
+        }
+
+        [Fact]
         public void StaffAnswerATicketWithAPictureAndTheStudentSeesItAnswered()
         {
             using var phone = new Phone();
@@ -105,6 +171,24 @@ namespace CALVIRIX.Tests
             phone.Run("back");
             phone.Run("tap Exam schedule conflict");
             Assert.Contains("No picture", phone.Run("tap Attached pictures"));
+        }
+
+        [Fact]
+        public void PicturesThatFailToLoadAskToTryAgain()
+        {
+            using var phone = new Phone();
+            var lost = new JsonObject { ["ATTACHSYSFILENAME"] = $"{Guid.NewGuid():N}.png", ["ATTACHUSERFILE"] = "lost.png" };
+            Ticket(phone, "PA000001")["CALVIRIX_PHANANH_IMG"] = new JsonArray(lost);
+            phone.SignIn("SV1001", "student1");
+            phone.Run("tap Student reflections");
+            phone.Run("tap 2");
+            phone.Run("tap Broken projector");
+            // The picture's file is not on the server.
+            Assert.EndsWith("Broken projector in B2-204 - 14/09/2026\nStudent's pictures\nPlease try again.", phone.Run("tap Attached pictures"));
+
+            phone.Run("back");
+            phone.ServerDown();
+            Assert.EndsWith("== CALVIRIX ==\nAttached pictures\nPlease try again.", phone.Run("tap Attached pictures"));
         }
     }
 }

@@ -100,14 +100,23 @@ namespace CALVIRIX.Views
                 var response = await http.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
-                    // A non-success status leaves the previous list and the loading label as they
-                    // are; only a successful reply rebuilds the screen.
+                    // A non-success status, or a failure, removes the previous list, whose
+                    // controls are no longer registered, and asks to try again; only a successful
+                    // reply rebuilds the screen.
                     ListInfoReflection = JsonConvert.DeserializeObject<List<InfoReflection>>(await response.Content.ReadAsStringAsync());
                     ProcessUI(ListInfoReflection);
                 }
+                else
+                {
+                    AccordionReflectionAnswer.Children.Clear();
+                    lblDisplayMessage.Text = AppResources.TryAgain;
+                }
             }
             catch (Exception)
-            { }
+            {
+                AccordionReflectionAnswer.Children.Clear();
+                lblDisplayMessage.Text = AppResources.TryAgain;
+            }
         }
 
         private void ProcessUI(List<InfoReflection> ListInfoReflection)
@@ -229,10 +238,14 @@ namespace CALVIRIX.Views
                     return;
                 }
                 // Cancelling the picker returns null, which clears any photo picked earlier for
-                // this request before the method returns.
+                // this request, its name and its image, before the method returns.
                 MediaAnswerTemp.CrossMediaFile = file = await CrossMedia.Current.PickPhotoAsync();
                 if (MediaAnswerTemp.CrossMediaFile == null)
+                {
+                    MediaAnswerTemp.AttachFileName = string.Empty;
+                    MediaAnswerTemp.ImageControl.Source = null;
                     return;
+                }
 
                 MediaAnswerTemp.AttachFileName = GetFileName(MediaAnswerTemp.CrossMediaFile.Path);
                 // The stream is opened lazily each time the image loads, so the picked file has to
@@ -411,6 +424,20 @@ namespace CALVIRIX.Views
                             ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
                         }
                     }
+                    else
+                    {
+                        ClickedButton.IsEnabled = true;
+                        MediaAnswerTemp.AttachButton.IsEnabled = true;
+                        AnswerEditor.IsEnabled = true;
+                        ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
+                    }
+                }
+                else
+                {
+                    ClickedButton.IsEnabled = true;
+                    MediaAnswerTemp.AttachButton.IsEnabled = true;
+                    AnswerEditor.IsEnabled = true;
+                    ClickedButton.Text = AppResources.Reflection_SendAnswerFail;
                 }
 
             }

@@ -621,13 +621,13 @@ namespace CALVIRIX.Views
             }    
             else
             {
-                // Cleared before the request, so the page shows nothing if the call fails or
-                // returns an error status.
+                // Cleared before the request, so the page shows no rows, and the message to try
+                // again, if the call fails or returns an error status.
                 ListInfoReflection.Clear();
                 Uri p_objUriGet=null;
                 try
                 {    
-                    HttpClient p_objHttpClient = new HttpClient();
+                    using HttpClient p_objHttpClient = new HttpClient();
                     switch(LoadDataOption)
                     {
                         case "0":
@@ -666,7 +666,7 @@ namespace CALVIRIX.Views
                             
                     }    
 
-                    var response = await p_objHttpClient.GetAsync(p_objUriGet);
+                    using var response = await p_objHttpClient.GetAsync(p_objUriGet);
                     if (response.IsSuccessStatusCode)
                     {
                         string json = await response.Content.ReadAsStringAsync();
@@ -681,10 +681,18 @@ namespace CALVIRIX.Views
                         ProcessUI(ListInfoReflection,DisplayPage);
                         
                     }
+                    else
+                    {
+                        ProcessUI(ListInfoReflection, DisplayPage);
+                        lblDisplayMessage.IsVisible = true;
+                        lblDisplayMessage.Text = AppResources.TryAgain;
+                    }
                 }
                 catch
                 {
-                    
+                    ProcessUI(ListInfoReflection, DisplayPage);
+                    lblDisplayMessage.IsVisible = true;
+                    lblDisplayMessage.Text = AppResources.TryAgain;
                 }
             }
         }
@@ -1099,12 +1107,16 @@ namespace CALVIRIX.Views
                 var result = await client.PostAsync(requestUri, httpContent);
 
                 // Success is judged by the word "Success" in the response body. An error status
-                // code shows no alert at all.
+                // code shows the failure alert.
                 if (result.IsSuccessStatusCode)
+                {
                     if ((await result.Content.ReadAsStringAsync()).Contains("Success"))
                         await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateSuccess , AppResources.Reflection_OK);
                     else
                         await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateFail, AppResources.Reflection_OK);
+                }
+                else
+                    await DisplayAlert(AppResources.Reflection_Notify, AppResources.Reflection_EvaluateFail, AppResources.Reflection_OK);
 
             }
             catch (Exception)
