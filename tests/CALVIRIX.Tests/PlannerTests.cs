@@ -114,6 +114,16 @@ namespace CALVIRIX.Tests
         }
 
         [Fact]
+        public void ThePlannerSaysWhenItCannotBeLoaded()
+        {
+            using var phone = Phone.SignedIn("SV1001", "student1");
+            phone.ServerDown();
+            var planner = phone.Run("tap Student planner");
+            Assert.Contains("Failed", planner);
+            Assert.DoesNotContain("Loading...", planner);
+        }
+
+        [Fact]
         public void TheCatalogueSaysWhenItCannotBeLoaded()
         {
             using var phone = Planner();

@@ -137,6 +137,7 @@ namespace CALVIRIX.Views
 			}
 			catch
 			{
+				lblStudentPlanner.Text = AppResources.Fail;
 			}
 
 		}
@@ -165,12 +166,13 @@ namespace CALVIRIX.Views
 					ProcessDictionary(planner);
 					btnTraveseSubject.IsEnabled = true;
 					lblStudentPlanner.Text = AppResources.Planner_Name;
+					return;
 				}
 			}
 			catch
 			{
 			}
-
+			lblStudentPlanner.Text = AppResources.Fail;
 		}
 
 		/// <summary>
