@@ -27,7 +27,7 @@ namespace CALVIRIX.Tests
             _server = ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
             _server.StartAsync().GetAwaiter().GetResult();
             Store = _server.Services.GetRequiredService<Store>();
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", _server.Urls.First() + "/");
+            ServerMoved(false);
             Environment.SetEnvironmentVariable("CALVIRIX_DATA", _data);
             Constant.Path.ReBuildMode(false);
             CrossFirebasePushNotification.Current.UnsubscribeAll();
@@ -53,6 +53,10 @@ namespace CALVIRIX.Tests
 
         /// <summary>The server stops answering, as when the phone loses the network.</summary>
         public void ServerDown() => _server.StopAsync().GetAwaiter().GetResult();
+
+        /// <summary>The app's requests go to a path the server does not serve, so each is answered 404; false sets them back.</summary>
+        public void ServerMoved(bool moved) =>
+            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", _server.Urls.First() + (moved ? "/moved/" : "/"));
 
         /// <summary>A new phone signed in as the user, on the screen that the taps then lead to.</summary>
         public static Phone SignedIn(string user, string password, params string[] taps)

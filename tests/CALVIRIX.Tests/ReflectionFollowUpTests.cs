@@ -39,12 +39,11 @@ namespace CALVIRIX.Tests
             using var phone = Phone.SignedIn("SV1001", "student1", "Student reflections", "2", "Exam schedule conflict", "Discussion");
             phone.Run("type Discussion Is the room accessible?");
             // The service answers 404.
-            var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+            phone.ServerMoved(true);
             var failed = phone.Run("tap Submit");
             Assert.Contains("[Submit]\nYour comment could not be sent.", failed);
 
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+            phone.ServerMoved(false);
             Assert.Contains("Your comment has been sent.", phone.Run("tap Submit"));
             Assert.Equal(3, ((JsonArray)Ticket(phone, "PA000002")["COMMENTS"]).Count);
         }
@@ -70,13 +69,12 @@ namespace CALVIRIX.Tests
                 phone.Run("tap Select image");
                 Assert.Contains("image: \n[Select image]", phone.Run("tap Select image"));
                 // The service answers 404.
-                var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
-                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+                phone.ServerMoved(true);
                 phone.Run("tap Sending failed. Tap to retry.");
                 Assert.Contains("[Select image]\n[Sending failed. Tap to retry.]\n", phone.Run("accept"));
                 Assert.Null(Ticket(phone, "PA000006")["ANSWER"]);
 
-                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+                phone.ServerMoved(false);
                 phone.Run("tap Sending failed. Tap to retry.");
                 Assert.DoesNotContain("Air conditioning", phone.Run("accept"));
                 Assert.Equal("The air conditioning was repaired.", (string)Ticket(phone, "PA000006")["ANSWER"]);

@@ -11,6 +11,15 @@ namespace CALVIRIX.Tests
     {
         private static Phone SignedIn(string user, string password) => Phone.SignedIn(user, password, "Student reflections");
 
+        /// <summary>The send page, filled in for a broken chair.</summary>
+        private static void BrokenChair(Phone phone)
+        {
+            phone.Run("tap Send a reflection");
+            phone.Run("pick Category FAC-Facilities");
+            phone.Run("type Title Broken chair");
+            phone.Run("type Content A chair in B2-101 is broken.");
+        }
+
         private static JsonNode Ticket(Phone phone, string number) =>
             phone.Store.List("reflections").First(t => (string)t["REQ_NUMBER"] == number);
 
@@ -69,7 +78,7 @@ namespace CALVIRIX.Tests
             phone.Run("tap 2");
             phone.Run("tap Exam schedule conflict");
             // The service answers 404.
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", Environment.GetEnvironmentVariable("CALVIRIX_SERVER") + "moved/");
+            phone.ServerMoved(true);
             Assert.EndsWith("alert: Notification: Your rating could not be sent. [OK]", phone.Run("check Satisfied"));
             phone.Run("accept");
             Assert.Null(Ticket(phone, "PA000002")["CALVIRIX_HAILONG"]);
@@ -108,10 +117,7 @@ namespace CALVIRIX.Tests
             File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
             try
             {
-                phone.Run("tap Send a reflection");
-                phone.Run("pick Category FAC-Facilities");
-                phone.Run("type Title Broken chair");
-                phone.Run("type Content A chair in B2-101 is broken.");
+                BrokenChair(phone);
                 phone.Run($"photo {picture}");
                 Assert.Contains("image: StreamImageSource", phone.Run("tap Select image"));
 
@@ -140,10 +146,7 @@ namespace CALVIRIX.Tests
             File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
             try
             {
-                phone.Run("tap Send a reflection");
-                phone.Run("pick Category FAC-Facilities");
-                phone.Run("type Title Broken chair");
-                phone.Run("type Content A chair in B2-101 is broken.");
+                BrokenChair(phone);
                 phone.Run($"photo {picture}");
                 phone.Run("tap Select image");
                 Assert.Contains("image: \n", phone.Run("tap Select image"));
@@ -167,15 +170,11 @@ namespace CALVIRIX.Tests
             File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
             try
             {
-                phone.Run("tap Send a reflection");
-                phone.Run("pick Category FAC-Facilities");
-                phone.Run("type Title Broken chair");
-                phone.Run("type Content A chair in B2-101 is broken.");
+                BrokenChair(phone);
                 // The service answers 404.
-                var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
-                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+                phone.ServerMoved(true);
                 Assert.EndsWith("[Select image]\n[Submit]\nYour reflection could not be sent.", phone.Run("tap Submit"));
-                Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+                phone.ServerMoved(false);
 
                 // The server refuses the empty picture.
                 phone.Run($"photo {empty}");
@@ -200,13 +199,12 @@ namespace CALVIRIX.Tests
         {
             using var phone = SignedIn("SV1001", "student1");
             // The service answers 404.
-            var server = Environment.GetEnvironmentVariable("CALVIRIX_SERVER");
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server + "moved/");
+            phone.ServerMoved(true);
             var failed = phone.Run("tap My reflections");
             Assert.Contains("Please try again.", failed);
             Assert.DoesNotContain("Loading...", failed);
             Assert.DoesNotContain("/2026]", failed);
-            Environment.SetEnvironmentVariable("CALVIRIX_SERVER", server);
+            phone.ServerMoved(false);
             Assert.Contains("[Refund request - 23/11/2026]", phone.Run("tap Not answered"));
 
             phone.ServerDown();
