@@ -44,12 +44,12 @@ namespace CALVIRIX.Services
                 {
                     var code = result.Replace("\"true", "").Replace("\"", "");
 
-                    var url1 = new Uri($"{Constant.Path.WS_ROLE}{username}$$$$$${code}");
-                    var response1 = await _client.GetAsync(url1);
-                    if (response1.IsSuccessStatusCode)
+                    var roleUrl = new Uri($"{Constant.Path.WS_ROLE}{username}$$$$$${code}");
+                    var roleResponse = await _client.GetAsync(roleUrl);
+                    if (roleResponse.IsSuccessStatusCode)
                     {
-                        var result1 = await response1.Content.ReadAsStringAsync();
-                        var loginModel = new LoginModel { UserName = username, Code = code, Role = result1 };
+                        var role = await roleResponse.Content.ReadAsStringAsync();
+                        var loginModel = new LoginModel { UserName = username, Code = code, Role = role };
                         return loginModel;
                     }
 
@@ -77,12 +77,12 @@ namespace CALVIRIX.Services
                 if (response.IsSuccessStatusCode)
                 {
                     var result = await response.Content.ReadAsStringAsync();
-                    var d = result.Split('#');
-                    if (d.Length > 7)
+                    var fields = result.Split('#');
+                    if (fields.Length > 7)
                     {
-                        return new EmpRoleModel { IsFaculty = d[0].Contains("true"), IsDean = d[1].Contains("true"), IsApproved = d[2].Contains("true")
-                            , EmpId = d[3], Name = d[4], IsManageFood = d[5].Contains("true")
-                            , IsConsumeFood = d[6].Contains("true"), ViewReportSupport = d[7].Contains("true") };
+                        return new EmpRoleModel { IsFaculty = fields[0].Contains("true"), IsDean = fields[1].Contains("true"), IsApproved = fields[2].Contains("true")
+                            , EmpId = fields[3], Name = fields[4], IsManageFood = fields[5].Contains("true")
+                            , IsConsumeFood = fields[6].Contains("true"), ViewReportSupport = fields[7].Contains("true") };
                     }
                 }
             }
