@@ -35,14 +35,14 @@ namespace CALVIRIX.ViewModels
         {
             get 
             {
-                MyProfile _profile = new MyProfile();
+                MyProfile profile = new MyProfile();
                 // A new object is deserialized from the saved JSON on every read. An empty setting
                 // gives a default MyProfile, and edits to the returned object are not kept between
                 // reads.
                 if (!string.IsNullOrEmpty(Settings.Profile))
-                    _profile = JsonConvert.DeserializeObject<MyProfile>(Settings.Profile);
+                    profile = JsonConvert.DeserializeObject<MyProfile>(Settings.Profile);
 
-                return _profile;
+                return profile;
             }
         }
 
@@ -69,10 +69,10 @@ namespace CALVIRIX.ViewModels
         public string HexColor(string colorName)
         {
             // colorName must be a key in the application resources that holds a Color.
-            object colorHex;
-            Xamarin.Forms.Application.Current.Resources.TryGetValue(colorName, out colorHex);
+            object colorValue;
+            Xamarin.Forms.Application.Current.Resources.TryGetValue(colorName, out colorValue);
 
-            var color = (Color)colorHex;
+            var color = (Color)colorValue;
             return color.ToHex();
         }
         public void MessageSuccess(string message)
