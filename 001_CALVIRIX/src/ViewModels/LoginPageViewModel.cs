@@ -174,8 +174,8 @@ namespace CALVIRIX.ViewModels
                 // can reapply test mode on the next launch.
                 if (DevMode)
                 {
-                    bool isTrue = await Confirm("Do you want to access API TEST");
-                    if (isTrue)
+                    bool confirmed = await Confirm("Do you want to access API TEST");
+                    if (confirmed)
                     {
                         Settings.DevMode = "true";
                         Constant.Path.ReBuildMode(DevMode);
@@ -191,15 +191,15 @@ namespace CALVIRIX.ViewModels
                     Settings.DevMode = "false";
                     Constant.Path.ReBuildMode(DevMode);
                 }
-                var isSuccess = await ApiServices.Instance.LoginAsync(UserName, Password);
+                var login = await ApiServices.Instance.LoginAsync(UserName, Password);
                 // Login counts as successful only when a result comes back with a non-empty
                 // UserName.
-                if (isSuccess != null && !string.IsNullOrEmpty(isSuccess.UserName))
+                if (login != null && !string.IsNullOrEmpty(login.UserName))
                 {
                     // The user name is stored upper-case. The push topics use its lower-case form.
                     Settings.UserName = UserName.ToUpper();
-                    Settings.Role = isSuccess.Role;
-                    Settings.Code = isSuccess.Code;
+                    Settings.Role = login.Role;
+                    Settings.Code = login.Code;
                     MyProfile = new MyProfile();
                     MyProfile.UserName = UserName.ToUpper();
                     CrossFirebasePushNotification.Current.RegisterForPushNotifications();
@@ -220,9 +220,9 @@ namespace CALVIRIX.ViewModels
                         {
                             // DeptID must have at least three characters, or Substring throws. For
                             // example, DeptID "ENG100" with building "B2" gives the topic "engb2".
-                            var deptID = supporter.FirstOrDefault().DeptID.Substring(0, 3) + supporter.FirstOrDefault().CALVIRIX_BLDG_CD;
-                            CrossFirebasePushNotification.Current.Subscribe(deptID.ToLower());
-                            Settings.FirebaseTopics += (deptID.ToLower() + ",");
+                            var deptTopic = supporter.FirstOrDefault().DeptID.Substring(0, 3) + supporter.FirstOrDefault().CALVIRIX_BLDG_CD;
+                            CrossFirebasePushNotification.Current.Subscribe(deptTopic.ToLower());
+                            Settings.FirebaseTopics += (deptTopic.ToLower() + ",");
                         }
                     }    
 
@@ -329,13 +329,13 @@ namespace CALVIRIX.ViewModels
         {
             try
             {
-                EmpRoleModel ret = await ApiServices.Instance.GetRoleAsync(Settings.UserName, Settings.Code);
-                if (ret != null)
+                EmpRoleModel empRole = await ApiServices.Instance.GetRoleAsync(Settings.UserName, Settings.Code);
+                if (empRole != null)
                 {
-                    Settings.EmpRoleModel = JsonConvert.SerializeObject(ret);
+                    Settings.EmpRoleModel = JsonConvert.SerializeObject(empRole);
                     // Double quotes in the name are replaced with spaces.
-                    Settings.Name = ret.Name.Replace('"', ' ');
-                    MyProfile.Role = ret;
+                    Settings.Name = empRole.Name.Replace('"', ' ');
+                    MyProfile.Role = empRole;
                 }
             }
             catch (Exception ex)
