@@ -560,10 +560,10 @@ namespace CALVIRIX.ViewModels
                 var found = MenuItems.Where(p => p.PageName == "SPMyRequestPage");
                 if (found.Any())
                 {
-                    var tmp = found.First();
+                    var supportItem = found.First();
                     MenuItems.Remove(found.First());
-                    tmp.IconColor = orangeColor;
-                    MenuItems.Add(tmp);
+                    supportItem.IconColor = orangeColor;
+                    MenuItems.Add(supportItem);
 
                 }
             }
