@@ -333,15 +333,15 @@ namespace CALVIRIX.ViewModels
             try
             {
                 // The path's lowercase {oprid} placeholder takes the user name.
-                var res = await HsService.Instance.GetData(Path.PreName.Replace("{oprid}", UserName));
-                if (!string.IsNullOrEmpty(res))
+                var gender = await HsService.Instance.GetData(Path.PreName.Replace("{oprid}", UserName));
+                if (!string.IsNullOrEmpty(gender))
                 {
                     // Only "F" and "M" set the honorific; any other reply leaves PreName null.
-                    if (res == "F")
+                    if (gender == "F")
                     {
                         PreName = "Cô";
                     }
-                    else if (res == "M")
+                    else if (gender == "M")
                     {
                         PreName = "Thầy";
                     }
@@ -360,13 +360,13 @@ namespace CALVIRIX.ViewModels
                 // Kept as a property; the same object is sent with the template request.
                 UserHash = new UserHash { UserName = UserName };
                 // Load Template
-                var res = await HsService.Instance.GetTemplate(UserHash, id);
+                var template = await HsService.Instance.GetTemplate(UserHash, id);
                 // A null template leaves the popup with empty text.
-                if (res != null)
+                if (template != null)
                 {
                     LogDb.Instance.Information("NotifyPopupPageViewModel", "IdTemplate: " + NotifyPara.IdTemplate + "::Dynamic: " + NotifyPara.Dynamic);
                     await preNameTask;
-                    BindingValue(res);
+                    BindingValue(template);
                 }
             }
             catch (Exception ex)
