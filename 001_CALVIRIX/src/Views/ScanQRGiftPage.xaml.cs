@@ -33,18 +33,18 @@ namespace CALVIRIX.Views
                 {
                     if (string.IsNullOrEmpty(result.Text) == false)
                     {
-                        GiftQRModel m = null;
+                        GiftQRModel gift = null;
                         try
                         {
-                            m = JsonConvert.DeserializeObject<GiftQRModel>(result.Text);
+                            gift = JsonConvert.DeserializeObject<GiftQRModel>(result.Text);
                         }
                         catch (JsonException)
                         {
                             // Not a gift's QR: it is passed over and the scanner goes on.
                         }
-                        if (m != null)
+                        if (gift != null)
                         {
-                            await ProcessGiftScan(m);
+                            await ProcessGiftScan(gift);
                         }
                     }
                 });
@@ -57,22 +57,22 @@ namespace CALVIRIX.Views
 
         }
 
-        public async Task ProcessGiftScan(GiftQRModel m)
+        public async Task ProcessGiftScan(GiftQRModel gift)
         {
             fail.IsVisible = false;
             success.IsVisible = false;
 
-            var serectKey = Settings.SerectKey;
+            var secretKey = Settings.SerectKey;
 
             // The hash ties the request to the signed-in e-mail and the stored key.
-            var hash = Util.GenerateHashKey(Settings.Email, serectKey);
+            var hash = Util.GenerateHashKey(Settings.Email, secretKey);
 
             // Hiding and stopping the scanner before the request keeps it from firing further
             // results, so each page visit registers at most one gift.
             _scanView.IsVisible = false;
             _scanView.IsScanning = false;
 
-            var giftCode = await InsertGift(hash, m.Campus, m.Type, Username,m.Target);
+            var giftCode = await InsertGift(hash, gift.Campus, gift.Type, Username,gift.Target);
 
             LogDb.Instance.Information("ProcessGiftScan",Username+":"+ giftCode);
 
@@ -102,8 +102,8 @@ namespace CALVIRIX.Views
             {
                 HttpClient client = new HttpClient();
                 var path = Constant.Path.GiftCheckin;
-                Uri u = new Uri(path);
-                var m = new GiftCheckInModel
+                Uri uri = new Uri(path);
+                var checkIn = new GiftCheckInModel
                 {
                     Campus = campus,
                     CreatedBy = createdBy,
@@ -114,12 +114,12 @@ namespace CALVIRIX.Views
                     Hash = hash
                 };
 
-                var json = JsonConvert.SerializeObject(m);
+                var json = JsonConvert.SerializeObject(checkIn);
 
                 var content = new StringContent(json);
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                var response = await client.PostAsync(u, content);
+                var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {
