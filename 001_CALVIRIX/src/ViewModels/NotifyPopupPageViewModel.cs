@@ -224,12 +224,12 @@ namespace CALVIRIX.ViewModels
             // Not awaited here; LoadTemplate awaits it before the template binds, so {PRENAME}
             // gets the honorific once it has arrived.
             preNameTask = GetPreName();
-            // Every branch of ScreenWith overwrites this, so 450 never remains.
+            // Every branch of FitFrameToScreen overwrites this, so 450 never remains.
             FrameHeight = 450;
             // Runs before any template binds, so VisibleLottie is still false here and large
-            // screens also get 700; 400 applies only if ScreenWith runs again after an animation
+            // screens also get 700; 400 applies only if FitFrameToScreen runs again after an animation
             // is shown.
-            ScreenWith();
+            FitFrameToScreen();
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
@@ -255,7 +255,7 @@ namespace CALVIRIX.ViewModels
             }
 
         }
-        public void ScreenWith()
+        public void FitFrameToScreen()
         {
             var size = Device.Info.PixelScreenSize;
             // Pixel sizes, not device-independent units: a screen within 750 by 1334 or within
@@ -285,13 +285,13 @@ namespace CALVIRIX.ViewModels
             // A null template leaves all text fields as they were.
             if (model != null)
             {
-                NTitle = MergValue(model.Title);
-                NSubTitle = MergValue(model.SubTitle);
-                NDynamic = MergValue(model.Dynamic);
-                NSubContent = MergValue(model.SubContent);
-                NContent = MergValue(model.Content);
-                NBottom = MergValue(model.Bottom);
-                NSubBottom = MergValue(model.SubBottom);
+                NTitle = MergeValue(model.Title);
+                NSubTitle = MergeValue(model.SubTitle);
+                NDynamic = MergeValue(model.Dynamic);
+                NSubContent = MergeValue(model.SubContent);
+                NContent = MergeValue(model.Content);
+                NBottom = MergeValue(model.Bottom);
+                NSubBottom = MergeValue(model.SubBottom);
                 if (!string.IsNullOrEmpty(model.Note))
                 {
                     VisibleLottie = true;
@@ -309,7 +309,7 @@ namespace CALVIRIX.ViewModels
         /// <summary>
         /// Replaces the placeholders in one template string, matching them case-sensitively.
         /// </summary>
-        public string MergValue(string input)
+        public string MergeValue(string input)
         {
             // Without a stored employee model, or for null or empty input, the text comes back
             // untouched with its placeholders still in it.
