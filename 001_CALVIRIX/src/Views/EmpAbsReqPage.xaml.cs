@@ -16,7 +16,7 @@ namespace CALVIRIX.Views
     public partial class EmpAbsReqPage : ContentPage
     {
 
-        private AbsenseData ta;
+        private AbsenseData _myAbsenseData;
 
         public EmpAbsReqPage()
         {
@@ -31,17 +31,17 @@ namespace CALVIRIX.Views
         {
             get
             {
-                return ta;
+                return _myAbsenseData;
             }
             set
             {
                 // An equal value is ignored, so no change is raised.
-                if (object.Equals(ta, value))
+                if (object.Equals(_myAbsenseData, value))
                 {
                     return;
                 }
 
-                ta = value;
+                _myAbsenseData = value;
 
                 this.OnPropertyChanged("MyAbsenseData");
             }
