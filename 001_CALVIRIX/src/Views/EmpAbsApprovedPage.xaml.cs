@@ -133,7 +133,7 @@ namespace CALVIRIX.Views
             }
         }
 
-        private async Task SaveApprovalAsync(AbsenseNeededApproval approvalDetail, Button button1, Button button2, Label validateLabel, AccordionItemView view)
+        private async Task SaveApprovalAsync(AbsenseNeededApproval approvalDetail, Button approveButton, Button denyButton, Label validateLabel, AccordionItemView view)
         {
             try
             {
@@ -186,45 +186,45 @@ namespace CALVIRIX.Views
                         validateLabel.Text = AppResources.AbsenseApproval_Failed;
                         // Re-enables both buttons so the user can retry; null is passed because
                         // the label is only touched when disabling.
-                        EnableButton(button1, button2, null, true);
+                        EnableButton(approveButton, denyButton, null, true);
                     }
                 }
                 else
                 {
                     //show error message
                     validateLabel.Text = AppResources.AbsenseApproval_Failed;
-                    EnableButton(button1, button2, null, true);
+                    EnableButton(approveButton, denyButton, null, true);
                 }
             }
             catch
             {
                 validateLabel.Text = AppResources.AbsenseApproval_Failed;
-                EnableButton(button1, button2, null, true);
+                EnableButton(approveButton, denyButton, null, true);
             }
         }
 
         /// <summary>
         /// When disabling, validate must not be null, because it is set to the processing text.
         /// </summary>
-        private void EnableButton(Button button1, Button button2, Label validate, bool isEnabled)
+        private void EnableButton(Button approveButton, Button denyButton, Label validate, bool isEnabled)
         {
             if (isEnabled)
             {
-                button1.TextColor = Color.White;
-                button1.BackgroundColor = Color.FromHex("#0067B7");
-                button1.IsEnabled = true;
+                approveButton.TextColor = Color.White;
+                approveButton.BackgroundColor = Color.FromHex("#0067B7");
+                approveButton.IsEnabled = true;
 
-                button2.TextColor = Color.White;
-                button2.BackgroundColor = Color.FromHex("#FF0000");
-                button2.IsEnabled = true;
+                denyButton.TextColor = Color.White;
+                denyButton.BackgroundColor = Color.FromHex("#FF0000");
+                denyButton.IsEnabled = true;
             }
             else
             {
-                button1.IsEnabled = false;
-                button1.BackgroundColor = Color.LightGray;
+                approveButton.IsEnabled = false;
+                approveButton.BackgroundColor = Color.LightGray;
 
-                button2.IsEnabled = false;
-                button2.BackgroundColor = Color.LightGray;
+                denyButton.IsEnabled = false;
+                denyButton.BackgroundColor = Color.LightGray;
 
                 validate.Text = AppResources.AbsenseApproval_Processing;
             }
