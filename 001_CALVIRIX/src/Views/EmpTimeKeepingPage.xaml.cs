@@ -16,7 +16,7 @@ namespace CALVIRIX.Views
     public partial class EmpTimeKeepingPage : ContentPage
     {
         const string CALVIRIX_IP = "203.0.113.10";
-        string vo;
+        string bldgCd;
         public string TotalHours;
         string IP_ADDRESS;
         public string CALVIRIX_TIMES;
@@ -27,14 +27,14 @@ namespace CALVIRIX.Views
         bool flagCheckIp;
         public string BLDG_CD
         {
-            get { return vo; }
+            get { return bldgCd; }
             set
             {
                 // The property-changed event fires only when the value actually changes.
-                if (Equals(vo, value))
+                if (Equals(bldgCd, value))
                     return;
 
-                vo = value;
+                bldgCd = value;
                 OnPropertyChanged(nameof(BLDG_CD));
             }
         }
@@ -161,8 +161,8 @@ namespace CALVIRIX.Views
                     var data = JsonConvert.DeserializeObject<string>(result);
                     string[] arrData = data.Split(new string[] { "$$CALVIRIX$$" }, StringSplitOptions.RemoveEmptyEntries);
 
-                    string[] arrInt = arrData[0].Split(new string[] { "_" }, StringSplitOptions.RemoveEmptyEntries);
-                    DateTime dateIn = DateTime.Parse(arrInt[0]);
+                    string[] arrIn = arrData[0].Split(new string[] { "_" }, StringSplitOptions.RemoveEmptyEntries);
+                    DateTime dateIn = DateTime.Parse(arrIn[0]);
                     TotalHours = "0.0";
 
                     if (dateIn > new DateTime(2020, 1, 1))
@@ -171,7 +171,7 @@ namespace CALVIRIX.Views
                         // is blocked only when repeats are not allowed and the count is already 2
                         // or more. For example, "07:58_2" disables IN, but "07:58_1" keeps it
                         // enabled.
-                        if (ALLOW_MUL_TIMES == "N" && int.Parse(arrInt[1]) >= 2)
+                        if (ALLOW_MUL_TIMES == "N" && int.Parse(arrIn[1]) >= 2)
                             flagInsertIN = false;
 
                         LBL_TOTAL.Text = dateIn.ToString("HH:mm") + " - " + DateTime.Now.ToString("HH:mm");
@@ -267,9 +267,9 @@ namespace CALVIRIX.Views
                 // is reported to the failure log. The workplace validation is then skipped.
                 if (!(ipAddress.Split(new string[] { "." }, StringSplitOptions.None).Length == 4))
                 {
-                    var http2 = new HttpClient();
-                    var url2 = new Uri(Constant.Path.WS_LOGIPFAIL + Settings.UserName + "$$$$$$" + Settings.Code + "$$$$$$" + ipAddress);
-                    var response2 = await http2.GetAsync(url2);
+                    var logHttp = new HttpClient();
+                    var logUrl = new Uri(Constant.Path.WS_LOGIPFAIL + Settings.UserName + "$$$$$$" + Settings.Code + "$$$$$$" + ipAddress);
+                    var logResponse = await logHttp.GetAsync(logUrl);
                     result.Text = AppResources.Wifi_Internal;
                 }
                 else
@@ -281,12 +281,12 @@ namespace CALVIRIX.Views
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var result_ = await response.Content.ReadAsStringAsync();
+                        var reply = await response.Content.ReadAsStringAsync();
 
 
                         // Quotes are stripped because the service returns a JSON string. "Close"
                         // locks both the button and the switch for the rest of the page's life.
-                        if (result_.Replace("\"", "") == "Close")
+                        if (reply.Replace("\"", "") == "Close")
                         {
                             result.Text = AppResources.TimeKeeping_Closed;
                             flagCompletedCheckIp = true;
@@ -297,7 +297,7 @@ namespace CALVIRIX.Views
                         {
                             // Any other non-blank reply is taken as the building code, and it
                             // marks this network as valid for submitting.
-                            BLDG_CD = result_.Replace("\"", "");
+                            BLDG_CD = reply.Replace("\"", "");
 
                             if (BLDG_CD.Trim().Length > 0)
                             {
@@ -312,7 +312,7 @@ namespace CALVIRIX.Views
                             {
                                 // A blank reply still wrapped in quotes shows the internal-Wi-Fi
                                 // message. In every blank case the button stays disabled.
-                                if (result_.StartsWith("\""))
+                                if (reply.StartsWith("\""))
                                 {
                                     result.Text = AppResources.Wifi_Internal;
                                 }
