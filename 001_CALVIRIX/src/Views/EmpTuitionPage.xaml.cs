@@ -12,7 +12,7 @@ namespace CALVIRIX.Views
     {
         private string UserName => Settings.UserName;
         private string Code => Settings.Code;
-        public List<TuitionFeeGroupModel> lstAttends = new List<TuitionFeeGroupModel>();
+        public List<TuitionFeeGroupModel> feeGroups = new List<TuitionFeeGroupModel>();
 
         public EmpTuitionPage()
         {
@@ -54,16 +54,16 @@ namespace CALVIRIX.Views
                 if(response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
-                    lstAttends = JsonConvert.DeserializeObject<List<TuitionFeeGroupModel>>(content);
+                    feeGroups = JsonConvert.DeserializeObject<List<TuitionFeeGroupModel>>(content);
 
-                    if (lstAttends.Count > 0)
+                    if (feeGroups.Count > 0)
                     {
-                        LBLAcadGroup.Text = (AppResources.Faculty + " " + lstAttends[0].TENKHOA).ToUpper();
-                        LBLStrm.Text = "  " + AppResources.Term + ": " + lstAttends[0].HOCKY + "  ";
+                        LBLAcadGroup.Text = (AppResources.Faculty + " " + feeGroups[0].TENKHOA).ToUpper();
+                        LBLStrm.Text = "  " + AppResources.Term + ": " + feeGroups[0].HOCKY + "  ";
 
-                        LBLTotal.Text = "- " + AppResources.Tuition_Total + ": " + lstAttends[0].TONGTIEN;
+                        LBLTotal.Text = "- " + AppResources.Tuition_Total + ": " + feeGroups[0].TONGTIEN;
 
-                        LBLPaid.Text = "- " + AppResources.Tuition_Paid + ": " + lstAttends[0].DADONG;
+                        LBLPaid.Text = "- " + AppResources.Tuition_Paid + ": " + feeGroups[0].DADONG;
                     }
                     else
                     {
@@ -76,25 +76,25 @@ namespace CALVIRIX.Views
 
                 // Runs even when the first request fails with a non-success status, so enrolment
                 // counts can appear without fees.
-                var url2 = Constant.Path.WS_TUITION_ACADGROUPNOFEE + UserName + "$$$$$$0000$$$$$$" + Code;
+                var noFeeUrl = Constant.Path.WS_TUITION_ACADGROUPNOFEE + UserName + "$$$$$$0000$$$$$$" + Code;
                 
-                var uri2 = new Uri(url2);
+                var noFeeUri = new Uri(noFeeUrl);
             
-                var response2 = await httpClient.GetAsync(uri2);
+                var noFeeResponse = await httpClient.GetAsync(noFeeUri);
 
-                if (response2.IsSuccessStatusCode)
+                if (noFeeResponse.IsSuccessStatusCode)
                 {
-                    var content2 = await response2.Content.ReadAsStringAsync();
+                    var noFeeContent = await noFeeResponse.Content.ReadAsStringAsync();
 
-                    List<TuitionFeeAcadGroupNoFeeModel> lstAttends1 = JsonConvert.DeserializeObject<List<TuitionFeeAcadGroupNoFeeModel>>(content2);
+                    List<TuitionFeeAcadGroupNoFeeModel> noFeeGroups = JsonConvert.DeserializeObject<List<TuitionFeeAcadGroupNoFeeModel>>(noFeeContent);
 
                     // Only the first row is read; an empty array throws here and the catch leaves
                     // the labels blank.
-                    LBLTotalEnrol.Text = "- " + AppResources.Tuition_TotalEnrol + ": " + lstAttends1[0].TONGSVDK;
+                    LBLTotalEnrol.Text = "- " + AppResources.Tuition_TotalEnrol + ": " + noFeeGroups[0].TONGSVDK;
 
-                    LBLTotalStudentNotYet.Text = "- " + AppResources.Tuition_TotalStudentNotYet + ": " + lstAttends1[0].TONGSVNOFEE;
+                    LBLTotalStudentNotYet.Text = "- " + AppResources.Tuition_TotalStudentNotYet + ": " + noFeeGroups[0].TONGSVNOFEE;
 
-                    LBLTotalFeeNotYet.Text = "- " + AppResources.Tuition_TotalFeeNotYet + ": " + lstAttends1[0].TONGTIEN;
+                    LBLTotalFeeNotYet.Text = "- " + AppResources.Tuition_TotalFeeNotYet + ": " + noFeeGroups[0].TONGTIEN;
                 }
             }
             catch
