@@ -44,24 +44,24 @@ namespace CALVIRIX.Views
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var streamData = await response.Content.ReadAsStringAsync();
-                    var obj = JsonConvert.DeserializeObject<List<StdStatModel>>(streamData);
+                    var content = await response.Content.ReadAsStringAsync();
+                    var stats = JsonConvert.DeserializeObject<List<StdStatModel>>(content);
 
-                    if (obj != null)
+                    if (stats != null)
                     {
-                        var distintACAD_GROUP = (from k in obj select k.ACAD_GROUP).Distinct();
+                        var distintACAD_GROUP = (from k in stats select k.ACAD_GROUP).Distinct();
                         // More than one distinct academic group switches to the year-grouped view;
                         // one group, or none, uses the flat list.
                         if (distintACAD_GROUP.Count() > 1)
-                            ProcessUI_HT(obj);
+                            ProcessUI_HT(stats);
                         else
-                            ProcessUI(obj);
+                            ProcessUI(stats);
                     }
                     else
                     {
                         // A null list still goes through ProcessUI, whose null check shows the
                         // notice for staff without data.
-                        ProcessUI(obj);
+                        ProcessUI(stats);
                     }
                 }
             }
