@@ -32,15 +32,15 @@ namespace CALVIRIX.Views
                 // The URL is the feedback base path followed by the user name and code, joined by
                 // the literal "$$$$$$" separator the service expects between them.
                 var _url = new Uri(string.Format("{0}{1}$$$$$${2}", Path.WS_FEEDBACK, UserName, Code));               
-                List<FeedbackModel> _ls = new List<FeedbackModel>();
+                List<FeedbackModel> feedbacks = new List<FeedbackModel>();
                 using var _response = await client.GetAsync(_url);
                 if (_response.IsSuccessStatusCode)
                 {
                     var content = await _response.Content.ReadAsStringAsync();
-                    _ls = JsonConvert.DeserializeObject<List<FeedbackModel>>(content);
+                    feedbacks = JsonConvert.DeserializeObject<List<FeedbackModel>>(content);
                     // Runs after the awaits on the captured UI context, so the list source is set
                     // on the UI thread.
-                    LstViewHistory.ItemsSource = _ls;
+                    LstViewHistory.ItemsSource = feedbacks;
                 }
             }
             catch
