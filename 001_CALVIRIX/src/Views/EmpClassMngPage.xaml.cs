@@ -221,15 +221,15 @@ namespace CALVIRIX.Views
 
                 // The programme row sits in its own grid after the first one, below the e-mail
                 // row.
-                var grid1 = new Grid();
-                grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(23, GridUnitType.Star) });
-                grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(77, GridUnitType.Star) });
-                grid1.Children.Add(new Label { FontSize = 13, Text = AppResources.ClassRoster_AcadProg, TextColor = Color.White }, 0, 1, 0, 1);
+                var programGrid = new Grid();
+                programGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(23, GridUnitType.Star) });
+                programGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(77, GridUnitType.Star) });
+                programGrid.Children.Add(new Label { FontSize = 13, Text = AppResources.ClassRoster_AcadProg, TextColor = Color.White }, 0, 1, 0, 1);
                 // Line breaks inside the programme description are removed so the value stays on
                 // one line; null is treated as empty.
                 var lblAcademicProg = new Label { FontSize = 13, Text = (student.DESCRLONG??"").Replace(Environment.NewLine, ""), TextColor = Color.White };
-                grid1.Children.Add(lblAcademicProg, 1, 2, 0, 1);
-                subStack.Children.Add(grid1);
+                programGrid.Children.Add(lblAcademicProg, 1, 2, 0, 1);
+                subStack.Children.Add(programGrid);
 
                 stackLayout.Children.Add(subStack);
             }
