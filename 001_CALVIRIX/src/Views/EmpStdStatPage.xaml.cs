@@ -148,8 +148,8 @@ namespace CALVIRIX.Views
                         Border = new Thickness(0),
                         ButtonBackgroundColor = Color.FromHex("#0067B7"),
                         ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
-                        RightImage = (FileImageSource)"rightarrow",
-                        ActiveRightImage = (FileImageSource)"downarrow",
+                        RightImage = "rightarrow",
+                        ActiveRightImage = "downarrow",
                         TextPosition = TextPosition.Left,
                         RotateImages = true
                     };
@@ -262,7 +262,7 @@ namespace CALVIRIX.Views
                 Border = new Thickness(0),
                 ButtonBackgroundColor = (request.NAM == AppResources.Total ? Color.FromHex("#00cc44") : Color.FromHex("#0000FF")),
                 ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
-                RightImage = (FileImageSource)"arrowRight",
+                RightImage = "arrowRight",
                 TextPosition = TextPosition.Right,
                 RotateImages = true,
                 Margin = new Thickness(0.5, 0),
