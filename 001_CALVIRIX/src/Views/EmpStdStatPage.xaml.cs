@@ -44,24 +44,24 @@ namespace CALVIRIX.Views
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var streamData = await response.Content.ReadAsStringAsync();
-                    var obj = JsonConvert.DeserializeObject<List<StdStatModel>>(streamData);
+                    var content = await response.Content.ReadAsStringAsync();
+                    var stats = JsonConvert.DeserializeObject<List<StdStatModel>>(content);
 
-                    if (obj != null)
+                    if (stats != null)
                     {
-                        var distintACAD_GROUP = (from k in obj select k.ACAD_GROUP).Distinct();
+                        var distintACAD_GROUP = (from k in stats select k.ACAD_GROUP).Distinct();
                         // More than one distinct academic group switches to the year-grouped view;
                         // one group, or none, uses the flat list.
                         if (distintACAD_GROUP.Count() > 1)
-                            ProcessUI_HT(obj);
+                            ProcessUI_HT(stats);
                         else
-                            ProcessUI(obj);
+                            ProcessUI(stats);
                     }
                     else
                     {
                         // A null list still goes through ProcessUI, whose null check shows the
                         // notice for staff without data.
-                        ProcessUI(obj);
+                        ProcessUI(stats);
                     }
                 }
             }
@@ -148,8 +148,8 @@ namespace CALVIRIX.Views
                         Border = new Thickness(0),
                         ButtonBackgroundColor = Color.FromHex("#0067B7"),
                         ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
-                        RightImage = (FileImageSource)"rightarrow",
-                        ActiveRightImage = (FileImageSource)"downarrow",
+                        RightImage = "rightarrow",
+                        ActiveRightImage = "downarrow",
                         TextPosition = TextPosition.Left,
                         RotateImages = true
                     };
@@ -262,7 +262,7 @@ namespace CALVIRIX.Views
                 Border = new Thickness(0),
                 ButtonBackgroundColor = (request.NAM == AppResources.Total ? Color.FromHex("#00cc44") : Color.FromHex("#0000FF")),
                 ButtonActiveBackgroundColor = Color.FromHex("#d9534f"),
-                RightImage = (FileImageSource)"arrowRight",
+                RightImage = "arrowRight",
                 TextPosition = TextPosition.Right,
                 RotateImages = true,
                 Margin = new Thickness(0.5, 0),
