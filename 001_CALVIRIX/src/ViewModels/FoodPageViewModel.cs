@@ -396,11 +396,10 @@ namespace CALVIRIX.ViewModels
                 {
                     UserName = UserName
                 };
-                var value = await HsService.Instance.GetFoodToday(request);
+                var res = await HsService.Instance.GetFoodToday(request);
                 // The registration only counts when the reply carries a non-empty UserName.
                 // Otherwise the not-registered message is shown and the flags reset above stay
                 // off.
-                var res = value;
                 if (res != null && !string.IsNullOrEmpty(res.UserName))
                 {
                     Reg = res;
