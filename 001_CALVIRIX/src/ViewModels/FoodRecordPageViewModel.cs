@@ -212,8 +212,8 @@ namespace CALVIRIX.ViewModels
         async Task CancelRecord()
         {
             // Nothing is sent unless the user confirms in the dialog.
-            var dl = await Dialog.DisplayAlertAsync(AppResources.Alert, AppResources.Food_Cancel_Confirm, AppResources.Agree, AppResources.DisAgree);
-            if (dl)
+            var confirmed = await Dialog.DisplayAlertAsync(AppResources.Alert, AppResources.Food_Cancel_Confirm, AppResources.Agree, AppResources.DisAgree);
+            if (confirmed)
             {
                 IsBusy = true;
 
