@@ -156,7 +156,7 @@ namespace CALVIRIX.ViewModels
                         double avg = (double)(s1 + s2 * 2 + s3 * 3 + s4 * 4 + s5 * 5) / (double)(s1 + s2 + s3 + s4 + s5);
                         avg = Math.Round(avg, 1);
 
-                        FoodRatingBinding foodReport = new FoodRatingBinding()
+                        FoodRatingBinding rating = new FoodRatingBinding()
                         {
                             DateString = day,
                             S1 = s1.ToString(),
@@ -166,7 +166,7 @@ namespace CALVIRIX.ViewModels
                             S5 = s5.ToString(),
                             Avg = avg.ToString()
                         };
-                        ItemsSource.Add(foodReport);
+                        ItemsSource.Add(rating);
                     }
                 }
             }
