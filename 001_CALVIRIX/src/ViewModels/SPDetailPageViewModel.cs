@@ -352,13 +352,13 @@ namespace CALVIRIX.ViewModels
                         // with the incident's three-character DeptID, so "ABC12" matches incident
                         // "ABC". A department code shorter than three characters makes Substring
                         // throw, which the catch below logs and leaves the buttons hidden.
-                        var rs = Ticket.UpdatedContent.Where(p => p.Supporter.DeptID.Substring(0, 3) == inc.DeptID)
+                        var status = Ticket.UpdatedContent.Where(p => p.Supporter.DeptID.Substring(0, 3) == inc.DeptID)
                             .Select(p => p.Status).FirstOrDefault();
                         // Incidents with no matching update keep whatever IsDone value came with
                         // the ticket; only the first matching update's status is used.
-                        if (!string.IsNullOrEmpty(rs))
+                        if (!string.IsNullOrEmpty(status))
                         {
-                            inc.IsDone = rs == "done";
+                            inc.IsDone = status == "done";
                         }
                         temps.Add(inc);
                     }
