@@ -301,12 +301,12 @@ namespace CALVIRIX.ViewModels
                         Room = ClassInfo.ROOM;
                     }
                 }
-                IEnumerable<SP_IncidentModel> p = await HsService.Instance.GetIncidents();
-                if (p != null)
+                IEnumerable<SP_IncidentModel> issues = await HsService.Instance.GetIncidents();
+                if (issues != null)
                 {
                     // Height is 46 per row, e.g. 12 issues give 552.
-                    HeightInc = p.Count() * 46;
-                    Incidents = new ObservableCollection<SP_IncidentModel>(p.OrderBy(p => p.DeptID).ThenBy(p => p.Name));
+                    HeightInc = issues.Count() * 46;
+                    Incidents = new ObservableCollection<SP_IncidentModel>(issues.OrderBy(p => p.DeptID).ThenBy(p => p.Name));
                 }
                 else
                 {
