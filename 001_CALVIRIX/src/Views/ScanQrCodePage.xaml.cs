@@ -95,8 +95,8 @@ namespace CALVIRIX.Views
                 eventTitle = eventTitle.Replace("\"", "");
                 using (var md5Hash = MD5.Create())
                 {
-                    bool cvalid = VerifyMd5Hash(md5Hash, eventId.Trim() + "calvirix", hash);
-                    if (cvalid)
+                    bool valid = VerifyMd5Hash(md5Hash, eventId.Trim() + "calvirix", hash);
+                    if (valid)
                     {
                         txtResult.Text = "Waiting or try again...";
                         _scanView.IsVisible = false;
@@ -180,10 +180,10 @@ namespace CALVIRIX.Views
                     HttpContent content = new StringContent(JsonConvert.SerializeObject(new EventQrModel { Code = code, EventId = eventId, UserName = userName, Descr = eventTitle }));
                     content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
 
-                    var request = await client.PostAsync(uri, content);
-                    if (request.IsSuccessStatusCode)
+                    var response = await client.PostAsync(uri, content);
+                    if (response.IsSuccessStatusCode)
                     {
-                        result = JsonConvert.DeserializeObject<string>(await request.Content.ReadAsStringAsync());
+                        result = JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync());
                     }
                 }
             }
@@ -208,10 +208,10 @@ namespace CALVIRIX.Views
                     Hash=hash}));
                     content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
                    
-                    var request = await client.PostAsync(uri, content);
-                    if (request.IsSuccessStatusCode)
+                    var response = await client.PostAsync(uri, content);
+                    if (response.IsSuccessStatusCode)
                     {
-                        result = JsonConvert.DeserializeObject<string>(await request.Content.ReadAsStringAsync());
+                        result = JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync());
                     }
                 }
             }
