@@ -103,9 +103,9 @@ namespace CALVIRIX.Views
                 RightImage = "arrowRight",
                 TextPosition = TextPosition.Left,
                 RotateImages = true,
-                Margin = new Thickness(((double)0.5), ((double)0)),
-                Padding = new Thickness(((double)0), ((double)0)),
-                FontSize = ((double)15),
+                Margin = new Thickness(0.5, 0),
+                Padding = new Thickness(0, 0),
+                FontSize = 15,
             };
 
             try
@@ -113,9 +113,9 @@ namespace CALVIRIX.Views
                 accordionItem.Text = request.REQ_NBR + " - " + AppResources.Internship_IntroducingLetter;
                 var stack = new StackLayout
                 {
-                    Padding = new Thickness(2, 0, ((double)0.5), ((double)0.5)),
+                    Padding = new Thickness(2, 0, 0.5, 0.5),
                     BackgroundColor = Color.White,
-                    Margin = new Thickness(((double)0), (double)15, ((double)0), ((double)0))
+                    Margin = new Thickness(0, 15, 0, 0)
                 };
 
                 stack.Children.Add(BuildContent(request));
