@@ -356,11 +356,11 @@ namespace CALVIRIX.Views
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 var content = new StringContent(Json, Encoding.UTF8, "application/json");
-                var result = Path.WS_TGT_ADDNEW;
-                var request = await client.PostAsync(result, content);
-                if (request.IsSuccessStatusCode)
+                var url = Path.WS_TGT_ADDNEW;
+                var response = await client.PostAsync(url, content);
+                if (response.IsSuccessStatusCode)
                 {
-                    string responeResult = await request.Content.ReadAsStringAsync();
+                    string responeResult = await response.Content.ReadAsStringAsync();
                     // The service reports failure in the response body, so any success status
                     // whose body lacks "không thành công" is taken as saved.
                     if (!responeResult.Contains("không thành công"))
