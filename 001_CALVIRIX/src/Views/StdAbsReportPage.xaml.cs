@@ -32,8 +32,8 @@ namespace CALVIRIX.Views
                 var responseSTRM = await clientSTRM.GetAsync(uriSTRM);
                 if (responseSTRM.IsSuccessStatusCode)
                 {
-                    var success = await responseSTRM.Content.ReadAsStringAsync();
-                    itemsSTRM = JsonConvert.DeserializeObject<List<string>>(success);
+                    var content = await responseSTRM.Content.ReadAsStringAsync();
+                    itemsSTRM = JsonConvert.DeserializeObject<List<string>>(content);
                     pSTRM.ItemsSource = itemsSTRM;
                 }
                 // The load button stays disabled until at least one term has arrived.
@@ -62,7 +62,7 @@ namespace CALVIRIX.Views
         {
             try
             {
-                var attendance = new System.Net.Http.HttpClient();
+                var client = new System.Net.Http.HttpClient();
                 if (pSTRM.SelectedIndex < 0)
                     return;
                 // The term is URL-encoded because it sits inside the path; user name and code are
@@ -71,11 +71,11 @@ namespace CALVIRIX.Views
                 // Argument order for this call is user name, term, code.
                 var uriAttendance = new Uri(Constant.Path.WS_ATTENDANCE + UserName + "$$$$$$" + selectedSTRM + "$$$$$$" + Code);
                 var attendanceItems = new List<ChuyenCan>();
-                var response = await attendance.GetAsync(uriAttendance);
+                var response = await client.GetAsync(uriAttendance);
                 if (response.IsSuccessStatusCode)
                 {
-                    var success = await response.Content.ReadAsStringAsync();
-                    attendanceItems = JsonConvert.DeserializeObject<List<ChuyenCan>>(success);
+                    var content = await response.Content.ReadAsStringAsync();
+                    attendanceItems = JsonConvert.DeserializeObject<List<ChuyenCan>>(content);
                     lstviewAttendance.ItemsSource = attendanceItems;
                 }
             }
