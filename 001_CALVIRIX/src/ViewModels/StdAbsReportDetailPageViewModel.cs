@@ -103,21 +103,21 @@ namespace CALVIRIX.ViewModels
                 // "1234" give WS_ABS + "u01$$$$$$2210$$$$$$1234".
                 var url = new Uri(string.Format("{0}{1}$$$$$${2}$$$$$${3}", Path.WS_ABS, UserName, chuyencan.STRM, chuyencan.CLASS_NBR));
 
-                List<string> ret = new List<string>();
+                List<string> times = new List<string>();
                 using var resp = await client.GetAsync(url);
                 // A non-success status still publishes an empty list below.
                 if (resp.IsSuccessStatusCode)
                 {
                     // The body must be a JSON array of strings; each string becomes one row's
-                    // Time. A "null" body makes ret null and throws on Count.
-                    ret = JsonConvert.DeserializeObject<List<string>>(await (resp.Content.ReadAsStringAsync()));
-                    if (ret.Count > 0)
+                    // Time. A "null" body makes times null and throws on Count.
+                    times = JsonConvert.DeserializeObject<List<string>>(await (resp.Content.ReadAsStringAsync()));
+                    if (times.Count > 0)
                     {
-                        for (int i = 0; i < ret.Count; i++)
+                        for (int i = 0; i < times.Count; i++)
                         {
                             lst.Add(new StdAbsDetailModel()
                             {
-                                Time = ret[i].ToString()
+                                Time = times[i].ToString()
                             });
                         }
                     }
