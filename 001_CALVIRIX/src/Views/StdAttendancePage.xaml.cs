@@ -131,9 +131,9 @@ namespace CALVIRIX.Views
 
                 if (ipsplit.Length != 4)
                 {
-                    HttpClient _client = new HttpClient();
-                    var _uri = new Uri(Path.WS_LOGIPFAIL + UserName + "$$$$$$" + Code + "$$$$$$" + localIP);
-                    var _response2 = await _client.GetAsync(_uri);
+                    HttpClient logClient = new HttpClient();
+                    var logUri = new Uri(Path.WS_LOGIPFAIL + UserName + "$$$$$$" + Code + "$$$$$$" + localIP);
+                    var logResponse = await logClient.GetAsync(logUri);
                     result.Text = AppResources.AttendancePage_LoginWifi;
                 }
 
