@@ -97,11 +97,11 @@ namespace CALVIRIX.Views
                 // 4). Any real average at or below 4 can therefore become the minimum.
                 float min = 4;
 
-                foreach (var day in allStreams)
+                foreach (var term in allStreams)
                 {
                     // The term average is read only from the first row of each term, so every row
                     // in a term is expected to carry the same AVG.
-                    var avgGrade = dictionaryGrade[day][0].AVG;
+                    var avgGrade = dictionaryGrade[term][0].AVG;
                     if (avgGrade > max)
                     {
                         max = avgGrade;
@@ -121,23 +121,23 @@ namespace CALVIRIX.Views
                 var countOther = 0;
 
                 //For each stream
-                foreach (var day in allStreams)
+                foreach (var term in allStreams)
                 {
-                    List<GradeDetail> gradeDetails2 = dictionaryGrade[day];
+                    List<GradeDetail> termDetails = dictionaryGrade[term];
 
                     // Grade Point Average Chart
                     if (allStreams.Count > 0)
                     {
-                        if (gradeDetails2[0].AVG > 0)
+                        if (termDetails[0].AVG > 0)
                         {
                             // Only terms with a positive average become points. A term equal to
                             // both max and min (for example a single term) gets the max colour,
                             // because that test comes first.
-                            lineChartEntries.Add(new ChartEntry(gradeDetails2[0].AVG)
+                            lineChartEntries.Add(new ChartEntry(termDetails[0].AVG)
                             {
-                                Label = day,
-                                ValueLabel = gradeDetails2[0].AVG.ToString(),
-                                Color = gradeDetails2[0].AVG == max ? SkiaSharp.SKColor.Parse("#3fa45b") : gradeDetails2[0].AVG == min ? SkiaSharp.SKColor.Parse("#dc0d0e") : SkiaSharp.SKColor.Parse("#74abe2"),
+                                Label = term,
+                                ValueLabel = termDetails[0].AVG.ToString(),
+                                Color = termDetails[0].AVG == max ? SkiaSharp.SKColor.Parse("#3fa45b") : termDetails[0].AVG == min ? SkiaSharp.SKColor.Parse("#dc0d0e") : SkiaSharp.SKColor.Parse("#74abe2"),
                                 TextColor = SkiaSharp.SKColor.Parse("#596468")
                             });
 
@@ -153,14 +153,14 @@ namespace CALVIRIX.Views
                     string gpaString = "";
                     // The average is added to the section title only when it is positive, matching
                     // the line chart rule.
-                    if (gradeDetails2[0].AVG > 0)
+                    if (termDetails[0].AVG > 0)
                     {
-                        gpaString = " - " + AppResources.Grading_Avg + " " + gradeDetails2[0].AVG.ToString();
+                        gpaString = " - " + AppResources.Grading_Avg + " " + termDetails[0].AVG.ToString();
                     }
 
                     AccordionItemView accordionItem = new AccordionItemView()
                     {
-                        Text = AppResources.Grading_Strm + ": " + day + gpaString,
+                        Text = AppResources.Grading_Strm + ": " + term + gpaString,
                         ActiveTextColor = Color.White,
                         TextColor = Color.White,
                         Border = new Thickness(0),
@@ -198,7 +198,7 @@ namespace CALVIRIX.Views
                     List<ChartEntry> barChartEntries = new List<ChartEntry>() { };
 
                     //For each subject
-                    foreach (GradeDetail gradeDetail in gradeDetails2)
+                    foreach (GradeDetail gradeDetail in termDetails)
                     {
                         string descr1 = "";
                         string grade = "";
