@@ -54,10 +54,10 @@ namespace CALVIRIX.Views
                     string content = await response.Content.ReadAsStringAsync();
                     // The result is null when the body is the JSON literal null. An empty array
                     // yields no panels and leaves the error label hidden.
-                    List<MonHocBBB> lichthi = JsonConvert.DeserializeObject<List<MonHocBBB>>(content);
-                    if (lichthi != null)
+                    List<MonHocBBB> classes = JsonConvert.DeserializeObject<List<MonHocBBB>>(content);
+                    if (classes != null)
                     {
-                        ProcessContent(lichthi);
+                        ProcessContent(classes);
                         lblError.IsVisible = false;
                     }
                     else
@@ -75,31 +75,31 @@ namespace CALVIRIX.Views
                 lblError.IsVisible = true;
             }
         }
-        private void ProcessContent(List<MonHocBBB> lichthi)
+        private void ProcessContent(List<MonHocBBB> classes)
         {
-            Dictionary<string, List<MonHocBBB>> retVal = new Dictionary<string, List<MonHocBBB>>();
-            foreach (MonHocBBB item in lichthi)
+            Dictionary<string, List<MonHocBBB>> classesByTerm = new Dictionary<string, List<MonHocBBB>>();
+            foreach (MonHocBBB item in classes)
             {
                 // A null CALVIRIX_TERM makes ContainsKey throw here, outside the try below; that
                 // exception reaches the catch in LoadData.
-                if (!retVal.ContainsKey(item.CALVIRIX_TERM))
+                if (!classesByTerm.ContainsKey(item.CALVIRIX_TERM))
                 {
-                    retVal.Add(item.CALVIRIX_TERM, new List<MonHocBBB>());
+                    classesByTerm.Add(item.CALVIRIX_TERM, new List<MonHocBBB>());
                 }
-                retVal[item.CALVIRIX_TERM].Add(item);
+                classesByTerm[item.CALVIRIX_TERM].Add(item);
             }
             try
             {
                 // Terms are ordered by descending string comparison, so the panel whose term text
                 // sorts highest appears first.
-                foreach (string key in retVal.Keys.OrderByDescending(k => k))
+                foreach (string key in classesByTerm.Keys.OrderByDescending(k => k))
                 {
-                    List<MonHocBBB> examList = retVal[key];
-                    // Every list in retVal has at least one item, because a key is only added
-                    // together with its first entry, so examList[0] is always present.
+                    List<MonHocBBB> termClasses = classesByTerm[key];
+                    // Every list in classesByTerm has at least one item, because a key is only
+                    // added together with its first entry, so termClasses[0] is always present.
                     AccordionItemView item = new AccordionItemView()
                     {
-                        Text = AppResources.Grading_Strm + "  " + examList[0].CALVIRIX_TERM,
+                        Text = AppResources.Grading_Strm + "  " + termClasses[0].CALVIRIX_TERM,
                         IsOpen = false,
                         ActiveTextColor = Xamarin.Forms.Color.White,
                         TextColor = Xamarin.Forms.Color.White,
@@ -116,15 +116,15 @@ namespace CALVIRIX.Views
                         Padding = new Thickness(0, .5, 0, .5),
                         BackgroundColor = Xamarin.Forms.Color.White
                     };
-                    // The handler captures this iteration's stackLayout and examList, so each term
-                    // panel fills only its own content.
+                    // The handler captures this iteration's stackLayout and termClasses, so each
+                    // term panel fills only its own content.
                     item.OnClick += (s, e) =>
                     {
                         // The class list is built on the first click only. The child count check
                         // stops a second copy from being added each time the panel is toggled.
                         if (stackLayout.Children.Count == 0)
                         {
-                            stackLayout.Children.Add(GenerateClassList(examList));
+                            stackLayout.Children.Add(GenerateClassList(termClasses));
                         }
                     };
                     item.ItemContent = stackLayout;
@@ -133,7 +133,7 @@ namespace CALVIRIX.Views
             }
             catch { }
         }
-        private View GenerateClassList(List<MonHocBBB> examList)
+        private View GenerateClassList(List<MonHocBBB> termClasses)
         {
             // Inside a term, only one subject can be open at a time, unlike the outer accordion.
             var accordion = new AccordionView()
@@ -141,18 +141,18 @@ namespace CALVIRIX.Views
                 KeepOnlyOneItemOpen = true,
                 Spacing = 0
             };
-            foreach (MonHocBBB exam in examList)
+            foreach (MonHocBBB subject in termClasses)
             {
                 string color = "#0000FF";
                 // Only the exact string "false" selects the lighter colour; any other status keeps
                 // the default blue.
-                if (exam.CALVIRIX_BBB_STATUS == "false")
+                if (subject.CALVIRIX_BBB_STATUS == "false")
                 {
                     color = "#74abe2";
                 }
                 AccordionItemView item = new AccordionItemView()
                 {
-                    Text = exam.CALVIRIX_SUBJECT,
+                    Text = subject.CALVIRIX_SUBJECT,
                     IsOpen = false,
                     ActiveTextColor = Xamarin.Forms.Color.White,
                     TextColor = Xamarin.Forms.Color.White,
@@ -170,10 +170,10 @@ namespace CALVIRIX.Views
                 item.OnClick += (s, e) =>
                 {
                     // Same lazy, one-time fill as the term panels, built per subject from its
-                    // captured exam.
+                    // captured subject.
                     if (stackLayout.Children.Count == 0)
                     {
-                        stackLayout.Children.Add(GenerateStudentList(exam));
+                        stackLayout.Children.Add(GenerateStudentList(subject));
                     }
                 };
                 item.ItemContent = stackLayout;
@@ -212,10 +212,10 @@ namespace CALVIRIX.Views
                 // StyleId must hold server name, meeting id and secret joined by the separator.
                 // With fewer than three parts, the indexing throws and the tap is silently
                 // ignored.
-                string[] body = ((Label)s).StyleId.Split(new string[] { "$$CALVIRIX$$" }, StringSplitOptions.None);
-                string servername = body[0];
-                string meetingid = body[1];
-                string secret = body[2];
+                string[] parts = ((Label)s).StyleId.Split(new string[] { "$$CALVIRIX$$" }, StringSplitOptions.None);
+                string servername = parts[0];
+                string meetingid = parts[1];
+                string secret = parts[2];
                 Uri uri = new Uri(Constant.Path.WS_JOINROOMBBB + UserName + "$$$$$$" + Code+"&Servername="+ servername + "&MeetingID="+ meetingid + "&Fullname="+UserName+"&Secret="+secret);
                 HttpResponseMessage response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
