@@ -47,12 +47,12 @@ namespace CALVIRIX.Views
 
                 // User name, code and language are joined in this fixed order with the same
                 // separator between them, unescaped.
-                Uri muri = new Uri(Constant.Path.WS_STUDENT_REQ_HISTORY + UserName + "$$$$$$" + Code + "$$$$$$" + Settings.Lang);
-                HttpResponseMessage response = await client.GetAsync(muri);
+                Uri uri = new Uri(Constant.Path.WS_STUDENT_REQ_HISTORY + UserName + "$$$$$$" + Code + "$$$$$$" + Settings.Lang);
+                HttpResponseMessage response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
-                    string text = await response.Content.ReadAsStringAsync();
-                    List<InfoHocVu> requestHistory = JsonConvert.DeserializeObject<List<InfoHocVu>>(text);
+                    string content = await response.Content.ReadAsStringAsync();
+                    List<InfoHocVu> requestHistory = JsonConvert.DeserializeObject<List<InfoHocVu>>(content);
                     ProcessUI(requestHistory);
                     return;
                 }
