@@ -30,7 +30,7 @@ namespace CALVIRIX.ViewModels
         private String _detail;
         private String _detailPlaceholder;
         private String _amount;
-        private Int32 _quantityInteger;
+        private Int32 _quantityStep;
         private String _quantity;
         private DelegateCommand _saveCommand;
 
@@ -160,13 +160,13 @@ namespace CALVIRIX.ViewModels
         /// </summary>
         public Int32 QuantityStep
         {
-            get => _quantityInteger;
+            get => _quantityStep;
             set
             {
-                if (_quantityInteger == value)
+                if (_quantityStep == value)
                     return;
 
-                _quantityInteger = value;
+                _quantityStep = value;
                 RaisePropertyChanged(nameof(QuantityStep));
             }
         }
