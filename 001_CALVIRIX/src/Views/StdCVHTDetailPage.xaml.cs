@@ -114,7 +114,7 @@ namespace CALVIRIX.Views
             // them.
             questions = new FeedbackQuestion[advisorFB.LsDetail.Count];
             comments = new FeedbackQuestion[advisorFB.LsDetailOpen.Count];
-            int num = 0;
+            int index = 0;
             foreach (AdvisorFBDetail detail in from x in advisorFB.LsDetail
                                                orderby x.QUESTION_CODE
                                                select x)
@@ -126,26 +126,24 @@ namespace CALVIRIX.Views
                 feedbackQuestion.CALVIRIX_Q_EN_NAME = detail.DESCRIPTIONENG;
                 feedbackQuestion.CALVIRIX_FB_ANS_LEVEL = detail.CALVIRIX_FB_ANS_LEVEL;
                 feedbackQuestion.CALVIRIX_YKSV = "";
-                FeedbackQuestion feedbackQuestion2 = feedbackQuestion;
-                questions[num] = feedbackQuestion2;
-                num++;
+                questions[index] = feedbackQuestion;
+                index++;
             }
-            num = 0;
+            index = 0;
             foreach (AdvisorFBDetailOpen detailOpen in from x in advisorFB.LsDetailOpen
                                                        orderby x.QUESTION_CODE
                                                        select x)
             {
-                FeedbackQuestion feedbackQuestion3 = new FeedbackQuestion();
-                feedbackQuestion3.CALVIRIX_Q_GRP_ID = "CVHT";
-                feedbackQuestion3.CALVIRIX_Q_ID = detailOpen.QUESTION_CODE;
-                feedbackQuestion3.CALVIRIX_Q_VN_NAME = detailOpen.DESCRIPTION;
-                feedbackQuestion3.CALVIRIX_Q_EN_NAME = detailOpen.DESCRIPTIONENG;
+                FeedbackQuestion commentQuestion = new FeedbackQuestion();
+                commentQuestion.CALVIRIX_Q_GRP_ID = "CVHT";
+                commentQuestion.CALVIRIX_Q_ID = detailOpen.QUESTION_CODE;
+                commentQuestion.CALVIRIX_Q_VN_NAME = detailOpen.DESCRIPTION;
+                commentQuestion.CALVIRIX_Q_EN_NAME = detailOpen.DESCRIPTIONENG;
                 // Free-text questions have no answer scale, so their level is fixed at "0".
-                feedbackQuestion3.CALVIRIX_FB_ANS_LEVEL = "0";
-                feedbackQuestion3.CALVIRIX_YKSV = "";
-                FeedbackQuestion feedbackQuestion4 = feedbackQuestion3;
-                comments[num] = feedbackQuestion4;
-                num++;
+                commentQuestion.CALVIRIX_FB_ANS_LEVEL = "0";
+                commentQuestion.CALVIRIX_YKSV = "";
+                comments[index] = commentQuestion;
+                index++;
             }
             ProcessUI();
         }
@@ -178,15 +176,15 @@ namespace CALVIRIX.Views
                 {
                     for (int i = 0; i < questions.Length; i++)
                     {
-                        var item = MakeStep(i + 1, questions[i]);
-                        this.accordion.Children.Add(item);
+                        var questionStep = MakeStep(i + 1, questions[i]);
+                        this.accordion.Children.Add(questionStep);
                     }
                     for (int j = 0; j < comments.Length; j++)
                     {
                         // Comment steps continue the numbering after the choice questions. With 5
                         // questions, the first comment is step 6.
-                        var item2 = MakeStep(j + 1 + questions.Length, comments[j], true);
-                        this.accordion.Children.Add(item2);
+                        var commentStep = MakeStep(j + 1 + questions.Length, comments[j], true);
+                        this.accordion.Children.Add(commentStep);
                     }
                     // The save button is shown only after every step was built without an
                     // exception escaping.
@@ -214,36 +212,34 @@ namespace CALVIRIX.Views
                 Margin = new Thickness(0.5, 0.0),
                 Padding = new Thickness(0.0, 0.0)
             };
-            AccordionItemView accordionItemView2 = accordionItemView;
             // The question id is the key used to find this step for error colouring. A duplicate
             // id makes Add throw, and MakeStep then fails before the step is returned.
-            steps.Add(question.CALVIRIX_Q_ID, accordionItemView2);
+            steps.Add(question.CALVIRIX_Q_ID, accordionItemView);
             try
             {
                 // When Settings.Lang is "1" the Vietnamese-named text is used; any other value
                 // uses the English text.
-                accordionItemView2.Text = step + ". " + ((Settings.Lang == "1") ? question.CALVIRIX_Q_VN_NAME : question.CALVIRIX_Q_EN_NAME);
+                accordionItemView.Text = step + ". " + ((Settings.Lang == "1") ? question.CALVIRIX_Q_VN_NAME : question.CALVIRIX_Q_EN_NAME);
                 StackLayout stackLayout = new StackLayout
                 {
                     Padding = new Thickness(2.0, 0.0, 0.5, 0.5),
                     BackgroundColor = Color.White,
                     Margin = new Thickness(0.0, 15.0, 0.0, 0.0)
                 };
-                StackLayout stackLayout2 = stackLayout;
                 if (isCommentField)
                 {
-                    stackLayout2.Children.Add(BuildTextBox(question));
+                    stackLayout.Children.Add(BuildTextBox(question));
                 }
                 else
                 {
-                    stackLayout2.Children.Add(BuildOption(question));
+                    stackLayout.Children.Add(BuildOption(question));
                 }
-                accordionItemView2.ItemContent = stackLayout2;
+                accordionItemView.ItemContent = stackLayout;
             }
             catch
             {
             }
-            return accordionItemView2;
+            return accordionItemView;
         }
 
         private StackLayout BuildTextBox(FeedbackQuestion question)
@@ -258,12 +254,11 @@ namespace CALVIRIX.Views
                 editor.Placeholder = AppResources.Feedback_YourAnswer;
                 editor.HeightRequest = 100.0;
                 editor.BackgroundColor = Color.LightGray;
-                Editor editor2 = editor;
-                stackLayout.Children.Add(editor2);
+                stackLayout.Children.Add(editor);
                 // Comment ids share the key space of finalAnswers with choice ids. ProcessAnswer
                 // checks questionList first, so an id present in both is treated as a choice
                 // question.
-                commentList.Add(question.CALVIRIX_Q_ID, editor2);
+                commentList.Add(question.CALVIRIX_Q_ID, editor);
             }
             catch
             {
@@ -322,22 +317,22 @@ namespace CALVIRIX.Views
                 // StyleId is expected as "questionId#index", where index is the zero-based
                 // position of the switch in questionList[questionId]. A StyleId without '#' or
                 // with a non-numeric index throws, and the empty catch swallows it.
-                string[] array = ((View)sender).StyleId.Split(new char[1]
+                string[] parts = ((View)sender).StyleId.Split(new char[1]
                 {
                 '#'
                 });
-                int arg = int.Parse(array[1]);
-                string text = array[0];
-                currentProcessing = text;
-                View[] array2 = questionList[text];
-                foreach (View view in array2)
+                int index = int.Parse(parts[1]);
+                string questionId = parts[0];
+                currentProcessing = questionId;
+                View[] options = questionList[questionId];
+                foreach (View view in options)
                 {
                     if (!(view.StyleId == ((View)sender).StyleId) && ((Switch)view).IsToggled)
                     {
                         ((Switch)view).IsToggled = false;
                     }
                 }
-                ToggleStepNotification(text);
+                ToggleStepNotification(questionId);
                 // Reset only after the loop, so toggles caused by the loop stay ignored. If
                 // anything above throws, this line is skipped, the guard stays set, and every
                 // later toggle is ignored.
@@ -367,8 +362,8 @@ namespace CALVIRIX.Views
                     string value = string.Empty;
                     if (questionList.ContainsKey(key))
                     {
-                        View[] array = questionList[key];
-                        foreach (View view in array)
+                        View[] options = questionList[key];
+                        foreach (View view in options)
                         {
                             // When more than one switch is on, the last one in array order wins.
                             if (((Switch)view).IsToggled)
@@ -414,52 +409,52 @@ namespace CALVIRIX.Views
             {
                 // finalAnswers[item] throws if ProcessAnswer stopped early. The outer catch then
                 // swallows it, and the button stays disabled.
-                List<string> list = questionList.Keys.ToList();
-                StringBuilder stringBuilder = new StringBuilder();
-                StringBuilder stringBuilder2 = new StringBuilder();
-                foreach (string item in list)
+                List<string> questionIds = questionList.Keys.ToList();
+                StringBuilder unanswered = new StringBuilder();
+                StringBuilder answered = new StringBuilder();
+                foreach (string item in questionIds)
                 {
                     // Only choice questions are checked here. Free-text comments may be empty and
                     // are still sent as "".
                     if (finalAnswers[item] == string.Empty)
                     {
-                        stringBuilder.Append(item);
-                        stringBuilder.Append(", ");
+                        unanswered.Append(item);
+                        unanswered.Append(", ");
                         // Marks unanswered steps in error colours. Answered steps are reset, which
                         // clears a mark left by an earlier attempt.
                         ToggleStepNotification(item, true);
                     }
                     else
                     {
-                        stringBuilder2.AppendLine(item + " => " + finalAnswers[item]);
+                        answered.AppendLine(item + " => " + finalAnswers[item]);
                         ToggleStepNotification(item);
                     }
                 }
-                string text = stringBuilder.ToString();
-                if (text != string.Empty)
+                string unansweredIds = unanswered.ToString();
+                if (unansweredIds != string.Empty)
                 {
                     // Trims the trailing ", ". For example, "Q01, Q04, " becomes "Q01, Q04".
-                    lblValidate.Text = AppResources.Feedback_Unanswered + Environment.NewLine + text.Substring(0, text.LastIndexOf(", ", StringComparison.Ordinal));
+                    lblValidate.Text = AppResources.Feedback_Unanswered + Environment.NewLine + unansweredIds.Substring(0, unansweredIds.LastIndexOf(", ", StringComparison.Ordinal));
                     lblResult.Text = string.Empty;
                     // Re-enables the button that OnSave disabled, so the user can answer the
                     // flagged questions and try again.
                     btnSave.IsEnabled = true;
                     return;
                 }
-                List<ChiTietTraloiCVHT> list2 = new List<ChiTietTraloiCVHT>();
-                List<ChiTietTraloiCVHT> list3 = new List<ChiTietTraloiCVHT>();
-                foreach (string item2 in finalAnswers.Keys.ToList())
+                List<ChiTietTraloiCVHT> answers = new List<ChiTietTraloiCVHT>();
+                List<ChiTietTraloiCVHT> commentAnswers = new List<ChiTietTraloiCVHT>();
+                foreach (string key in finalAnswers.Keys.ToList())
                 {
                     ChiTietTraloiCVHT chiTietTraloiCVHT = new ChiTietTraloiCVHT();
-                    chiTietTraloiCVHT.CALVIRIX_Q_ID = item2;
-                    chiTietTraloiCVHT.CALVIRIX_FB_ANS_LEVEL = finalAnswers[item2];
-                    if (questionList.ContainsKey(item2))
+                    chiTietTraloiCVHT.CALVIRIX_Q_ID = key;
+                    chiTietTraloiCVHT.CALVIRIX_FB_ANS_LEVEL = finalAnswers[key];
+                    if (questionList.ContainsKey(key))
                     {
-                        list2.Add(chiTietTraloiCVHT);
+                        answers.Add(chiTietTraloiCVHT);
                     }
                     else
                     {
-                        list3.Add(chiTietTraloiCVHT);
+                        commentAnswers.Add(chiTietTraloiCVHT);
                     }
                 }
                 try
@@ -468,7 +463,7 @@ namespace CALVIRIX.Views
                     // thrown before its first await; SaveFeedback's own catch handles network
                     // failures. The "sending" text set below can therefore be overwritten later by
                     // the result text that SaveFeedback sets.
-                    Send(list2, list3);
+                    Send(answers, commentAnswers);
                     btnSave.IsEnabled = false;
                     btnSave.BackgroundColor = Color.LightGray;
                     lblResult.Text = AppResources.Feedback_Sending;
@@ -489,7 +484,7 @@ namespace CALVIRIX.Views
         /// <summary>
         /// Sends the choice answers and the comments, as the advisor survey's answers.
         /// </summary>
-        protected virtual void Send(List<ChiTietTraloiCVHT> list2, List<ChiTietTraloiCVHT> list3)
+        protected virtual void Send(List<ChiTietTraloiCVHT> answers, List<ChiTietTraloiCVHT> commentAnswers)
         {
             TraLoiFeedbackCVHT traLoiFeedbackCVHT = new TraLoiFeedbackCVHT();
             traLoiFeedbackCVHT.OPRID = UserName;
@@ -497,10 +492,9 @@ namespace CALVIRIX.Views
             traLoiFeedbackCVHT.CALVIRIX_HOANTAT = "Y";
             traLoiFeedbackCVHT.ADVISOR_ID = advisorFB.ADVISOR_ID;
             traLoiFeedbackCVHT.PERIOD_ID = advisorFB.PERIOD_ID;
-            TraLoiFeedbackCVHT traLoiFeedbackCVHT2 = traLoiFeedbackCVHT;
-            traLoiFeedbackCVHT2.lsChiTiet = list2;
-            traLoiFeedbackCVHT2.lsChiTietOpen = list3;
-            SaveFeedback(traLoiFeedbackCVHT2, Path.WS_SAVECVHT);
+            traLoiFeedbackCVHT.lsChiTiet = answers;
+            traLoiFeedbackCVHT.lsChiTietOpen = commentAnswers;
+            SaveFeedback(traLoiFeedbackCVHT, Path.WS_SAVECVHT);
         }
 
         protected async void SaveFeedback(object ObjTraLoiFeedback, string uri)
@@ -510,12 +504,12 @@ namespace CALVIRIX.Views
                 // Blocks input to the answers while the request is in flight. An answer ends by
                 // popping the page; only a request that fails turns it back on.
                 accordion.InputTransparent = true;
-                string content = JsonConvert.SerializeObject(ObjTraLoiFeedback);
+                string json = JsonConvert.SerializeObject(ObjTraLoiFeedback);
                 using HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Accept.Clear();
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                using StringContent content2 = new StringContent(content, Encoding.UTF8, "application/json");
-                using HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(uri, content2);
+                using StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
+                using HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(uri, content);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     // Success is judged by a substring match on the raw body, not by parsing JSON.
@@ -576,13 +570,13 @@ namespace CALVIRIX.Views
             // Uses the same "questionId#index" StyleId format as the switches. Turning the switch
             // on raises its Toggled handler, which clears the other switches in the group. Unlike
             // answer_Clicked, this has no catch, so a malformed StyleId throws.
-            string[] array = ((Label)s).StyleId.Split(new char[1]
+            string[] parts = ((Label)s).StyleId.Split(new char[1]
             {
             '#'
             });
-            string key = array[0];
-            int item = int.Parse(array[1]);
-            ((Switch)questionList[key][item]).IsToggled = true;
+            string key = parts[0];
+            int index = int.Parse(parts[1]);
+            ((Switch)questionList[key][index]).IsToggled = true;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace CALVIRIX.Views
             ProcessUI();
         }
 
-        protected override void Send(List<ChiTietTraloiCVHT> list2, List<ChiTietTraloiCVHT> list3)
+        protected override void Send(List<ChiTietTraloiCVHT> answers, List<ChiTietTraloiCVHT> commentAnswers)
         {
             TraLoiFeedback1 traLoiFeedback = new TraLoiFeedback1
             {
@@ -50,8 +50,8 @@ namespace CALVIRIX.Views
                 CALVIRIX_STUDENT_ID = lop.CALVIRIX_STUDENT_ID,
                 CALVIRIX_FACULTY_ID = lop.CALVIRIX_FACULTY_ID,
                 CALVIRIX_SUBJECT_ID = lop.CALVIRIX_SUBJECT_ID,
-                CALVIRIX_PROPOSE = string.Join(Environment.NewLine, list3.Select(x => x.CALVIRIX_FB_ANS_LEVEL)),
-                DanhSachChiTietTraLoi1 = list2.Select(x => new ChiTietTraLoi1
+                CALVIRIX_PROPOSE = string.Join(Environment.NewLine, commentAnswers.Select(x => x.CALVIRIX_FB_ANS_LEVEL)),
+                DanhSachChiTietTraLoi1 = answers.Select(x => new ChiTietTraLoi1
                 {
                     CALVIRIX_Q_ID = x.CALVIRIX_Q_ID,
                     CALVIRIX_FB_ANS_LEVEL = x.CALVIRIX_FB_ANS_LEVEL
