@@ -29,7 +29,7 @@ namespace CALVIRIX.ViewModels
             get => this.itemAppearingCommand;
             private set
             {
-                if (object.Equals((object)this.itemAppearingCommand, (object)value))
+                if (object.Equals(this.itemAppearingCommand, value))
                     return;
                 this.itemAppearingCommand = value;
                 this.OnPropertyChanged(nameof(ItemAppearingCommand));
@@ -42,7 +42,7 @@ namespace CALVIRIX.ViewModels
             get => this.itemSelectedCommand;
             private set
             {
-                if (object.Equals((object)this.itemSelectedCommand, (object)value))
+                if (object.Equals(this.itemSelectedCommand, value))
                     return;
                 this.itemSelectedCommand = value;
                 this.OnPropertyChanged(nameof(ItemSelectedCommand));
@@ -55,22 +55,22 @@ namespace CALVIRIX.ViewModels
             get => this.pageAppearingCommand;
             private set
             {
-                if (object.Equals((object)this.pageAppearingCommand, (object)value))
+                if (object.Equals(this.pageAppearingCommand, value))
                     return;
                 this.pageAppearingCommand = value;
                 this.OnPropertyChanged(nameof(PageAppearingCommand));
             }
         }
 
-        private LopMonHoc1 selectedItem1;
+        private LopMonHoc1 selectedItem;
         public LopMonHoc1 SelectedItem
         {
-			get => this.selectedItem1;
+			get => this.selectedItem;
             set
             {
-                if (object.Equals((object)this.selectedItem1, (object)value))
+                if (object.Equals(this.selectedItem, value))
                     return;
-                this.selectedItem1 = value;
+                this.selectedItem = value;
                 this.OnPropertyChanged(nameof(SelectedItem));
             }
         }
@@ -81,7 +81,7 @@ namespace CALVIRIX.ViewModels
             get => this.itemsLopMonHoc;
             set
             {
-                if (object.Equals((object)this.itemsLopMonHoc, (object)value))
+                if (object.Equals(this.itemsLopMonHoc, value))
                     return;
                 this.itemsLopMonHoc = value;
                 this.OnPropertyChanged(nameof(this.ItemsLopMonHoc));
