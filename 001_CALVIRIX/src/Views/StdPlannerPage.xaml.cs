@@ -295,11 +295,11 @@ namespace CALVIRIX.Views
 				}
 			}
 			totalNew = total;
-			foreach (var item1 in ListSelectSubject)
+			foreach (var courseId in ListSelectSubject)
 			{
 				// tính tổng số tin chỉ trong selectItemID
 				int unitTaken = 0;
-				Course course = SearchCourseFromDictionary(this.SelectView, item1);
+				Course course = SearchCourseFromDictionary(this.SelectView, courseId);
 				if (course != null)
 				{
 					try
@@ -390,16 +390,16 @@ namespace CALVIRIX.Views
 						{
 							if (tabStopElements.TryGetValue(item.Key, out List<ITabStopElement> tabIndexElements))
 							{
-								foreach (var item1 in tabIndexElements)
+								foreach (var element in tabIndexElements)
 								{
-									if (item1 is Switch)
+									if (element is Switch)
 									{
-										Switch switchToggle = (Switch)item1;
+										Switch switchToggle = (Switch)element;
 										switchToggle.IsToggled = false;
 									}
-									if (item1 is Picker)
+									if (element is Picker)
 									{
-										var pick = (Picker)item1;
+										var pick = (Picker)element;
 										pick.SelectedIndex = -1;
 									}
 								}
@@ -620,10 +620,10 @@ namespace CALVIRIX.Views
 				HttpClient client = new HttpClient();
 				client.DefaultRequestHeaders.Accept.Clear();
 				client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-				var v = new StringContent(content, Encoding.UTF8, "application/json");
+				var httpContent = new StringContent(content, Encoding.UTF8, "application/json");
 				string uri = Constant.Path.WS_STUDENT_PLANNER_UPDATE_TERM;
 
-				HttpResponseMessage response = await client.PostAsync(uri, v);
+				HttpResponseMessage response = await client.PostAsync(uri, httpContent);
 
 				if (response.IsSuccessStatusCode)
 				{
