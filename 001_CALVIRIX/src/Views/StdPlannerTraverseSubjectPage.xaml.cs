@@ -396,12 +396,12 @@ namespace CALVIRIX.Views
         /// </summary>
         void ResetToggleSwitch()
         {
-            IEnumerator<Xamarin.Forms.View> _xamarin;
-            _xamarin = accordion.Children.GetEnumerator();
-            while (_xamarin.MoveNext())
+            IEnumerator<Xamarin.Forms.View> enumerator;
+            enumerator = accordion.Children.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                var _xamarin2 = _xamarin.Current;
-                var _stack = (StackLayout)((AccordionItemView)_xamarin2).ItemContent;
+                var child = enumerator.Current;
+                var _stack = (StackLayout)((AccordionItemView)child).ItemContent;
 
                 for (int index = 0; index < _stack.Children.Count; index++)
                 {
@@ -410,11 +410,11 @@ namespace CALVIRIX.Views
 
                     if(toggles != null)
                     {
-                        foreach (var _toggle in toggles)
+                        foreach (var entry in toggles)
                         {
-                            if (toggles.TryGetValue(_toggle.Key, out List<Xamarin.Forms.ITabStopElement> toggle))
+                            if (toggles.TryGetValue(entry.Key, out List<Xamarin.Forms.ITabStopElement> elements))
                             {
-                                foreach (var item in toggle)
+                                foreach (var item in elements)
                                 {
                                     if (item is Switch _switch)
                                     {
@@ -529,7 +529,7 @@ namespace CALVIRIX.Views
                     List_SSS_CRSPLN_TERM.Add(SSS_CRSPLN_TERM);
                 }
 
-                var jObjectResult = JsonConvert.SerializeObject(new Update__CompIntfc__SSS_MY_PLANNER
+                var json = JsonConvert.SerializeObject(new Update__CompIntfc__SSS_MY_PLANNER
                 {
                     INSTITUTION = "DTH",
                     ACAD_CAREER = AcadCareer,
@@ -544,10 +544,10 @@ namespace CALVIRIX.Views
                 // The Accept header is cleared and then set to JSON only. The body is sent as
                 // UTF-8 JSON.
                 httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
-                HttpContent httpContent = new StringContent(jObjectResult, Encoding.UTF8, "application/json");
+                HttpContent httpContent = new StringContent(json, Encoding.UTF8, "application/json");
 
-                var postTask = Path.WS_STUDENT_PLANNER_INSERT_SUBJECT;
-                var response = await httpClient.PostAsync(postTask, httpContent);
+                var uri = Path.WS_STUDENT_PLANNER_INSERT_SUBJECT;
+                var response = await httpClient.PostAsync(uri, httpContent);
 
                 if (response.IsSuccessStatusCode)
                 {
