@@ -28,17 +28,17 @@ namespace CALVIRIX.Views
         public string Code { get { return Settings.Code;  } }
         public string Role { get { return Settings.Role; } } 
 
-        private string ajp;
+        private string _oprid;
         /// <summary>
         /// Raises change notification only when the value differs by ordinal comparison, so
         /// assigning the same user name again does not trigger a rebinding.
         /// </summary>
-        public string Oprid { get { return ajp; } set
+        public string Oprid { get { return _oprid; } set
             {
-                if (string.Equals(ajp, value, StringComparison.Ordinal))
+                if (string.Equals(_oprid, value, StringComparison.Ordinal))
                     return;
 
-                ajp = value;
+                _oprid = value;
                 OnPropertyChanged("Oprid");
             } 
         }
@@ -943,10 +943,10 @@ namespace CALVIRIX.Views
             // The button StyleId packs request number, title and date, joined by "$$$CALVIRIX$$$".
             // The target page reads them from Settings, so these values must be written before
             // navigating.
-            String[] StrFleURL = ((Button)sender).StyleId.Split("$$$CALVIRIX$$$");
-            Settings.REQ_NBR = StrFleURL[0];
-            Settings.REFLECTION_TITLE = StrFleURL[1];
-            Settings.REFLECTION_DATE = StrFleURL[2];
+            String[] keyParts = ((Button)sender).StyleId.Split("$$$CALVIRIX$$$");
+            Settings.REQ_NBR = keyParts[0];
+            Settings.REFLECTION_TITLE = keyParts[1];
+            Settings.REFLECTION_DATE = keyParts[2];
             // Set before navigating so that returning from the child page keeps the current list.
             TransferDiscussion = "YES";
             await (BindingContext as StdReflectionPageViewModel)._nav.NavigateAsync("StdViewMediaReflectionPage");
@@ -956,10 +956,10 @@ namespace CALVIRIX.Views
         #region Xử lý ghi chú
         private async void ObjButtonViewComment_Clicked(object sender, EventArgs e)
         {
-            String[] StrFleURL = ((Button)sender).StyleId.Split("$$$CALVIRIX$$$");
-            Settings.REQ_NBR = StrFleURL[0];
-            Settings.REFLECTION_TITLE = StrFleURL[1];
-            Settings.REFLECTION_DATE = StrFleURL[2];
+            String[] keyParts = ((Button)sender).StyleId.Split("$$$CALVIRIX$$$");
+            Settings.REQ_NBR = keyParts[0];
+            Settings.REFLECTION_TITLE = keyParts[1];
+            Settings.REFLECTION_DATE = keyParts[2];
             TransferDiscussion = "YES";
             await (BindingContext as StdReflectionPageViewModel)._nav.NavigateAsync("StdSendCommentReflectionPage");
         }
@@ -982,10 +982,9 @@ namespace CALVIRIX.Views
                     return;
                 }  
 
-                var ele = ((View)sender).StyleId.Split('#')[1];
-                var eleCate = ((View)sender).StyleId.Split('#')[0];
-                var id = int.Parse(ele);
-                var cateId = eleCate;
+                var scoreText = ((View)sender).StyleId.Split('#')[1];
+                var cateId = ((View)sender).StyleId.Split('#')[0];
+                var id = int.Parse(scoreText);
                 this.currentProcessing = cateId;
                 var allAnswer = ReflectionList[cateId];
                 foreach (var it in allAnswer)
@@ -1009,11 +1008,11 @@ namespace CALVIRIX.Views
                         // only when the tapped switch ends up on.
                         if (item.IsToggled == true)
                         {
-                            string temp = ((View)sender).StyleId;
+                            string styleId = ((View)sender).StyleId;
                             // The index after '#' is sent as the score, and the part before '#' is
                             // used as the request number for the save.
-                            ScoreValue = temp.Split('#')[1];
-                            Settings.REQ_NBR = temp.Split('#')[0];
+                            ScoreValue = styleId.Split('#')[1];
+                            Settings.REQ_NBR = styleId.Split('#')[0];
 
                             // All switches for the item are disabled during the request so a
                             // second rating cannot start a parallel save. They are enabled again
