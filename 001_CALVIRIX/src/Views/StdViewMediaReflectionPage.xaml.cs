@@ -41,18 +41,18 @@ namespace CALVIRIX.Views
         {
             get { return Helpers.Settings.REFLECTION_DATE; }
         }
-        private string aps;
+        private string _oprid;
 
         public string Oprid
         {
-            get { return aps; }
+            get { return _oprid; }
             set
             {
                 // Raises PropertyChanged only when the value really changes, using an ordinal
                 // comparison.
-                if (string.Equals(aps, value, StringComparison.Ordinal))
+                if (string.Equals(_oprid, value, StringComparison.Ordinal))
                     return;
-                aps = value;
+                _oprid = value;
                 OnPropertyChanged();
             }
         }
