@@ -261,8 +261,8 @@ namespace CALVIRIX.Views
                             btnAddtachFile.IsEnabled = false;
                             // Assumes the binding context is StdSendReflectionPageViewModel;
                             // navigation goes through its _nav.
-                            var page = BindingContext as StdSendReflectionPageViewModel;
-                            await page._nav.NavigateAsync("StdReflectionPage");
+                            var viewModel = BindingContext as StdSendReflectionPageViewModel;
+                            await viewModel._nav.NavigateAsync("StdReflectionPage");
                         }
                         else
                         {
