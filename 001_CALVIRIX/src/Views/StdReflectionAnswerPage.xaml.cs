@@ -223,7 +223,6 @@ namespace CALVIRIX.Views
 
         private async void ObjButtonAttachFile_Clicked(object sender, EventArgs e)
         {
-            MediaFile file;
             try
             {
                 Button ButtonAttachTemp = (Button)sender;
@@ -239,7 +238,7 @@ namespace CALVIRIX.Views
                 }
                 // Cancelling the picker returns null, which clears any photo picked earlier for
                 // this request, its name and its image, before the method returns.
-                MediaAnswerTemp.CrossMediaFile = file = await CrossMedia.Current.PickPhotoAsync();
+                MediaAnswerTemp.CrossMediaFile = await CrossMedia.Current.PickPhotoAsync();
                 if (MediaAnswerTemp.CrossMediaFile == null)
                 {
                     MediaAnswerTemp.AttachFileName = string.Empty;
