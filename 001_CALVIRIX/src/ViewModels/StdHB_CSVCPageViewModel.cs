@@ -92,8 +92,8 @@ namespace CALVIRIX.ViewModels
 
                     // The loop variable is replaced with a new instance before each Add, so the
                     // list entries never share one object.
-                    List<List_Dacdiemphong> ListList_dacdiemphong = new List<List_Dacdiemphong>();
-                    List_Dacdiemphong list_Dacdiemphong = new List_Dacdiemphong();
+                    List<List_Dacdiemphong> extras = new List<List_Dacdiemphong>();
+                    List_Dacdiemphong extra = new List_Dacdiemphong();
 
                     if (this.IsEvent)
                     {
@@ -106,35 +106,35 @@ namespace CALVIRIX.ViewModels
                         // the booking date as both start and end, with empty descriptions.
                         if (this.IsEventPoster)
                         {
-                            list_Dacdiemphong = new List_Dacdiemphong();
-                            list_Dacdiemphong.ROOM_CHRSTC_1 = "SK_01";
-                            list_Dacdiemphong.DATE_FROM_0 = DateStartPoster.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DATE_TO = DateEndPoster.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DESCR100_0 = AppResources.UsingPoster;
-                            list_Dacdiemphong.DESCR50 = AppResources.UsingPoster;
-                            ListList_dacdiemphong.Add(list_Dacdiemphong);
+                            extra = new List_Dacdiemphong();
+                            extra.ROOM_CHRSTC_1 = "SK_01";
+                            extra.DATE_FROM_0 = DateStartPoster.ToString("yyyy-MM-dd");
+                            extra.DATE_TO = DateEndPoster.ToString("yyyy-MM-dd");
+                            extra.DESCR100_0 = AppResources.UsingPoster;
+                            extra.DESCR50 = AppResources.UsingPoster;
+                            extras.Add(extra);
                         }
 
                         if (this.IsEventTable)
                         {
-                            list_Dacdiemphong = new List_Dacdiemphong();
-                            list_Dacdiemphong.ROOM_CHRSTC_1 = "SK_02";
-                            list_Dacdiemphong.DATE_FROM_0 = DateStartTable.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DATE_TO = DateEndTable.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DESCR100_0 = AppResources.UsingTable;
-                            list_Dacdiemphong.DESCR50 = AppResources.UsingTable;
-                            ListList_dacdiemphong.Add(list_Dacdiemphong);
+                            extra = new List_Dacdiemphong();
+                            extra.ROOM_CHRSTC_1 = "SK_02";
+                            extra.DATE_FROM_0 = DateStartTable.ToString("yyyy-MM-dd");
+                            extra.DATE_TO = DateEndTable.ToString("yyyy-MM-dd");
+                            extra.DESCR100_0 = AppResources.UsingTable;
+                            extra.DESCR50 = AppResources.UsingTable;
+                            extras.Add(extra);
                         }
 
                         if (IsEventKhac)
                         {
-                            list_Dacdiemphong = new List_Dacdiemphong();
-                            list_Dacdiemphong.ROOM_CHRSTC_1 = "SK_03";
-                            list_Dacdiemphong.DATE_FROM_0 = DateStart.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DATE_TO = DateStart.ToString("yyyy-MM-dd");
-                            list_Dacdiemphong.DESCR100_0 = "";
-                            list_Dacdiemphong.DESCR50 = "";
-                            ListList_dacdiemphong.Add(list_Dacdiemphong);
+                            extra = new List_Dacdiemphong();
+                            extra.ROOM_CHRSTC_1 = "SK_03";
+                            extra.DATE_FROM_0 = DateStart.ToString("yyyy-MM-dd");
+                            extra.DATE_TO = DateStart.ToString("yyyy-MM-dd");
+                            extra.DESCR100_0 = "";
+                            extra.DESCR50 = "";
+                            extras.Add(extra);
                         }
                     }
                     else
@@ -143,7 +143,7 @@ namespace CALVIRIX.ViewModels
                     }
 
                     // Bookings that are not events send an empty array rather than null.
-                    bookRoom.List_DacDiemPhong = ListList_dacdiemphong.ToArray();
+                    bookRoom.List_DacDiemPhong = extras.ToArray();
 
                     HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Add("Accept", "application/json");
