@@ -304,11 +304,11 @@ namespace CALVIRIX.ViewModels
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var contentStream = await response.Content.ReadAsStringAsync();
+                    var content = await response.Content.ReadAsStringAsync();
 
-                    var test = JsonConvert.DeserializeObject<List<ClubModel>>(contentStream);
+                    var clubs = JsonConvert.DeserializeObject<List<ClubModel>>(content);
 
-                    return test;
+                    return clubs;
                 }
             }
             catch
