@@ -98,13 +98,13 @@ namespace CALVIRIX.ViewModels
 
         async Task LoadMenu()
         {
-            var arr = await LoadData();
+            var links = await LoadData();
             // A new collection replaces the old one before loading, so a failed load shows an
             // empty menu rather than the previous items.
             MenuItems = new ObservableCollection<MainMenuItem>();
-            if (arr != null)
+            if (links != null)
             {
-                foreach (var item in arr)
+                foreach (var item in links)
                 {
                     // Only these four keys produce items; other keys are ignored. Items keep the
                     // server's order, and a repeated key appears twice.
