@@ -197,8 +197,8 @@ namespace CALVIRIX.ViewModels
                 var httpResponseMessage = await httpClient.GetAsync(requestUri);
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
-                    string _content = await httpResponseMessage.Content.ReadAsStringAsync();
-                    return JsonConvert.DeserializeObject<List<HandBookLinkModel>>(_content);
+                    string content = await httpResponseMessage.Content.ReadAsStringAsync();
+                    return JsonConvert.DeserializeObject<List<HandBookLinkModel>>(content);
                 }
             }
             catch
