@@ -145,7 +145,7 @@ namespace CALVIRIX
             containerRegistry.RegisterForNavigation<FoodRecordPage, FoodRecordPageViewModel>();
 
             //Food Manage
-            containerRegistry.RegisterForNavigation<FoodMangePage, FoodManagePageViewModel>();
+            containerRegistry.RegisterForNavigation<FoodManagePage, FoodManagePageViewModel>();
             containerRegistry.RegisterForNavigation<FoodMCheckInPage, FoodMCheckInPageViewModel>();
             containerRegistry.RegisterForNavigation<FoodMRegisterPage, FoodMRegisterPageViewModel>();
             containerRegistry.RegisterForNavigation<FoodMRatingPage, FoodMRatingPageViewModel>();

@@ -454,7 +454,7 @@ namespace CALVIRIX.ViewModels
                 {
                     MenuItems.Add(new MainMenuItem()
                     {
-                        Icon = "\uF5F2", PageName = "FoodMangePage", Title = AppResources.Food_Manage
+                        Icon = "\uF5F2", PageName = "FoodManagePage", Title = AppResources.Food_Manage
                     });
                 }
             }

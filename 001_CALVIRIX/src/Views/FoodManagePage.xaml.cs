@@ -5,12 +5,12 @@ using Xamarin.Forms.Xaml;
 namespace CALVIRIX.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class FoodMangePage : ContentPage
+	public partial class FoodManagePage : ContentPage
 	{
 		/// <summary>
 		/// Name must match x:Class; Prism autowires the view model.
 		/// </summary>
-		public FoodMangePage()
+		public FoodManagePage()
 		{
 			InitializeComponent();
 		}
