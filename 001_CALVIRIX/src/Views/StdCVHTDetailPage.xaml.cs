@@ -317,10 +317,7 @@ namespace CALVIRIX.Views
                 // StyleId is expected as "questionId#index", where index is the zero-based
                 // position of the switch in questionList[questionId]. A StyleId without '#' or
                 // with a non-numeric index throws, and the empty catch swallows it.
-                string[] parts = ((View)sender).StyleId.Split(new char[1]
-                {
-                '#'
-                });
+                string[] parts = ((View)sender).StyleId.Split('#');
                 int index = int.Parse(parts[1]);
                 string questionId = parts[0];
                 currentProcessing = questionId;
@@ -371,10 +368,7 @@ namespace CALVIRIX.Views
                                 // The stored answer level is the switch index plus one. For
                                 // StyleId "Q05#2" the value is "3". An empty string means no
                                 // switch in the group is on.
-                                value = (int.Parse(view.StyleId.Split(new char[1]
-                                {
-                        '#'
-                                })[1]) + 1).ToString();
+                                value = (int.Parse(view.StyleId.Split('#')[1]) + 1).ToString();
                             }
                         }
                     }
@@ -570,10 +564,7 @@ namespace CALVIRIX.Views
             // Uses the same "questionId#index" StyleId format as the switches. Turning the switch
             // on raises its Toggled handler, which clears the other switches in the group. Unlike
             // answer_Clicked, this has no catch, so a malformed StyleId throws.
-            string[] parts = ((Label)s).StyleId.Split(new char[1]
-            {
-            '#'
-            });
+            string[] parts = ((Label)s).StyleId.Split('#');
             string key = parts[0];
             int index = int.Parse(parts[1]);
             ((Switch)questionList[key][index]).IsToggled = true;
