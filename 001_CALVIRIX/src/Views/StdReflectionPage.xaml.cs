@@ -57,7 +57,7 @@ namespace CALVIRIX.Views
         /// </summary>
         public List<InfoReflection> ListInfoReflection = new List<InfoReflection>();
         /// <summary>
-        /// Maps a category key, the part of a switch StyleId before '#', to the rating switches
+        /// Maps a request number, the part of a switch StyleId before '#', to the rating switches
         /// rendered for that item. It is cleared before every reload or page change so lookups only
         /// see the switches currently on screen.
         /// </summary>
@@ -72,7 +72,8 @@ namespace CALVIRIX.Views
         public string SearchBeginDate;
         public string SearchEndDate;
         /// <summary>
-        /// Value for the pager: 10 rows per page, nine header and footer buttons.
+        /// The number of reflections waiting for the user's answer. Never set: LoadReflectionAnswerQuantity
+        /// keeps the count in a local.
         /// </summary>
         public int ReflectionAnswerQuantity;
         #endregion
@@ -967,7 +968,7 @@ namespace CALVIRIX.Views
 
         #region Gửi phản anh xét hài lòng
         /// <summary>
-        /// The StyleId of each rating switch is "category#index", and the index is the rating
+        /// The StyleId of each rating switch is "REQ_NUMBER#index", and the index is the rating
         /// value. Turning one switch on switches off its siblings, so at most one rating per item
         /// stays on. That ordering makes it work like a radio group.
         /// </summary>
@@ -983,10 +984,10 @@ namespace CALVIRIX.Views
                 }  
 
                 var scoreText = ((View)sender).StyleId.Split('#')[1];
-                var cateId = ((View)sender).StyleId.Split('#')[0];
+                var reqNumber = ((View)sender).StyleId.Split('#')[0];
                 var id = int.Parse(scoreText);
-                this.currentProcessing = cateId;
-                var allAnswer = ReflectionList[cateId];
+                this.currentProcessing = reqNumber;
+                var allAnswer = ReflectionList[reqNumber];
                 foreach (var it in allAnswer)
                 {
                     if (it.StyleId != ((View)sender).StyleId)
@@ -1364,7 +1365,7 @@ namespace CALVIRIX.Views
         }
 
         /// <summary>
-        /// A tappable label beside each rating switch shares its "category#index" StyleId. Setting
+        /// A tappable label beside each rating switch shares its "REQ_NUMBER#index" StyleId. Setting
         /// the matching switch on raises its toggled event, so the rating is saved by
         /// answer_Clicked. An index outside the array is ignored.
         /// </summary>
