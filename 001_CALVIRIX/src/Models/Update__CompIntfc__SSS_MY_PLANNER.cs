@@ -22,7 +22,7 @@ namespace CALVIRIX.Models
     public class SSS_CRSPLN_TERM1
     {
         /// <summary>
-        /// Also a field left null until set, so serializing an empty term sends no item list.
+        /// Also a field left null until set, so serializing an empty term sends a null item list.
         /// </summary>
         public List<SSS_CRSPLN_ITEM1> List_SSS_CRSPLN_ITEM;
     }
